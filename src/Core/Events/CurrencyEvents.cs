@@ -1,0 +1,21 @@
+using System;
+using Core.Event;
+
+namespace Core.Events
+{
+	public class CurrencyEvents
+	{
+		/// <summary>
+		/// The argument is the new total passed by the caller, not a change.
+		/// </summary>
+		public static event Action<int> CurrencyUpdated;
+
+		public static void SendEventCurrencyUpdate(int newValue)
+		{
+			if(CurrencyUpdated != null)
+			{
+				CurrencyUpdated(newValue);
+			}
+		}
+	}
+}

@@ -1,0 +1,4 @@
+public class NativeReviewRequest {
+    public static void RequestReview() {
+    }
+}
