@@ -1,6 +1,5 @@
 using Core.Audio;
 using Core.Events;
-using Core.UI.Animator;
 using Core.Utils;
 using PlinkoCore;
 using UnityEngine;

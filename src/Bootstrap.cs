@@ -8,11 +8,8 @@ using Core.Localisation;
 using Core.Utils;
 using Facebook.Unity;
 using Evrario;
-using Evrario.AddressableAssets;
 using Evrario.Market;
-using Evrario.Webservices;
 using UI;
-using UI.Theming;
 using UnityEngine;
 
 public class Bootstrap : MonoSingleton<Bootstrap>

@@ -3,8 +3,6 @@ using Core.Analytics;
 using Core.Audio;
 using Core.Events;
 using Core.Localisation;
-using Core.UI;
-using Core.UI.TopBar;
 using Core.Utils;
 using Core.XP;
 using Evrario;

@@ -2,7 +2,6 @@ using Core.Ads;
 using Core.Analytics;
 using Core.Audio;
 using Core.Events;
-using Core.UI;
 using Core.Utils;
 using Core.XP;
 using Evrario;

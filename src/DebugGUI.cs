@@ -1,6 +1,5 @@
 using Core.Ads;
 using Core.Audio;
-using Core.UI;
 using Core.Utils;
 using Core.XP;
 using Evrario;

@@ -1,7 +1,6 @@
 using Core.Ads;
 using Core.Analytics;
 using Core.Audio;
-using Core.UI;
 using Core.Utils;
 using Evrario;
 using UI;

@@ -6,7 +6,6 @@ using Core.Audio;
 using Core.Debugging;
 using Core.Utils;
 using UnityEngine;
-using UnityEngine.Assertions;
 using PlinkoCore;
 
 //script spawns and removes level rows, also checks for level game overs

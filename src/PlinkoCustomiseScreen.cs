@@ -4,16 +4,8 @@ using Core.Audio;
 using Core.Events;
 using Evrario.Market;
 using Core.Utils;
-using Core.WebInterface;
-using DG.Tweening;
 using Newtonsoft.Json;
-using ServerObject;
 using UI;
-using UI.FTUE;
-using UI.ScrollView;
-using UI.TabPanel;
-using UI.UIButtons;
-using Components = Core.WebInterface.Components;
 using UnityEngine;
 using UnityEngine.UI;
 

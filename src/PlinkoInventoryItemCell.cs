@@ -1,9 +1,4 @@
-using Core.ScrollView.Attributes;
 using Core.Utils;
-using ServerObject;
-using UI.FTUE;
-using UI.TabPanel;
-using UI.UIButtons;
 using UnityEngine;
 using UnityEngine.UI;
 

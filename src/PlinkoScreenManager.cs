@@ -1,9 +1,7 @@
 using System;
 using Core.Utils;
-using ServerObject;
 using UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A thin layer that maps Screen enum values to prefab paths for ScreenManager.

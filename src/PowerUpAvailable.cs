@@ -3,7 +3,6 @@ using Evrario.Market;
 using Core.Ads;
 using Core.Analytics;
 using Core.Audio;
-using UI.UIButtons;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using UI.UIButtons;
 using UnityEngine;
 
 /// <summary>

@@ -3,9 +3,7 @@ using Core.Analytics;
 using Core.Ads;
 using Core.Audio;
 using Core.Utils;
-using DG.Tweening;
 using UI;
-using UI.UIButtons;
 using UnityEngine;
 using UnityEngine.UI;
 

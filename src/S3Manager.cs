@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.Debugging;
 using Core.Utils;
-using DG.Tweening;
 using UnityEngine;
 
 public class S3Manager : MonoSingleton<S3Manager>

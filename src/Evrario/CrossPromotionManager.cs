@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using EvrarioObjects;
-using Core.Time;
 using Core.Debugging;
 using Core.Utils;
 

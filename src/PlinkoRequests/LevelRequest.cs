@@ -1,7 +1,6 @@
 using System.Collections;
 using Evrario;
 using PlinkoServerObject;
-using UnityEngine.SceneManagement;
 
 namespace PlinkoRequests
 {

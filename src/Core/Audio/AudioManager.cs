@@ -2,7 +2,6 @@ using System.IO;
 using System.Collections.Generic;
 using Core.Utils;
 using Core.Debugging;
-using Core.Extensions;
 using UnityEngine;
 using UnityEngine.Audio;
 

@@ -1,4 +1,3 @@
-using Core.Event;
 
 namespace Core.Events
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using Evrario;
 using EvrarioObjects;
-using Core.DataStructures;
 using Core;
 using Core.Debugging;
 

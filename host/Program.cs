@@ -1,0 +1,63 @@
+// The start: plays the engine's part. It builds the scene, runs the frame loop and reads the
+// commands that the device and the engine would deliver on standard input:
+//   wait <seconds>    run frames for that much time
+//   quit              send OnApplicationQuit and stop
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public class Program
+    {
+        public static int Main(string[] args)
+        {
+            var host = new GameHost();
+            host.BuildScene();
+            host.Run(Console.In, Console.Out);
+            return 0;
+        }
+    }
+
+    public class GameHost
+    {
+        /// <summary>Builds the boot scene: the objects the scene would hold.</summary>
+        public void BuildScene()
+        {
+            Engine.Frame(Engine.FrameTime);
+        }
+
+        /// <summary>Reads commands until "quit" or the end of the input; the frame loop runs between them.</summary>
+        public void Run(TextReader input, TextWriter output)
+        {
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                if (!Execute(words, output)) return;
+            }
+            Engine.Quit();
+        }
+
+        /// <summary>Runs one command; returns false on "quit".</summary>
+        public bool Execute(string[] words, TextWriter output)
+        {
+            switch (words[0])
+            {
+                case "wait":
+                    Engine.Advance(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                case "quit":
+                    Engine.Quit();
+                    output.WriteLine("bye");
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + string.Join(" ", words));
+                    break;
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,179 @@
+// Stand-in for the IronSource mediation SDK (ads; a service that cannot be had here). Plain: no
+// ad is ready unless a test's own call makes one ready. A shown ad then raises the events the
+// SDK raises, in the SDK's order, on the next frames (as the SDK calls back on the main thread).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public interface IronSourceIAgent
+{
+    void init(string appKey, params string[] adUnits);
+    void onApplicationPause(bool pause);
+    void loadInterstitial();
+    bool isInterstitialReady();
+    bool isInterstitialPlacementCapped(string placementName);
+    void showInterstitial(string placementName);
+    bool isRewardedVideoAvailable();
+    bool isRewardedVideoPlacementCapped(string placementName);
+    void showRewardedVideo(string placementName);
+    void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position);
+    void destroyBanner();
+}
+
+public static class IronSourceAdUnits
+{
+    public static string REWARDED_VIDEO = "rewardedvideo";
+    public static string INTERSTITIAL = "interstitial";
+    public static string BANNER = "banner";
+}
+
+public enum IronSourceBannerPosition { TOP = 1, BOTTOM = 2 }
+
+public class IronSourceBannerSize
+{
+    public static IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
+    public string Description { get; }
+    public IronSourceBannerSize(string description) { Description = description; }
+}
+
+public class IronSourceError
+{
+    private readonly int m_code;
+    private readonly string m_description;
+    public IronSourceError(int errorCode, string errorDescription) { m_code = errorCode; m_description = errorDescription; }
+    public int getErrorCode() => m_code;
+    public string getDescription() => m_description;
+}
+
+public class IronSourcePlacement
+{
+    public string placementName { get; }
+    public string rewardName { get; }
+    public int rewardAmount { get; }
+    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
+    {
+        this.placementName = placementName;
+        this.rewardName = rewardName;
+        this.rewardAmount = rewardAmount;
+    }
+}
+
+public class IronSource : IronSourceIAgent
+{
+    private const int NO_FILL = 509;
+    private static IronSource s_agent;
+    private bool m_interstitialFill, m_interstitialReady, m_videoReady, m_videoCompletes = true, m_bannerFill;
+
+    public static IronSourceIAgent Agent => s_agent ??= new IronSource();
+
+    /// <summary>The stand-in agent, for a test's own calls.</summary>
+    public static IronSource TestAgent => (IronSource)Agent;
+
+    /// <summary>For a test's own call: an interstitial (and banner) fill is available from now on.</summary>
+    public void SetInterstitialFillForTest(bool fill) { m_interstitialFill = fill; m_bannerFill = fill; }
+
+    /// <summary>For a test's own call: a rewarded video is ready; completes says whether the player watches it to the end.</summary>
+    public void SetRewardedVideoReadyForTest(bool ready, bool completes = true)
+    {
+        m_videoReady = ready;
+        m_videoCompletes = completes;
+        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(ready));
+    }
+
+    /// <summary>Forgets all test settings (a fresh device).</summary>
+    public static void ResetForTest() => s_agent = null;
+
+    public void init(string appKey, params string[] adUnits) { }
+    public void onApplicationPause(bool pause) { }
+
+    public void loadInterstitial()
+    {
+        if (m_interstitialFill)
+        {
+            m_interstitialReady = true;
+            IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdReadyEvent?.Invoke());
+        }
+        else IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdLoadFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No Fill")));
+    }
+
+    public bool isInterstitialReady() => m_interstitialReady;
+    public bool isInterstitialPlacementCapped(string placementName) => false;
+
+    public void showInterstitial(string placementName)
+    {
+        if (!m_interstitialReady)
+        {
+            IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
+            return;
+        }
+        m_interstitialReady = false;
+        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdOpenedEvent?.Invoke());
+        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdShowSucceededEvent?.Invoke());
+        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdClosedEvent?.Invoke());
+    }
+
+    public bool isRewardedVideoAvailable() => m_videoReady;
+    public bool isRewardedVideoPlacementCapped(string placementName) => false;
+
+    public void showRewardedVideo(string placementName)
+    {
+        if (!m_videoReady)
+        {
+            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
+            return;
+        }
+        m_videoReady = false;
+        bool completes = m_videoCompletes;
+        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke());
+        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(false));
+        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdStartedEvent?.Invoke());
+        if (completes)
+        {
+            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdEndedEvent?.Invoke());
+            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement(placementName, "Virtual Item", 1)));
+        }
+        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke());
+    }
+
+    public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
+    {
+        if (m_bannerFill) IronSourceEvents.Raise(() => IronSourceEvents.onBannerAdLoadedEvent?.Invoke());
+        else IronSourceEvents.Raise(() => IronSourceEvents.onBannerAdLoadFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No Fill")));
+    }
+
+    public void destroyBanner() { }
+}
+
+/// <summary>The SDK's event holder: the game adds it to an object, and it raises queued events one a frame.</summary>
+public class IronSourceEvents : MonoBehaviour
+{
+    private static readonly Queue<Action> s_queue = new Queue<Action>();
+
+    public static Action onInterstitialAdReadyEvent;
+    public static Action<IronSourceError> onInterstitialAdLoadFailedEvent;
+    public static Action onInterstitialAdShowSucceededEvent;
+    public static Action<IronSourceError> onInterstitialAdShowFailedEvent;
+    public static Action onInterstitialAdClickedEvent;
+    public static Action onInterstitialAdOpenedEvent;
+    public static Action onInterstitialAdClosedEvent;
+    public static Action onBannerAdLoadedEvent;
+    public static Action<IronSourceError> onBannerAdLoadFailedEvent;
+    public static Action onBannerAdClickedEvent;
+    public static Action onBannerAdScreenPresentedEvent;
+    public static Action onBannerAdScreenDismissedEvent;
+    public static Action onBannerAdLeftApplicationEvent;
+    public static Action onRewardedVideoAdOpenedEvent;
+    public static Action onRewardedVideoAdClosedEvent;
+    public static Action<bool> onRewardedVideoAvailabilityChangedEvent;
+    public static Action onRewardedVideoAdStartedEvent;
+    public static Action onRewardedVideoAdEndedEvent;
+    public static Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
+    public static Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
+
+    internal static void Raise(Action a) => s_queue.Enqueue(a);
+
+    private void Update()
+    {
+        if (s_queue.Count > 0) s_queue.Dequeue()();
+    }
+}

@@ -1,0 +1,125 @@
+// Stand-in for the Unity engine: 2D physics without simulation. Bodies keep their velocity,
+// colliders their shape; contacts are delivered by the host or a test through Engine.Contact,
+// which sends OnCollisionEnter2D or OnTriggerEnter2D to both objects as Unity would.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+
+    public sealed class Rigidbody2D : Component
+    {
+        public Vector2 velocity { get; set; }
+        public float angularVelocity { get; set; }
+        public RigidbodyType2D bodyType { get; set; }
+        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        public float mass { get; set; } = 1f;
+        public float gravityScale { get; set; } = 1f;
+        public bool simulated { get; set; } = true;
+
+        /// <summary>A force over one fixed step changes the velocity by force / mass * step.</summary>
+        public void AddForce(Vector2 force) => velocity += force * (Time.fixedDeltaTime / mass);
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+
+        /// <summary>Radius of the shape's bounding circle in world units.</summary>
+        internal virtual float WorldRadius
+        {
+            get { Vector3 s = transform.lossyScale; return 0.5f * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
+        }
+
+        internal Vector2 WorldCenter => transform.TransformPoint(offset);
+    }
+
+    public sealed class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        internal override float WorldRadius
+        {
+            get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
+        }
+    }
+
+    public sealed class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+
+        internal override float WorldRadius
+        {
+            get { Vector3 s = transform.lossyScale; return 0.5f * Mathf.Max(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y)); }
+        }
+    }
+
+    public sealed class PolygonCollider2D : Collider2D { }
+
+    public struct ContactPoint2D
+    {
+        public Vector2 point { get; internal set; }
+        public Vector2 normal { get; internal set; }
+        public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
+    }
+
+    public class Collision2D
+    {
+        public GameObject gameObject { get; internal set; }
+        public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
+        public Rigidbody2D rigidbody { get; internal set; }
+        public Transform transform => gameObject.transform;
+        public ContactPoint2D[] contacts { get; internal set; }
+        public Vector2 relativeVelocity { get; internal set; }
+    }
+
+    public class Physics2D
+    {
+        public static bool autoSimulation { get; set; } = true;
+        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+
+        /// <summary>The colliders whose bounding circles reach within radius of point.</summary>
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) =>
+            Object.FindObjectsOfType<Collider2D>()
+                .Where(c => c.isActiveAndEnabled && (c.WorldCenter - point).magnitude <= radius + c.WorldRadius)
+                .ToArray();
+    }
+
+    public static partial class Engine
+    {
+        /// <summary>
+        /// Delivers a contact between two objects, as the physics engine would: OnTriggerEnter2D when
+        /// either collider is a trigger, else OnCollisionEnter2D, to both objects.
+        /// </summary>
+        public static void Contact(GameObject a, GameObject b)
+        {
+            Collider2D ca = a.GetComponentInChildren<Collider2D>(), cb = b.GetComponentInChildren<Collider2D>();
+            if ((ca != null && ca.isTrigger) || (cb != null && cb.isTrigger))
+            {
+                a.SendMessage("OnTriggerEnter2D", cb, SendMessageOptions.DontRequireReceiver);
+                if (b) b.SendMessage("OnTriggerEnter2D", ca, SendMessageOptions.DontRequireReceiver);
+                return;
+            }
+            Vector2 pa = a.transform.position, pb = b.transform.position;
+            Vector2 normal = (pa - pb).normalized;
+            Vector2 point = ca != null && cb != null ? pb + normal * cb.WorldRadius : (pa + pb) / 2;
+            Rigidbody2D ra = a.GetComponent<Rigidbody2D>(), rb = b.GetComponent<Rigidbody2D>();
+            Vector2 rel = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
+            a.SendMessage("OnCollisionEnter2D", new Collision2D
+            {
+                gameObject = b, collider = cb, otherCollider = ca, rigidbody = rb, relativeVelocity = rel,
+                contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = cb, otherCollider = ca } },
+            }, SendMessageOptions.DontRequireReceiver);
+            if (b) b.SendMessage("OnCollisionEnter2D", new Collision2D
+            {
+                gameObject = a, collider = ca, otherCollider = cb, rigidbody = ra, relativeVelocity = -rel,
+                contacts = new[] { new ContactPoint2D { point = point, normal = -normal, collider = ca, otherCollider = cb } },
+            }, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}
