@@ -34,7 +34,7 @@ public class Bootstrap : MonoSingleton<Bootstrap>
             Application.targetFrameRate = 60;
         }
 
-        Debugger.Init(typeof(PlinkoSystems.Systems), null);
+        Debugger.Init(typeof(SharedSystems.Systems), null);
 
         // Type.GetType returns null when no type of this name can be resolved, so the instance is
         // created only when it exists.
