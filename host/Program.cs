@@ -25,6 +25,7 @@ namespace Host
         /// <summary>Builds the boot scene: the objects the scene would hold.</summary>
         public void BuildScene()
         {
+            Scene.AudioManager();
             Engine.Frame(Engine.FrameTime);
         }
 

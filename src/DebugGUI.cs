@@ -3,6 +3,7 @@ using Core.Audio;
 using Core.Utils;
 using Core.XP;
 using Evrario;
+using Evrario.Market;
 using EvrarioObjects;
 using System.Collections;
 using System.Collections.Generic;

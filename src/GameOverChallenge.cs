@@ -3,6 +3,7 @@ using Core.Analytics;
 using Core.Audio;
 using Core.Utils;
 using Evrario;
+using Evrario.Market;
 using UI;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System;
 using Core.Audio;
+using Core.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,5 @@
 using Core.Audio;
+using Core.Utils;
 using UnityEngine;
 
 public class ShrinkPeg : Peg

@@ -1,5 +1,5 @@
 using Xunit;
-using AppVersion = Core.Utils.Application;
+using AppVersion = Core.Utils.ApplicationVersion;
 
 namespace Plinko.Tests
 {

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Audio): a mixer asset with named groups and
-// snapshots; no sound. Its groups come from its data (Resources JSON: {"groups": [...]}).
+// snapshots; no sound. Its data (Resources JSON) names the groups, and for each snapshot the
+// groups it lets be heard: {"groups": [...], "snapshots": {"All": [...], "None": []}}.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,26 +9,37 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         public List<string> groups = new List<string>();
+        public Dictionary<string, List<string>> snapshots = new Dictionary<string, List<string>>();
         private AudioMixerGroup[] m_groups;
+        internal HashSet<string> m_audible;
 
         /// <summary>The groups whose name contains subPath; an empty path matches every group.</summary>
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
-            m_groups ??= groups.Select(g => new AudioMixerGroup { name = g, audioMixer = this }).ToArray();
+            m_groups ??= groups.Select(g => new AudioMixerGroup { name = g }).ToArray();
             return m_groups.Where(g => string.IsNullOrEmpty(subPath) || g.name.Contains(subPath)).ToArray();
+        }
+
+        public AudioMixerSnapshot FindSnapshot(string name) =>
+            snapshots.ContainsKey(name) ? new AudioMixerSnapshot { name = name, audioMixer = this } : null;
+
+        /// <summary>An exposed parameter "&lt;group&gt;Volume": 0 dB while the group is heard, -80 dB when muted.</summary>
+        public bool GetFloat(string name, out float value)
+        {
+            string group = name.EndsWith("Volume") ? name.Substring(0, name.Length - 6) : null;
+            value = 0f;
+            if (group == null || !groups.Contains(group)) return false;
+            value = m_audible == null || m_audible.Contains(group) ? 0f : -80f;
+            return true;
         }
     }
 
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-    }
+    public class AudioMixerGroup : Object { }
 
     public class AudioMixerSnapshot : Object
     {
-        /// <summary>The snapshot the mixer last moved to.</summary>
-        public static AudioMixerSnapshot current { get; private set; }
+        public AudioMixer audioMixer { get; internal set; }
 
-        public void TransitionTo(float timeToReach) => current = this;
+        public void TransitionTo(float timeToReach) => audioMixer.m_audible = new HashSet<string>(audioMixer.snapshots[name]);
     }
 }

@@ -208,6 +208,9 @@ namespace UnityEngine
             MethodInfo m = FindMethod(target.GetType(), name, args.Length);
             if (m == null && args.Length > 0) { m = FindMethod(target.GetType(), name, 0); args = Array.Empty<object>(); }
             if (m == null) return false;
+            ParameterInfo[] ps = m.GetParameters();
+            for (int i = 0; i < args.Length; i++)
+                if (ps[i].ParameterType.IsEnum && args[i] is string name2) args[i] = Enum.Parse(ps[i].ParameterType, name2);
             try
             {
                 object result = m.Invoke(target, args);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Core.Utils
 {
-    public class Application
+    public class ApplicationVersion
     {
         public static string GetApplicationVersion()
         {
