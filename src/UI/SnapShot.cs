@@ -80,23 +80,23 @@ namespace UI
         private static int CanvasPositionToScreenPositionX(float positionX)
         {
             // N.B. Can't handle canvas rotation, don't care for now because we don't rotate the UI.
-            return (int)(positionX * ScreenScalerX() + Screen.width / 2);
+            return (int)(positionX * ScreenScalerX() + UnityEngine.Screen.width / 2);
         }
 
         private static int CanvasPositionToScreenPositionY(float positionY)
         {
             // N.B. Can't handle canvas rotation, don't care for now because we don't rotate the UI.
-            return (int)(positionY * ScreenScalerY() + Screen.height / 2);
+            return (int)(positionY * ScreenScalerY() + UnityEngine.Screen.height / 2);
         }
 
         private static float ScreenScalerX()
         {
-            return Screen.width / Core.Utils.MonoSingleton<ScreenManager>.Instance.GetCanvasResolution().x;
+            return UnityEngine.Screen.width / Core.Utils.MonoSingleton<ScreenManager>.Instance.GetCanvasResolution().x;
         }
 
         private static float ScreenScalerY()
         {
-            return Screen.height / Core.Utils.MonoSingleton<ScreenManager>.Instance.GetCanvasResolution().y;
+            return UnityEngine.Screen.height / Core.Utils.MonoSingleton<ScreenManager>.Instance.GetCanvasResolution().y;
         }
     }
 }

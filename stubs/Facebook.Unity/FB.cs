@@ -1,13 +1,38 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): sign-in is a service that cannot be
 // had here, so this is plain: it initialises, and the player is never logged in unless a test's
-// own call says so.
+// own call says so; logins then fail. Graph calls need a login; with one, posted scores are kept
+// in memory and read back.
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
     public delegate void HideUnityDelegate(bool isUnityShown);
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+    public enum HttpMethod { GET, POST, DELETE }
+
+    public interface IResult
+    {
+        string Error { get; }
+        bool Cancelled { get; }
+        string RawResult { get; }
+    }
+
+    public interface ILoginResult : IResult { }
+    public interface IGraphResult : IResult { }
+
+    internal sealed class Result : ILoginResult, IGraphResult
+    {
+        public string Error { get; set; }
+        public bool Cancelled { get; set; }
+        public string RawResult { get; set; } = "";
+    }
 
     public sealed class FB
     {
+        private static int? s_score;
+
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
 
@@ -21,5 +46,26 @@ namespace Facebook.Unity
 
         /// <summary>For a test's own call only: makes the player logged in (or out).</summary>
         public static void SetLoggedInForTest(bool loggedIn) => IsLoggedIn = loggedIn;
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) => Login(callback);
+
+        public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) => Login(callback);
+
+        private static void Login(FacebookDelegate<ILoginResult> callback) =>
+            callback?.Invoke(IsLoggedIn ? new Result() : new Result { Error = "Facebook sign-in is not available" });
+
+        /// <summary>"me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].</summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
+        {
+            if (!IsLoggedIn)
+            {
+                callback?.Invoke(new Result { Error = "Not logged in" });
+                return;
+            }
+            if (method == HttpMethod.POST && formData != null && formData.TryGetValue("score", out string score)) s_score = int.Parse(score);
+            var data = new List<object>();
+            if (s_score.HasValue) data.Add(new { score = s_score.Value });
+            callback?.Invoke(new Result { RawResult = JsonConvert.SerializeObject(new { data }) });
+        }
     }
 }

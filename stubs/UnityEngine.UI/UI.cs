@@ -6,22 +6,63 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-    public class UnityEvent
+    /// <summary>A call set up in the editor (here by the host): a method of a component, with an optional argument.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public string argument;
+    }
+
+    [Serializable]
+    public class UnityEventBase
+    {
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        /// <summary>The host's part of the scene file: a call to a method (by name) of target, as the editor sets up.</summary>
+        public void AddPersistentCall(Object target, string methodName, string argument = null) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (!call.target) continue;
+                var method = call.target.GetType().GetMethod(call.methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
+                var ps = method.GetParameters();
+                object[] args = ps.Length == 0 ? Array.Empty<object>() : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
+                method.Invoke(call.target, args);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         private readonly List<Action> m_listeners = new List<Action>();
         public void AddListener(Action call) => m_listeners.Add(call);
         public void RemoveListener(Action call) => m_listeners.Remove(call);
         public void RemoveAllListeners() => m_listeners.Clear();
-        public void Invoke() { foreach (Action a in m_listeners.ToArray()) a(); }
+        public void Invoke()
+        {
+            InvokePersistent();
+            foreach (Action a in m_listeners.ToArray()) a();
+        }
     }
 
-    public class UnityEvent<T0>
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<Action<T0>> m_listeners = new List<Action<T0>>();
         public void AddListener(Action<T0> call) => m_listeners.Add(call);
         public void RemoveListener(Action<T0> call) => m_listeners.Remove(call);
         public void RemoveAllListeners() => m_listeners.Clear();
-        public void Invoke(T0 arg) { foreach (Action<T0> a in m_listeners.ToArray()) a(arg); }
+        public void Invoke(T0 arg)
+        {
+            InvokePersistent();
+            foreach (Action<T0> a in m_listeners.ToArray()) a(arg);
+        }
     }
 }
 
@@ -60,14 +101,17 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
+        [SerializeField] private bool m_Interactable = true;
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
     }
 
     public class Button : Selectable
     {
+        [Serializable]
         public class ButtonClickedEvent : Events.UnityEvent { }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
 
         /// <summary>The EventSystem's part: a press on an active, interactable button invokes onClick.</summary>
         public bool Press()
