@@ -21,7 +21,7 @@ public class LoadingScreen : UI.Screen
         if (!MonoSingleton<SaveHelpers>.Instance.GetTutorialComplete())
         {
             m_loadingSpinngerAnim.PlayAnimation(TICKER_RIPPLE);
-            PlinkoServerEvents.GameSettingsUpdated += HandleRecievedGameSettings;
+            Evrario.Utils.EvrarioEvents.GameSettingsUpdated += HandleRecievedGameSettings;
             // Levels and settings are fetched now if a player is already authenticated; otherwise
             // the fetch waits for the new-player event.
             if (MonoSingleton<PlayerHandler>.Instance.HasAuthPlayer())
@@ -58,7 +58,7 @@ public class LoadingScreen : UI.Screen
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        PlinkoServerEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
+        Evrario.Utils.EvrarioEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
         Evrario.Utils.EvrarioEvents.NewPlayer -= HandleNewPlayer;
     }
     #endregion

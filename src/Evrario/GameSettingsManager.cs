@@ -132,7 +132,7 @@ namespace Evrario
 			}
 
 			m_requestSent = true;
-			EvrarioRequests.GameSettings.RequestGameSettings(options, HandleGameSettingsRequestFail, HandleGameSettingsRequestSuccess, HandleGameSettingsCacheSuccess);
+			PlinkoRequest.GameSettings.RequestGameSettings(options, HandleGameSettingsRequestFail, HandleGameSettingsRequestSuccess, HandleGameSettingsCacheSuccess);
 		}
 	}
 }

@@ -1,5 +1,7 @@
 using PlinkoServerObject;
 using UnityEngine;
+using AdSettings = PlinkoServerObject.GameSettings.AdSettings;
+using IntersitialLocation = PlinkoServerObject.GameSettings.IntersitialLocation;
 
 namespace PlinkoServerObject
 {
@@ -48,7 +50,7 @@ namespace PlinkoServerObject
 		/// </summary>
 		public override bool IsNewer(Evrario.ServerObjectBase serverObjectBase)
 		{
-			if (gameID != Core.Utils.MonoSingleton<FenvaDex>.Instance.AuthDetails.authGameId)
+			if (gameID != Core.Utils.MonoSingleton<FenvaDex.FenvaDex>.Instance.AuthDetails.authGameId)
 			{
 				return false;
 			}
@@ -282,7 +284,7 @@ public class PlinkoGameSettingsManager : Evrario.GameSettingsManager
 	}
 }
 
-public class PlinkoServer : FenvaDex
+public class PlinkoServer : FenvaDex.FenvaDex
 {
 	public PlinkoServer() { }
 

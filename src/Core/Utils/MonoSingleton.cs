@@ -28,7 +28,7 @@ namespace Core.Utils
                         s_instance = (T)go.AddComponent(MostDerivedType());
                     }
                 }
-                (s_instance as MonoSingleton<T>).InitOnce();
+                (s_instance as MonoSingleton<T>)?.InitOnce();
                 return s_instance;
             }
         }
