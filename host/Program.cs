@@ -5,6 +5,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using GameServerStandIn;
 using UnityEngine;
 
 namespace Host
@@ -13,6 +14,8 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            // The game server stand-in, unless something already serves PLINKO_SERVER_URL.
+            using GameServer server = GameServer.StartIfFree(WWW.ServerUrl, Path.Combine(Application.persistentDataPath, "server-stand-in"));
             var host = new GameHost();
             host.BuildScene();
             host.Run(Console.In, Console.Out);
