@@ -1,0 +1,211 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Core.Analytics;
+using Core.Utils;
+using Evrario;
+using Evrario.Utils;
+using EvrarioObjects;
+using FenvaDex;
+using GameServerStandIn;
+using PlinkoServerObject;
+using UnityEngine;
+using Xunit;
+
+namespace Plinko.Tests
+{
+    /// <summary>The game's server client against the server stand-in, started for each test.</summary>
+    public class ServerClientTests : GameTest
+    {
+        private readonly GameServer m_server = new GameServer(GameServer.FreePort());
+
+        public ServerClientTests()
+        {
+            Environment.SetEnvironmentVariable("PLINKO_SERVER_URL", m_server.Url);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            m_server.Dispose();
+            Environment.SetEnvironmentVariable("PLINKO_SERVER_URL", null);
+        }
+
+        /// <summary>Runs frames, letting the HTTP calls finish, until the condition holds (at most 10 s).</summary>
+        private static void RunUntil(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                Engine.Frame(Engine.FrameTime);
+                Thread.Sleep(1);
+            }
+            Assert.True(condition());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
+        private static void Start()
+        {
+            PlinkoServer.Instance.Touch();
+            PlinkoGameSettingsManager.Instance.Touch();
+            PlayerHandler.Instance.Touch();
+        }
+
+        private static void StartWithPlayer()
+        {
+            Start();
+            RunUntil(() => !string.IsNullOrEmpty(PlinkoServer.Instance.AuthDetails.authToken));
+        }
+
+        private sealed class Levels : LevelServer.IDelegate
+        {
+            public List<Level> received;
+            public void GetLevelsSuccess(ResponseObjectHandler objHandler) => received = objHandler.GetOrder().Select(id => objHandler.GetHit<Level>(id)).ToList();
+            public void GetLevelsFail(Hashtable error) { }
+        }
+
+        private sealed class Board : LeaderboardServer.IDelegate
+        {
+            public List<HighScoreObject> scores;
+            public Hashtable error;
+            public void LeaderboardSuccess(List<HighScoreObject> scores) => this.scores = scores;
+            public void LeaderboardFail(Hashtable error) => this.error = error;
+        }
+
+        [Fact]
+        public void AFreshStartCreatesAPlayerAndTheNextStartReusesIt()
+        {
+            Player created = null;
+            string country = null;
+            Action<Player> onNewPlayer = player => created = player;
+            Action<string> onCountry = code => country = code;
+            EvrarioEvents.NewPlayer += onNewPlayer;
+            try
+            {
+                Start();
+                RunUntil(() => created != null);
+                string playerId = PlinkoServer.Instance.AuthDetails.authPlayerId;
+                Assert.Equal(created.objectID, playerId);
+                Assert.Equal("pancake", PlinkoServer.Instance.AuthDetails.authGameId);
+
+                // A restart: a new scene, with the device's PlayerPrefs read back from disk.
+                Engine.Reset();
+                created = null;
+                DeviceSettings.RecievedCountryCodeNetwork += onCountry;
+                Start();
+                RunUntil(() => country != null);
+                Assert.Null(created);
+                Assert.Equal(playerId, PlinkoServer.Instance.AuthDetails.authPlayerId);
+            }
+            finally
+            {
+                EvrarioEvents.NewPlayer -= onNewPlayer;
+                DeviceSettings.RecievedCountryCodeNetwork -= onCountry;
+            }
+        }
+
+        [Fact]
+        public void LevelsArriveInServerOrderAndSortIntoLevelOrder()
+        {
+            StartWithPlayer();
+            Levels levels = new Levels();
+            new LevelServer(levels).GetLevels();
+            RunUntil(() => levels.received != null);
+
+            List<Level> sorted = new List<Level>(levels.received);
+            sorted.Sort();
+            Assert.Equal(new[] { 2, 0, 1 }, levels.received.Select(level => level.levelNumber));
+            Assert.Equal(new[] { "First Drop", "Hazards", "Spinners" }, sorted.Select(level => level.name));
+            Assert.Equal(Enumerable.Range(0, 7), sorted.SelectMany(level => level.cells).Select(cell => cell.cellType).Distinct().OrderBy(type => type));
+            Assert.Equal(90, sorted[2].cells[0].rotationalSpeed);
+        }
+
+        [Fact]
+        public void SettingsLandInPlinkoGameSettingsThroughTheMappings()
+        {
+            bool updated = false;
+            Action onUpdated = () => updated = true;
+            EvrarioEvents.GameSettingsUpdated += onUpdated;
+            try
+            {
+                Start();
+                RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings());
+                Assert.True(updated);
+            }
+            finally
+            {
+                EvrarioEvents.GameSettingsUpdated -= onUpdated;
+            }
+
+            PlinkoGameSettings settings = PlinkoGameSettingsManager.Instance.GetGameSettings();
+            Assert.Equal(12, settings.cannonSettings.startBallsCount);
+            Assert.Equal(3.5f, settings.ballSettings.explosiveRadius);
+            Assert.Equal(new[] { 10, 30, 30, 20, 10 }, settings.pegSpawnSettings.pegSpawnChance);
+            Assert.Equal(new[] { 0.1f, 0.3f, 0.5f }, settings.powerUpSettings.probabilities[1].turnProbabilities);
+            Assert.Equal(45000, settings.adSettings.interstitialGlobalCooldown);
+            Assert.False(settings.interstitialLocations[3].canShow);
+            Assert.Equal(2, settings.noAdsProductNumber);
+            Assert.Equal(0.5f, settings.xpSystemSettings.xpModifier);
+            Assert.Equal("cannon", settings.xpSystemSettings.customiseSettings[1].customiseCategories);
+            Assert.Equal(26, settings.slowDeviceCheckSettings.slowDeviceFrameThreshold);
+            Assert.Equal("https://store.example/ios/plinko", settings.links.appstoreIOSURL);
+            Assert.Equal(14400000, settings.inProgressPushNotificationInfos[0].timeInMilliSeconds);
+        }
+
+        [Fact]
+        public void PostedScoresComeBackFromTheLeaderboard()
+        {
+            StartWithPlayer();
+            Board board = new Board();
+            LeaderboardServer leaderboard = new LeaderboardServer(board);
+            leaderboard.PostLeaderboardData(120, "weekly");
+            leaderboard.PostLeaderboardData(80, "weekly");
+            leaderboard.GetLeaderboard("weekly");
+            RunUntil(() => board.scores != null && board.scores.Count == 2 && board.scores[0].score == 120);
+            Assert.Null(board.error);
+        }
+
+        [Fact]
+        public void AFailedRequestReachesTheErrorCallback()
+        {
+            StartWithPlayer();
+            m_server.Dispose();
+            Board board = new Board();
+            new LeaderboardServer(board).GetLeaderboard("weekly");
+            RunUntil(() => board.error != null);
+            Assert.Equal(0, (int)board.error["code"]);
+            Assert.Null(board.scores);
+        }
+
+        [Fact]
+        public void ACachedAnswerIsServedWithinItsTimeOut()
+        {
+            StartWithPlayer();
+            Levels first = new Levels();
+            new LevelServer(first).GetLevels();
+            RunUntil(() => first.received != null);
+
+            // The server is gone, so only the cache (5 s for levels) can answer.
+            m_server.Dispose();
+            Levels second = new Levels();
+            new LevelServer(second).GetLevels();
+            RunUntil(() => second.received != null);
+            Assert.Equal(first.received.Select(level => level.objectID), second.received.Select(level => level.objectID));
+        }
+
+        [Fact]
+        public void AnalyticsEventsReachTheServer()
+        {
+            StartWithPlayer();
+            Handler.Initialize(PlinkoServer.Instance.AuthDetails.authPlayerId);
+            Handler.LogEvent("level_start", new Hashtable { { "level", 3 } });
+            Handler.FlushSession();
+            RunUntil(() => m_server.Store.All("analytics").Count > 0);
+            Assert.Equal("level_start", (string)m_server.Store.All("analytics")[0]["events"][0]["event"]);
+        }
+    }
+}
