@@ -207,5 +207,27 @@ namespace Plinko.Tests
             RunUntil(() => m_server.Store.All("analytics").Count > 0);
             Assert.Equal("level_start", (string)m_server.Store.All("analytics")[0]["events"][0]["event"]);
         }
+
+        [Fact]
+        public void S3FilesAreFetchedFromTheExampleHost()
+        {
+            string config = null, challenges = null;
+            S3Manager.RecievedGameSettingsDelegate onConfig = data => config = data;
+            S3Manager.RecievedChallengesDelegate onChallenges = data => challenges = data;
+            S3Manager.OnRecievedGameSettings += onConfig;
+            S3Manager.OnRecievedChallenges += onChallenges;
+            try
+            {
+                S3Manager.Instance.Touch();
+                RunUntil(() => config != null && challenges != null);
+                Assert.Contains("\"pancake\"", config);
+                Assert.Contains("\"b-first\"", challenges);
+            }
+            finally
+            {
+                S3Manager.OnRecievedGameSettings -= onConfig;
+                S3Manager.OnRecievedChallenges -= onChallenges;
+            }
+        }
     }
 }
