@@ -274,7 +274,10 @@ namespace Evrario
 			}
 		}
 
-		/// <summary>Builds the objects of decoded JSON objects; a known object stays unless the new one IsNewer.</summary>
+		/// <summary>
+		/// Builds the objects of decoded JSON objects; a known object stays unless the new one IsNewer,
+		/// and then takes the new one's values, so that whoever holds it sees the change.
+		/// </summary>
 		private List<ServerObjectBase> Build(ArrayList list)
 		{
 			List<ServerObjectBase> objects = new List<ServerObjectBase>();
@@ -289,6 +292,11 @@ namespace Evrario
 
 				if (obj.IsNewer(known))
 				{
+					if (known != null && known.GetType() == obj.GetType())
+					{
+						known.CopyFrom(obj);
+						obj = known;
+					}
 					if (obj.objectID != null)
 					{
 						m_objects[obj.objectID] = obj;

@@ -58,6 +58,18 @@ namespace Evrario
 			}
 		}
 
+		/// <summary>Takes every field of another object of the same class.</summary>
+		internal void CopyFrom(ServerObjectBase other)
+		{
+			for (Type type = GetType(); type != typeof(object); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					field.SetValue(this, field.GetValue(other));
+				}
+			}
+		}
+
 		public void Print(string prefix, int channel)
 		{
 			Debugger.Log(prefix + " " + GetType().Name + " " + UnityEngine.JsonUtility.ToJson(this), channel);

@@ -17,11 +17,12 @@ namespace EvrarioRequests
 		}
 
 		/// <summary>Queues a request with these options' args, group and cache time-out.</summary>
-		internal void Queue(string method, string endpoint, Action<Hashtable> errorCallback, Action<ResponseObjectHandler> successCallback)
+		internal void Queue(string method, string endpoint, Action<Hashtable> errorCallback, Action<ResponseObjectHandler> successCallback,
+			Action<ResponseObjectHandler> cacheCallback = null, CacheSearchCriteria hitCacheSearch = null)
 		{
-			Request request = new Request { method = method, endpoint = endpoint };
+			Request request = new Request { method = method, endpoint = endpoint, hitCacheSearch = hitCacheSearch };
 			UpdateArgs(request.requestData.args);
-			Server.Instance.QueueRequest(request, requestGroupId, errorCallback, successCallback, null, cacheTimeOut);
+			Server.Instance.QueueRequest(request, requestGroupId, errorCallback, successCallback, cacheCallback, cacheTimeOut);
 		}
 	}
 }

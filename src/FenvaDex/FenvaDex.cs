@@ -5,7 +5,7 @@ namespace FenvaDex {
     
     /// <summary>
     /// The FenvaDex platform server: the Server that the FenvaDex *Server classes talk to, which
-    /// knows the platform's documents (players, high scores, game settings).
+    /// knows the platform's documents (players, high scores, game settings, the market's documents).
     /// </summary>
     public class FenvaDex : Server {
         
@@ -14,6 +14,16 @@ namespace FenvaDex {
             ServerObjectFactory.RegisterType<Player>("player");
             ServerObjectFactory.RegisterType<HighScoreObject>("highscore");
             ServerObjectFactory.RegisterType<GameSettings>("game");
+            ServerObjectFactory.RegisterType<Product>("product");
+            ServerObjectFactory.RegisterType<ProductSpecialOffer>("special_offer");
+            ServerObjectFactory.RegisterType<Purchase>("purchase");
+            ServerObjectFactory.RegisterType<Currency>("currency");
+            ServerObjectFactory.RegisterType<Bank>("bank");
+            ServerObjectFactory.RegisterType<Inventory>("inventory");
+            ServerObjectFactory.RegisterType<InventoryItem>("inventory_item");
+            ServerObjectFactory.RegisterType<InventoryCategory>("inventory_category");
+            ServerObjectFactory.RegisterType<InventoryGroup>("inventory_group");
+            ServerObjectFactory.RegisterType<ItemRarity>("item_rarity");
         }
     }
 }

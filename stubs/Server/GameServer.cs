@@ -1,7 +1,9 @@
 // Stand-in for the game's server (the FenvaDex platform the game's client talks to): a plain HTTP
 // server bound to 127.0.0.1 only. It creates players with ids and auth tokens, keeps what is posted
 // (players, leaderboard scores, analytics) in a Store, answers documents (levels, settings) from its
-// data folder, and serves the files of the ".example" hosts from there under /<host>/<path>.
+// data folder, and serves the files of the ".example" hosts from there under /<host>/<path>. It keeps
+// each player's bank and inventory, changed only by the spends and grants the player sends and by
+// store purchases whose receipt the store (PlatformStore) verifies; the catalogue is data/economy.json.
 // Nothing is canned: answers come from the data folder and from what was sent. More endpoints are
 // added with Map (see the routes below).
 using System;
@@ -15,6 +17,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
+using UnityEngine.Purchasing;
 
 namespace GameServerStandIn
 {
@@ -54,6 +57,7 @@ namespace GameServerStandIn
             Url = "http://127.0.0.1:" + port;
             MapPlayers();
             MapLeaderboards();
+            MapEconomy();
             Map("POST", "/analytics", call =>
             {
                 Store.Put("analytics", Guid.NewGuid().ToString("N"), new JObject { ["player"] = call.PlayerId, ["events"] = call.Body["events"], ["force_activate"] = call.Body["force_activate"] });
@@ -161,6 +165,70 @@ namespace GameServerStandIn
                         Store.Put("scores", id, new JObject { ["type"] = "highscore", ["objectID"] = id, ["code"] = code, ["player"] = call.PlayerId, ["score"] = score, ["updated"] = Now });
                 }
                 return board(call, codes);
+            });
+        }
+
+        private JObject[] Catalogue(string key) => JObject.Parse(File.ReadAllText(DataFile("/economy.json")))[key].ToObject<JObject[]>();
+
+        /// <summary>The player's "bank" or "inventory" (balances by code); a new bank holds the new-player balances.</summary>
+        private JObject Holding(Call call, string kind)
+        {
+            JObject doc = Store.Get(kind, call.PlayerId) ?? new JObject
+            {
+                ["type"] = kind, ["objectID"] = kind + "-" + call.PlayerId, ["updated"] = Now,
+                ["balances"] = kind == "bank" ? JObject.Parse(File.ReadAllText(DataFile("/economy.json")))["new_player_bank"] : new JObject()
+            };
+            Store.Put(kind, call.PlayerId, doc);
+            return doc;
+        }
+
+        private void MapEconomy()
+        {
+            Map("GET", "/products", call => Answer(Catalogue("products"), Catalogue("special_offers")));
+            Map("GET", "/currencies", call => Answer(Catalogue("currencies")));
+            Map("GET", "/inventory/items", call => Answer(Catalogue("inventory_items"),
+                Catalogue("inventory_groups").Concat(Catalogue("inventory_categories")).Concat(Catalogue("item_rarities"))));
+            Map("GET", "/bank", call => Answer(new[] { Holding(call, "bank") }));
+            Map("GET", "/inventory", call => Answer(new[] { Holding(call, "inventory") }));
+            // Spends and grants: each mutation once (by its id); none is kept if a balance would fall below 0.
+            Map("POST", "/economy/mutations", call =>
+            {
+                JObject bank = Holding(call, "bank"), inventory = Holding(call, "inventory");
+                var applied = new List<string>();
+                foreach (JObject mutation in call.Body["mutations"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                {
+                    string id = call.PlayerId + "/" + (string)mutation["id"], code = (string)mutation["code"];
+                    if (Store.Get("mutations", id) != null || applied.Contains(id)) continue;
+                    JObject balances = (JObject)((string)mutation["kind"] == "bank" ? bank : inventory)["balances"];
+                    int balance = ((int?)balances[code] ?? 0) + (int)mutation["amount"];
+                    if (balance < 0) throw new ServerError(409, "not enough " + code);
+                    balances[code] = balance;
+                    applied.Add(id);
+                }
+                bank["updated"] = inventory["updated"] = Now;
+                Store.Put("bank", call.PlayerId, bank);
+                Store.Put("inventory", call.PlayerId, inventory);
+                applied.ForEach(id => Store.Put("mutations", id, new JObject()));
+                return Answer(new[] { bank, inventory });
+            });
+            // A store purchase (or its restore) grants the product's items once per receipt, if the store paid it.
+            Map("POST", "/economy/appstore-purchases", call =>
+            {
+                string code = (string)call.Body["product_definition_id"], payload = (string)call.Body["receipt"];
+                if (code == null || PlatformStore.VerifyPayload(payload) != code) throw new ServerError(402, "receipt not valid");
+                JObject product = Catalogue("products").FirstOrDefault(p => (string)p["code"] == code) ?? throw new ServerError(404, "no such product");
+                JObject inventory = Holding(call, "inventory");
+                var purchase = new JObject { ["type"] = "purchase", ["objectID"] = "purchase-" + payload, ["product_code"] = code, ["updated"] = Now };
+                if (Store.Get("purchases", call.PlayerId + "/" + payload) == null)
+                {
+                    JObject balances = (JObject)inventory["balances"];
+                    foreach (JObject effect in product["side_effects"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                        balances[(string)effect["related_code"]] = ((int?)balances[(string)effect["related_code"]] ?? 0) + (int)effect["quantity"];
+                    inventory["updated"] = Now;
+                    Store.Put("inventory", call.PlayerId, inventory);
+                    Store.Put("purchases", call.PlayerId + "/" + payload, purchase);
+                }
+                return Answer(new[] { purchase }, new[] { inventory });
             });
         }
 
