@@ -1,0 +1,205 @@
+using System;
+using Core.Ads;
+using Core.Events;
+using Core.Utils;
+using Core.XP;
+using Evrario.Market;
+using EvrarioObjects;
+using PlinkoServerObject;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Plinko.Tests
+{
+    /// <summary>Products, bank, inventory, buying and equipping, "No Ads", offers and ads, against the stand-ins.</summary>
+    public class MarketTests : ServerTest
+    {
+        private bool m_inventoryFetched;
+
+        public MarketTests()
+        {
+            PlatformStore.ResetForTest();
+            IronSource.ResetForTest();
+            InventoryEvents.InventoryFetched += OnInventoryFetched;
+        }
+
+        public override void Dispose()
+        {
+            InventoryEvents.InventoryFetched -= OnInventoryFetched;
+            base.Dispose();
+        }
+
+        private void OnInventoryFetched() => m_inventoryFetched = true;
+
+        /// <summary>What Bootstrap and the loading screen start: server, player, settings, then the market and ads.</summary>
+        private void Start()
+        {
+            m_inventoryFetched = false;
+            PlinkoServer.Instance.Touch();
+            PlinkoGameSettingsManager.Instance.Touch();
+            PlayerHandler.Instance.Touch();
+            Host.Scene.AudioManager();
+            RunUntil(() => PlinkoGameSettingsManager.Instance.GetGameSettings() != null);
+            Host.Scene.ThemeManager();
+            AdsManager.Instance.Touch();
+            ProductManager.Instance.RegisterProducts(new PlinkoProducts());
+            BankManager.Instance.Touch();
+            RunUntil(() => m_inventoryFetched && InventoryItemManager.Instance.GetInventoryItems() != null
+                && BankManager.Instance.GetCurrencyBalance("coins") > 0 && ProductManager.Instance.GetNoAdsProduct()?.localizedPrice != null);
+        }
+
+        /// <summary>Quits the app and starts it again on the same device.</summary>
+        private void Restart()
+        {
+            Engine.Quit();
+            Engine.Reset();
+            Start();
+        }
+
+        private static ProductManager.PurchaseResult? BuyNoAds()
+        {
+            ProductManager.PurchaseResult? result = null;
+            ProductManager.Instance.BuyNoAds((product, r) => result = r);
+            RunUntil(() => result != null);
+            return result;
+        }
+
+        [Fact]
+        public void TheMarketIsFetchedAtStart()
+        {
+            Start();
+            Assert.Equal(300, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.Equal(new[] { "ball_default", "ball_blue" }, InventoryItemManager.Instance.GetInventoryItemsByCategory("ball").ConvertAll(item => item.code));
+            Assert.Equal("ballblast_noads_2", ProductManager.Instance.GetNoAdsProduct().code);
+            Assert.Equal("$0.99", ProductManager.Instance.GetNoAdsProduct().localizedPrice);
+            Assert.True(AdsManager.Instance.GetAdsEnabled());
+        }
+
+        [Fact]
+        public void AnItemBoughtWithCoinsIsEquippedAndKeptAcrossARestart()
+        {
+            Start();
+            InventoryItem blue = InventoryItemManager.Instance.GetInventoryItem("ball_blue");
+            Assert.False(XPManager.Instance.HasUnlockedThisItem(blue));
+            InventoryItemCellBase cell = UnityEngine.Object.Instantiate(Host.Scene.Register<InventoryItemCellBase>("Cell"));
+            cell.Config(blue);
+            cell.OnPressed();
+
+            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.True(XPManager.Instance.HasUnlockedThisItem(blue));
+            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
+            RunUntil(() => Evrario.MutationHistoryManager.Instance.GetBankMutation("coins") == 0);
+            string player = PlinkoServer.Instance.AuthDetails.authPlayerId;
+            Assert.Equal(1, (int)m_server.Store.Get("inventory", player)["balances"]["ball_blue"]);
+            Assert.Equal(200, (int)m_server.Store.Get("bank", player)["balances"]["coins"]);
+
+            Restart();
+            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.True(XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("ball_blue")));
+            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
+        }
+
+        [Fact]
+        public void AnItemThePlayerCannotAffordIsRefused()
+        {
+            Start();
+            ProductManager.PurchaseResult? result = null;
+            ProductManager.Instance.BuyProduct("background_space", (product, r) => result = r);
+            Assert.Equal(ProductManager.PurchaseResult.CANNOT_AFFORD, result);
+            Assert.Equal(300, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.False(XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("background_space")));
+        }
+
+        [Fact]
+        public void NoAdsBoughtFromAPayingStoreTurnsAdsOff()
+        {
+            Start();
+            PlatformStore.SetPaysForTest(true);
+            Assert.Equal(ProductManager.PurchaseResult.SUCCESS, BuyNoAds());
+            Assert.True(ProductManager.Instance.HasPurchasedNoAds());
+            Assert.False(AdsManager.Instance.GetAdsEnabled());
+            Assert.False(AdsManager.Instance.TryToShowInterstitial("interstitial_game_over_retry"));
+        }
+
+        [Fact]
+        public void NoAdsFailsWhenTheStoreIsNotPaid()
+        {
+            Start();
+            Assert.Equal(ProductManager.PurchaseResult.ERROR, BuyNoAds());
+            Assert.False(ProductManager.Instance.HasPurchasedNoAds());
+            Assert.True(AdsManager.Instance.GetAdsEnabled());
+            Assert.Null(m_server.Store.Get("inventory", PlinkoServer.Instance.AuthDetails.authPlayerId)["balances"]["no_ads"]);
+        }
+
+        [Fact]
+        public void RestoringPurchasesGivesNoAdsBackToANewPlayer()
+        {
+            Start();
+            PlatformStore.SetPaysForTest(true);
+            BuyNoAds();
+
+            // A new device (no saved player) with the same store account.
+            Environment.SetEnvironmentVariable("PLINKO_DATA_PATH", System.IO.Path.Combine(DataPath, "new-device"));
+            Engine.Reset();
+            Start();
+            Assert.False(ProductManager.Instance.HasPurchasedNoAds());
+            ProductManager.Instance.RestorePurchases(null);
+            RunUntil(() => ProductManager.Instance.HasPurchasedNoAds());
+            Assert.False(AdsManager.Instance.GetAdsEnabled());
+        }
+
+        [Fact]
+        public void RewardedVideosReportFinishedSkippedAndFailed()
+        {
+            Start();
+            AdsManager.VideoResult? result = null;
+            Action<AdsManager.VideoResult> onFinish = r => result = r;
+            Assert.False(AdsManager.Instance.CanShowUserRequestedAd("endless_continue"));
+            AdsManager.Instance.ShowUserRequestedAd(onFinish, "endless_continue");
+            RunUntil(() => result != null);
+            Assert.Equal(AdsManager.VideoResult.Failed, result);
+
+            foreach (bool completes in new[] { true, false })
+            {
+                result = null;
+                IronSource.TestAgent.SetRewardedVideoReadyForTest(true, completes);
+                Assert.True(AdsManager.Instance.CanShowUserRequestedAd("endless_continue"));
+                AdsManager.Instance.ShowUserRequestedAd(onFinish, "endless_continue");
+                RunUntil(() => result != null);
+                Assert.Equal(completes ? AdsManager.VideoResult.Finished : AdsManager.VideoResult.Skipped, result);
+            }
+        }
+
+        /// <summary>The offer of the data ("offer-noads") shows at "game_over" from the second boot on.</summary>
+        private void SecondBoot()
+        {
+            Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
+            Start();
+            Assert.False(SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("game_over"));
+            Restart();
+            Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
+            RunUntil(() => SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("game_over"));
+        }
+
+        [Fact]
+        public void ASpecialOfferShowsAtItsLocationWhenItsTriggersHold()
+        {
+            SecondBoot();
+            Assert.False(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("level_select"));
+            Assert.True(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("game_over"));
+            Assert.True(PopupBase.IsTherePopupActive());
+            Assert.Equal(1, SaveDataManager.GetInt("repeat_shown_count", "offer-noads", 0));
+        }
+
+        [Fact]
+        public void ASpecialOfferWhoseProductIsBoughtIsNotShown()
+        {
+            SecondBoot();
+            PlatformStore.SetPaysForTest(true);
+            BuyNoAds();
+            Assert.False(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("game_over"));
+            Assert.False(PopupBase.IsTherePopupActive());
+        }
+    }
+}
