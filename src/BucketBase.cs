@@ -47,9 +47,10 @@ public abstract class BucketBase {
     return gotKey ? m_data[key] : defaultValue;
   }
 
+  /// <summary>A double from decoded JSON (legacy or server data) is kept as the int or float the getters expect.</summary>
   public void SetValue(string key, object value)
   {
-    m_data[key] = value;
+    m_data[key] = Normalise(value);
   }
 
   public void DeleteKey(string key)
@@ -75,7 +76,7 @@ public abstract class BucketBase {
     Hashtable stored = JSON.JsonDecode(PlayerPrefs.GetString(GetBucketKey(), string.Empty)) as Hashtable;
     if (stored != null) {
       foreach (DictionaryEntry entry in stored) {
-        m_data[entry.Key] = Normalise(entry.Value);
+        SetValue((string) entry.Key, entry.Value);
       }
     }
   }
@@ -148,7 +149,7 @@ public abstract class BucketBase {
   {
     m_dataBeforeServer = new Hashtable(m_data);
     foreach (DictionaryEntry entry in data) {
-      m_data[entry.Key] = Normalise(entry.Value);
+      SetValue((string) entry.Key, entry.Value);
     }
   }
 
@@ -158,7 +159,7 @@ public abstract class BucketBase {
     foreach (DictionaryEntry entry in data) {
       string key = entry.Key as string;
       if (key != null && CutLegacyKey(key) != null) {
-        m_data[key] = Normalise(entry.Value);
+        SetValue(key, entry.Value);
       }
     }
   }

@@ -14,6 +14,7 @@ namespace FenvaDex {
             ServerObjectFactory.RegisterType<Player>("player");
             ServerObjectFactory.RegisterType<HighScoreObject>("highscore");
             ServerObjectFactory.RegisterType<GameSettings>("game");
+            ServerObjectFactory.RegisterType<GameStorage>("storage");
         }
     }
 }

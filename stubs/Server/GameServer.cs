@@ -54,6 +54,7 @@ namespace GameServerStandIn
             Url = "http://127.0.0.1:" + port;
             MapPlayers();
             MapLeaderboards();
+            MapStorage();
             Map("POST", "/analytics", call =>
             {
                 Store.Put("analytics", Guid.NewGuid().ToString("N"), new JObject { ["player"] = call.PlayerId, ["events"] = call.Body["events"], ["force_activate"] = call.Body["force_activate"] });
@@ -161,6 +162,28 @@ namespace GameServerStandIn
                         Store.Put("scores", id, new JObject { ["type"] = "highscore", ["objectID"] = id, ["code"] = code, ["player"] = call.PlayerId, ["score"] = score, ["updated"] = Now });
                 }
                 return board(call, codes);
+            });
+        }
+
+        /// <summary>Each player's saved game: a document per storage key, and the legacy blob.</summary>
+        private void MapStorage()
+        {
+            Func<Call, string, JObject> find = (call, key) =>
+                Store.Get("storage", call.PlayerId + "/" + key) ?? throw new ServerError(404, "no storage for " + key);
+            Map("GET", "/storage", call => Answer(new[] { find(call, call.Query["storageKey"]) }));
+            Map("POST", "/storage", call =>
+            {
+                string key = (string)call.Body["storageKey"];
+                var doc = new JObject { ["type"] = "storage", ["objectID"] = call.PlayerId + "/" + key, ["storageKey"] = key, ["data"] = call.Body["data"], ["updated"] = Now };
+                Store.Put("storage", call.PlayerId + "/" + key, doc);
+                return Answer(new[] { doc });
+            });
+            Map("GET", "/storage/legacy", call => Answer(new[] { find(call, "legacy") }));
+            Map("POST", "/storage/legacy/clear", call =>
+            {
+                var doc = new JObject { ["type"] = "storage", ["objectID"] = call.PlayerId + "/legacy", ["storageKey"] = "legacy", ["data"] = new JObject { ["LECACY_DATA_CLEARED"] = true }, ["updated"] = Now };
+                Store.Put("storage", call.PlayerId + "/legacy", doc);
+                return Answer(new[] { doc });
             });
         }
 
