@@ -42,10 +42,16 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- lifecycle
 
-        internal static void MakeLive(GameObject root)
+        /// <summary>
+        /// Loads a scene built as prefabs (while BuildingPrefab was set): its objects become live in
+        /// place, all together, so each one's Awake can find the others.
+        /// </summary>
+        public static void LoadScene(params GameObject[] roots) => MakeLive(roots);
+
+        internal static void MakeLive(params GameObject[] roots)
         {
             var all = new List<GameObject>();
-            Gather(root, all);
+            foreach (GameObject root in roots) Gather(root, all);
             foreach (GameObject go in all)
             {
                 go.m_live = true;
