@@ -1,12 +1,21 @@
 // The start: plays the engine's part. It builds the scene, runs the frame loop and reads the
 // commands that the device and the engine would deliver on standard input:
-//   wait <seconds>    run frames for that much time
+//   wait <seconds>    run frames for that much game time
+//   click <name>      press the active button of that name (the EventSystem's part)
+//   pause / resume    the app goes to the background / comes back (OnApplicationPause)
+//   screen            print the open screens and popups and the active texts and buttons
 //   quit              send OnApplicationQuit and stop
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using Core.Utils;
 using GameServerStandIn;
+using UI;
 using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -45,13 +54,41 @@ namespace Host
             Engine.Quit();
         }
 
+        private static void PrintScreen(TextWriter output)
+        {
+            output.WriteLine("screens: " + string.Join(" > ", MonoSingleton<ScreenManager>.Instance.GetScreens().Select(s => s.name)));
+            output.WriteLine("popups: " + string.Join(", ", PopupBase.GetPopups().Select(p => p.name)));
+            foreach (Text text in Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
+                output.WriteLine("  text " + text.name + ": " + text.text.Replace("\n", " | "));
+            foreach (Button button in Object.FindObjectsOfType<Button>().Where(b => b.interactable))
+                output.WriteLine("  button " + button.name);
+        }
+
         /// <summary>Runs one command; returns false on "quit".</summary>
         public bool Execute(string[] words, TextWriter output)
         {
             switch (words[0])
             {
                 case "wait":
-                    Engine.Advance(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    // A moment of real time a frame, so that the server's answers arrive as they would.
+                    for (float left = float.Parse(words[1], CultureInfo.InvariantCulture); left > 0; left -= Engine.FrameTime)
+                    {
+                        Engine.Frame(Engine.FrameTime);
+                        Thread.Sleep(2);
+                    }
+                    break;
+                case "click":
+                    Button button = Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == words[1] && b.interactable);
+                    output.WriteLine(button != null && button.Press() ? "clicked " + words[1] : "no button " + words[1]);
+                    Engine.Frame(Engine.FrameTime);
+                    break;
+                case "pause":
+                case "resume":
+                    Engine.Pause(words[0] == "pause");
+                    Engine.Frame(Engine.FrameTime);
+                    break;
+                case "screen":
+                    PrintScreen(output);
                     break;
                 case "quit":
                     Engine.Quit();
