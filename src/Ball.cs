@@ -12,7 +12,7 @@ using TMPro;
 public class Ball : PlinkoBaseBehaviour
 {
 	#region Constants
-
+	public const string TAG = "BALL";
 	#endregion
 
 	#region Public Variables

@@ -15,6 +15,7 @@ public class ExplosiveBall : Ball
 
 	const string ANIM_EXPLODE 		= "Explode";
 	const string ANIM_STARTSTATE	= "StartState";
+	public new const string TAG		= "EXPLOSIVE_BALL";
 
 	#endregion
 

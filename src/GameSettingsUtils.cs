@@ -79,7 +79,7 @@ public class GameSettingsUtils : MonoSingleton<GameSettingsUtils>
 
         // Endless games are gated by the endless game count. Every other game type uses the
         // challenge count and the challenge cooldown.
-        if (MonoSingleton<GameManager>.Instance.GetGameType() == GameType.Endless)
+        if (MonoSingleton<GameManager>.Instance.GetGameType() == GameManager.GameType.ENDLESS)
             return timeSinceLastGamePassed && gameSessionRequirementMet && gameCountRequirementMet && rewardedCooldownPassed;
         else return timeSinceLastGamePassed && gameSessionRequirementMet && challengeCountRequirementMet && challengeRequireMet && rewardedCooldownPassed;
     }

@@ -14,7 +14,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     /// <summary>
     /// The levels
     /// </summary>
-    private List<Level> m_levels;
+    private List<PlinkoServerObject.Level> m_levels;
 
     /// <summary>
     /// The current Level
@@ -32,7 +32,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     {
         // Creating the list before the request keeps GetLevels and the success callback from
         // seeing null.
-        m_levels = new List<Level>();
+        m_levels = new List<PlinkoServerObject.Level>();
         m_levelServer = new LevelServer(this);
         m_levelServer.GetLevels();
     }
@@ -48,7 +48,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
         string[] savingOrder = objHandler.GetOrder();
         for (int i = 0; i < savingOrder.Length; i++)
         {
-            Level level = objHandler.GetHit<Level>(savingOrder[i]);
+            PlinkoServerObject.Level level = objHandler.GetHit<PlinkoServerObject.Level>(savingOrder[i]);
             m_levels.Add(level);
         }
 
@@ -70,7 +70,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     /// Get the levels in this game
     /// </summary>
     /// <returns></returns>
-    public List<Level> GetLevels()
+    public List<PlinkoServerObject.Level> GetLevels()
     {
         return m_levels;
     }
@@ -80,7 +80,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     /// </summary>
     /// <param name="index"></param>
     /// <returns></returns>
-    public Level GetLevelFromIndex(int index)
+    public PlinkoServerObject.Level GetLevelFromIndex(int index)
     {
         return m_levels[index];
     }
@@ -112,7 +112,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
         {
             // Indexes with the current level directly, so it must be within the loaded list or
             // this throws.
-            Level level = m_levels[m_currentLevel];
+            PlinkoServerObject.Level level = m_levels[m_currentLevel];
  
             return level.xpEarned;
         }

@@ -111,7 +111,7 @@ public class PauseMenu : PlinkoBaseBehaviour
 
         // Only standard games ask for confirmation before restarting; every other game type
         // restarts at once.
-        if(MonoSingleton<GameManager>.Instance.GetGameType() == GameManager.GameType.STANDARD)
+        if(MonoSingleton<GameManager>.Instance.GetGameType() == GameManager.GameType.ENDLESS)
         {
             CreateAreYouSure("AreYouSureMenu.Restart", ConfirmRestart);
         }

@@ -73,7 +73,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 		GameEvents.CannonFired -= HandleCannonFired;
 	}
 
-	public void Initialse(int pegValue, int colorIndex, int posX, int posY, IDelegate myDelegate, float rotSpeed, int rotDir, PegSpawner.TypeOfPegs pegType)
+	public void Initialse(int pegValue, int colorIndex, int posX, int posY, IDelegate myDelegate, float rotSpeed = 0f, int rotDir = 0, PegSpawner.TypeOfPegs pegType = PegSpawner.TypeOfPegs.ROUND)
     {
 		m_saveState = new Peg.SaveState(colorIndex, pegValue, posY, posX, rotSpeed, rotDir, pegType);
 		InitialiseCommon(myDelegate);
@@ -454,7 +454,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 			m_pegType = pegType;
 		}
 
-		public void FillFromLevelCell(Level.LevelCell levelCell)
+		public void FillFromLevelCell(PlinkoServerObject.Level.LevelCell levelCell)
 		{
 			// Colour is always reset to 0 when filling from a level cell.
 			this.m_colorIndex = 0;

@@ -832,11 +832,12 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
     }
     
     /// <summary>
-    /// Pegs already dying are not saved; force fields are written into the same peg list.
+    /// Pegs already dying are not saved; force fields are written into their own list.
     /// </summary>
     public SaveState GenerateSaveState()
     {
         List<Peg.SaveState> saveStates = new List<Peg.SaveState>();
+        List<Forcefield.SaveState> forceFieldStates = new List<Forcefield.SaveState>();
         
         foreach (Peg peg in m_pegs)
         {
@@ -846,12 +847,13 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
 
         foreach (Forcefield forcefield in m_forcefield)
         {
-            saveStates.Add(forcefield.GetPegSaveState());
+            forceFieldStates.Add(forcefield.GetPegSaveState());
         }
 
         return new SaveState()
         {
             pegSaveSaveList = saveStates,
+            forceFieldSaveSaveList = forceFieldStates,
         };
     }
 
