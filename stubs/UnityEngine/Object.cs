@@ -161,8 +161,20 @@ namespace UnityEngine
             GameObject root = CloneObjects(source, null, map, pairs);
             foreach (var (from, to) in pairs)
                 for (int i = 0; i < from.m_components.Count; i++)
+                {
                     CopyFields(from.m_components[i], to.m_components[i], map);
+                    CopyEngineSettings(from.m_components[i], to.m_components[i], map);
+                }
             return root;
+        }
+
+        /// <summary>An engine component keeps its settings (collider shape, trigger flag, body type...) as in a prefab file.</summary>
+        private static void CopyEngineSettings(Component from, Component to, Dictionary<object, object> map)
+        {
+            if (from is Transform || from.GetType().Namespace?.StartsWith("UnityEngine") != true) return;
+            foreach (PropertyInfo p in from.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.DeclaringType != typeof(Object) && p.Name != "enabled")
+                    p.SetValue(to, CopyValue(p.GetValue(from), map, 0));
         }
 
         private static GameObject CloneObjects(GameObject source, Transform parent, Dictionary<object, object> map, List<(GameObject, GameObject)> pairs)
