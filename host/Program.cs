@@ -50,6 +50,18 @@ namespace Host
                 case "wait":
                     Engine.Advance(float.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
+                case "touch":
+                    // The device's part: the pointer goes down, moves or goes up; the game sees it on the next frame.
+                    bool? down = words[1] == "down" ? true : words[1] == "up" ? false : (bool?)null;
+                    Input.SetPointer(new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)), down);
+                    Engine.Frame(Engine.FrameTime);
+                    break;
+                case "contact":
+                    // The physics engine's part: two objects touch.
+                    GameObject first = GameObject.Find(words[1]), second = GameObject.Find(words[2]);
+                    if (first == null || second == null) output.WriteLine("no object: " + (first == null ? words[1] : words[2]));
+                    else Engine.Contact(first, second);
+                    break;
                 case "quit":
                     Engine.Quit();
                     output.WriteLine("bye");
