@@ -33,12 +33,10 @@ namespace Plinko.Tests
         private void OnInventoryFetched() => m_inventoryFetched = true;
 
         /// <summary>What Bootstrap and the loading screen start: server, player, settings, then the market and ads.</summary>
-        private void Start()
+        private void StartGame()
         {
             m_inventoryFetched = false;
-            PlinkoServer.Instance.Touch();
-            PlinkoGameSettingsManager.Instance.Touch();
-            PlayerHandler.Instance.Touch();
+            Start();
             Host.Scene.AudioManager();
             RunUntil(() => PlinkoGameSettingsManager.Instance.GetGameSettings() != null);
             Host.Scene.ThemeManager();
@@ -54,7 +52,7 @@ namespace Plinko.Tests
         {
             Engine.Quit();
             Engine.Reset();
-            Start();
+            StartGame();
         }
 
         private static ProductManager.PurchaseResult? BuyNoAds()
@@ -68,7 +66,7 @@ namespace Plinko.Tests
         [Fact]
         public void TheMarketIsFetchedAtStart()
         {
-            Start();
+            StartGame();
             Assert.Equal(300, BankManager.Instance.GetCurrencyBalance("coins"));
             Assert.Equal(new[] { "ball_default", "ball_blue" }, InventoryItemManager.Instance.GetInventoryItemsByCategory("ball").ConvertAll(item => item.code));
             Assert.Equal("ballblast_noads_2", ProductManager.Instance.GetNoAdsProduct().code);
@@ -79,7 +77,7 @@ namespace Plinko.Tests
         [Fact]
         public void AnItemBoughtWithCoinsIsEquippedAndKeptAcrossARestart()
         {
-            Start();
+            StartGame();
             InventoryItem blue = InventoryItemManager.Instance.GetInventoryItem("ball_blue");
             Assert.False(XPManager.Instance.HasUnlockedThisItem(blue));
             InventoryItemCellBase cell = UnityEngine.Object.Instantiate(Host.Scene.Register<InventoryItemCellBase>("Cell"));
@@ -103,7 +101,7 @@ namespace Plinko.Tests
         [Fact]
         public void AnItemThePlayerCannotAffordIsRefused()
         {
-            Start();
+            StartGame();
             ProductManager.PurchaseResult? result = null;
             ProductManager.Instance.BuyProduct("background_space", (product, r) => result = r);
             Assert.Equal(ProductManager.PurchaseResult.CANNOT_AFFORD, result);
@@ -114,7 +112,7 @@ namespace Plinko.Tests
         [Fact]
         public void NoAdsBoughtFromAPayingStoreTurnsAdsOff()
         {
-            Start();
+            StartGame();
             PlatformStore.SetPaysForTest(true);
             Assert.Equal(ProductManager.PurchaseResult.SUCCESS, BuyNoAds());
             Assert.True(ProductManager.Instance.HasPurchasedNoAds());
@@ -125,7 +123,7 @@ namespace Plinko.Tests
         [Fact]
         public void NoAdsFailsWhenTheStoreIsNotPaid()
         {
-            Start();
+            StartGame();
             Assert.Equal(ProductManager.PurchaseResult.ERROR, BuyNoAds());
             Assert.False(ProductManager.Instance.HasPurchasedNoAds());
             Assert.True(AdsManager.Instance.GetAdsEnabled());
@@ -135,14 +133,14 @@ namespace Plinko.Tests
         [Fact]
         public void RestoringPurchasesGivesNoAdsBackToANewPlayer()
         {
-            Start();
+            StartGame();
             PlatformStore.SetPaysForTest(true);
             BuyNoAds();
 
             // A new device (no saved player) with the same store account.
             Environment.SetEnvironmentVariable("PLINKO_DATA_PATH", System.IO.Path.Combine(DataPath, "new-device"));
             Engine.Reset();
-            Start();
+            StartGame();
             Assert.False(ProductManager.Instance.HasPurchasedNoAds());
             ProductManager.Instance.RestorePurchases(null);
             RunUntil(() => ProductManager.Instance.HasPurchasedNoAds());
@@ -152,7 +150,7 @@ namespace Plinko.Tests
         [Fact]
         public void RewardedVideosReportFinishedSkippedAndFailed()
         {
-            Start();
+            StartGame();
             AdsManager.VideoResult? result = null;
             Action<AdsManager.VideoResult> onFinish = r => result = r;
             Assert.False(AdsManager.Instance.CanShowUserRequestedAd("endless_continue"));
@@ -175,7 +173,7 @@ namespace Plinko.Tests
         private void SecondBoot()
         {
             Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
-            Start();
+            StartGame();
             Assert.False(SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("game_over"));
             Restart();
             Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");

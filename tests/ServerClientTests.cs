@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Core.Analytics;
 using Core.Utils;
 using Evrario;
@@ -18,20 +20,6 @@ namespace Plinko.Tests
     /// <summary>The game's server client against the server stand-in, started for each test.</summary>
     public class ServerClientTests : ServerTest
     {
-        /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
-        private static void Start()
-        {
-            PlinkoServer.Instance.Touch();
-            PlinkoGameSettingsManager.Instance.Touch();
-            PlayerHandler.Instance.Touch();
-        }
-
-        private static void StartWithPlayer()
-        {
-            Start();
-            RunUntil(() => !string.IsNullOrEmpty(PlinkoServer.Instance.AuthDetails.authToken));
-        }
-
         private sealed class Levels : LevelServer.IDelegate
         {
             public List<Level> received;
@@ -176,7 +164,8 @@ namespace Plinko.Tests
             Handler.LogEvent("level_start", new Hashtable { { "level", 3 } });
             Handler.FlushSession();
             RunUntil(() => m_server.Store.All("analytics").Count > 0);
-            Assert.Equal("level_start", (string)m_server.Store.All("analytics")[0]["events"][0]["event"]);
+            // Events logged by earlier tests in this process may be sent with it.
+            Assert.Contains("level_start", m_server.Store.All("analytics")[0]["events"].Select(e => (string)e["event"]));
         }
 
         [Fact]

@@ -1,13 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Core.Utils;
 using GameServerStandIn;
+using PlinkoServerObject;
 using UnityEngine;
 using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>A test with its own game server stand-in, started on a free port.</summary>
+    /// <summary>A test with the server stand-in started on a free port and the game pointed at it.</summary>
     public abstract class ServerTest : GameTest
     {
         protected readonly GameServer m_server = new GameServer(GameServer.FreePort());
@@ -35,6 +37,20 @@ namespace Plinko.Tests
             }
             Assert.True(condition());
             Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
+        protected static void Start()
+        {
+            PlinkoServer.Instance.Touch();
+            PlinkoGameSettingsManager.Instance.Touch();
+            PlayerHandler.Instance.Touch();
+        }
+
+        protected static void StartWithPlayer()
+        {
+            Start();
+            RunUntil(() => !string.IsNullOrEmpty(PlinkoServer.Instance.AuthDetails.authToken));
         }
     }
 }

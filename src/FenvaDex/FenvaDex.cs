@@ -24,6 +24,7 @@ namespace FenvaDex {
             ServerObjectFactory.RegisterType<InventoryCategory>("inventory_category");
             ServerObjectFactory.RegisterType<InventoryGroup>("inventory_group");
             ServerObjectFactory.RegisterType<ItemRarity>("item_rarity");
+            ServerObjectFactory.RegisterType<GameStorage>("storage");
         }
     }
 }
