@@ -5,7 +5,7 @@ namespace FenvaDex {
     
     /// <summary>
     /// The FenvaDex platform server: the Server that the FenvaDex *Server classes talk to, which
-    /// knows the platform's documents (players, high scores, game settings).
+    /// knows the platform's documents (players, high scores, game settings, cross-promotion).
     /// </summary>
     public class FenvaDex : Server {
         
@@ -14,6 +14,8 @@ namespace FenvaDex {
             ServerObjectFactory.RegisterType<Player>("player");
             ServerObjectFactory.RegisterType<HighScoreObject>("highscore");
             ServerObjectFactory.RegisterType<GameSettings>("game");
+            ServerObjectFactory.RegisterType<CrossPromotionAd>("crosspromotion_ad");
+            ServerObjectFactory.RegisterType<CrossPromotionLocationInfo>("crosspromotion_location");
         }
     }
 }

@@ -59,6 +59,8 @@ namespace GameServerStandIn
                 Store.Put("analytics", Guid.NewGuid().ToString("N"), new JObject { ["player"] = call.PlayerId, ["events"] = call.Body["events"], ["force_activate"] = call.Body["force_activate"] });
                 return Answer(new JObject[0]);
             });
+            // The cross-promotion ads (hits) and their locations (helpers); the media are files of the ".example" host.
+            Map("GET", "/cross-promotion", call => Answer(Documents("/cross-promotion/ads"), Documents("/cross-promotion/locations")));
             m_listener.Prefixes.Add(Url + "/");
             m_listener.Start();
             Task.Run(Listen);
