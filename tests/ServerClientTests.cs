@@ -18,35 +18,8 @@ using Xunit;
 namespace Plinko.Tests
 {
     /// <summary>The game's server client against the server stand-in, started for each test.</summary>
-    public class ServerClientTests : GameTest
+    public class ServerClientTests : ServerGameTest
     {
-        private readonly GameServer m_server = new GameServer(GameServer.FreePort());
-
-        public ServerClientTests()
-        {
-            Environment.SetEnvironmentVariable("PLINKO_SERVER_URL", m_server.Url);
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            m_server.Dispose();
-            Environment.SetEnvironmentVariable("PLINKO_SERVER_URL", null);
-        }
-
-        /// <summary>Runs frames, letting the HTTP calls finish, until the condition holds (at most 10 s).</summary>
-        private static void RunUntil(Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
-            {
-                Engine.Frame(Engine.FrameTime);
-                Thread.Sleep(1);
-            }
-            Assert.True(condition());
-            Assert.Empty(Engine.Exceptions);
-        }
-
         /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
         private static void Start()
         {

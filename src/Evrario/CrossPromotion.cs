@@ -10,7 +10,7 @@ namespace Evrario
 	/// <summary>
 	/// Shows the current ad of a cross-promotion location: m_content with the ad's image, fetched from
 	/// the cross-promotion host, in m_image. A showing that does not loop ends after the ad's timer or
-	/// when closed. Once an ad has shown, its location moves on to the next ad.
+	/// when closed. Each showing moves its location on to the next ad.
 	/// </summary>
 	public class CrossPromotion : MonoBehaviour
 	{
@@ -76,10 +76,12 @@ namespace Evrario
 			}
 
 			m_ad = location.GetAd();
+			location.CacheNext();
+			location.BumpIndex();
+			location.UpdateAd();
 			m_onFinished = onFinished;
 			m_content.SetActive(true);
 			ApplyDependencies(true);
-			location.CacheNext();
 			m_showing = StartCoroutine(Show(location, loop));
 			if (onStarted != null)
 			{
@@ -107,7 +109,7 @@ namespace Evrario
 			Finish();
 		}
 
-		/// <summary>Hides the ad; one that was showing moves its location on to the next ad.</summary>
+		/// <summary>Hides the ad and gives the objects that depend on it their state without it.</summary>
 		public void Hide()
 		{
 			if (m_showing != null)
@@ -115,18 +117,8 @@ namespace Evrario
 				StopCoroutine(m_showing);
 				m_showing = null;
 			}
-			if (m_ad != null)
-			{
-				m_ad = null;
-				m_onFinished = null;
-				CrossPromotionLocation location = CrossPromotionManager.Instance.GetLocationSettings(m_location);
-				location.BumpIndex();
-				// The ads are cleared while a new list is handled; the index then waits for it.
-				if (location.AdsCount > 0)
-				{
-					location.UpdateAd();
-				}
-			}
+			m_ad = null;
+			m_onFinished = null;
 			ApplyDependencies(false);
 			m_content.SetActive(false);
 		}
@@ -166,14 +158,6 @@ namespace Evrario
 			foreach (VisualDependency dependency in m_dependencies)
 			{
 				dependency.Apply(adShowing);
-			}
-		}
-
-		private void OnDisable()
-		{
-			if (m_ad != null)
-			{
-				Hide();
 			}
 		}
 	}

@@ -130,7 +130,7 @@ namespace UnityEngine
             Gather(go, all);
             foreach (GameObject g in all)
             {
-                if (!g.m_activeSelf) continue;
+                if (g != go && !g.m_activeSelf) continue;
                 if (now && !g.activeInHierarchy) continue;
                 foreach (Component c in g.m_components.ToList())
                     if (now) Activate(c); else Deactivate(c, true);
