@@ -9,7 +9,7 @@ using Xunit;
 namespace Plinko.Tests
 {
     /// <summary>Cross-promotion of other games (J37): the list from the server stand-in, shown by the screens' ambient promotion.</summary>
-    public class CrossPromotionTests : ServerGameTest
+    public class CrossPromotionTests : ServerTest
     {
         public override void Dispose()
         {
@@ -22,9 +22,7 @@ namespace Plinko.Tests
         {
             Engine.Quit();
             Engine.Reset();
-            PlinkoServer.Instance.Touch();
-            PlinkoGameSettingsManager.Instance.Touch();
-            PlayerHandler.Instance.Touch();
+            Start();
             CrossPromotionManager.Instance.Touch();
             RunUntil(() => CrossPromotionManager.Instance.GetLocationSettings(CrossPromotionLocations.AMBIENT) != null);
         }

@@ -18,22 +18,8 @@ using Xunit;
 namespace Plinko.Tests
 {
     /// <summary>The game's server client against the server stand-in, started for each test.</summary>
-    public class ServerClientTests : ServerGameTest
+    public class ServerClientTests : ServerTest
     {
-        /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
-        private static void Start()
-        {
-            PlinkoServer.Instance.Touch();
-            PlinkoGameSettingsManager.Instance.Touch();
-            PlayerHandler.Instance.Touch();
-        }
-
-        private static void StartWithPlayer()
-        {
-            Start();
-            RunUntil(() => !string.IsNullOrEmpty(PlinkoServer.Instance.AuthDetails.authToken));
-        }
-
         private sealed class Levels : LevelServer.IDelegate
         {
             public List<Level> received;

@@ -1,18 +1,20 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Core.Utils;
 using GameServerStandIn;
+using PlinkoServerObject;
 using UnityEngine;
 using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>A test with the game server stand-in of its own, on a free port.</summary>
-    public abstract class ServerGameTest : GameTest
+    /// <summary>A test with the server stand-in started on a free port and the game pointed at it.</summary>
+    public abstract class ServerTest : GameTest
     {
         protected readonly GameServer m_server = new GameServer(GameServer.FreePort());
 
-        protected ServerGameTest()
+        protected ServerTest()
         {
             Environment.SetEnvironmentVariable("PLINKO_SERVER_URL", m_server.Url);
         }
@@ -33,8 +35,22 @@ namespace Plinko.Tests
                 Engine.Frame(Engine.FrameTime);
                 Thread.Sleep(1);
             }
-            Assert.Empty(Engine.Exceptions);
             Assert.True(condition());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
+        protected static void Start()
+        {
+            PlinkoServer.Instance.Touch();
+            PlinkoGameSettingsManager.Instance.Touch();
+            PlayerHandler.Instance.Touch();
+        }
+
+        protected static void StartWithPlayer()
+        {
+            Start();
+            RunUntil(() => !string.IsNullOrEmpty(PlinkoServer.Instance.AuthDetails.authToken));
         }
     }
 }
