@@ -37,7 +37,7 @@ namespace Host
         /// <summary>Builds the boot scene: the objects the scene would hold.</summary>
         public void BuildScene()
         {
-            Scene.AudioManager();
+            BootScene.Build();
             Engine.Frame(Engine.FrameTime);
         }
 

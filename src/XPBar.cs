@@ -15,7 +15,7 @@ public class XPBar : MonoBehaviour
 
 	[SerializeField] private Image m_fill;
 	[SerializeField] private Text m_levelText;
-	[SerializeField] private GameObject m_toolTip;
+	[SerializeField] private Text m_toolTip;
 
 	private int m_level;
 	private float m_shownProgress;
@@ -28,7 +28,7 @@ public class XPBar : MonoBehaviour
 		XPManager.XPChanged += HandleXPChanged;
 		m_level = MonoSingleton<XPManager>.Instance.GetLevel();
 		m_shownProgress = m_targetProgress = MonoSingleton<XPManager>.Instance.GetLevelProgress();
-		m_toolTip.SetActive(false);
+		m_toolTip.gameObject.SetActive(false);
 		Show();
 	}
 
@@ -62,7 +62,7 @@ public class XPBar : MonoBehaviour
 		if (m_toolTipTime > 0f)
 		{
 			m_toolTipTime -= Time.deltaTime;
-			m_toolTip.SetActive(m_toolTipTime > 0f);
+			m_toolTip.gameObject.SetActive(m_toolTipTime > 0f);
 		}
 	}
 
@@ -96,6 +96,6 @@ public class XPBar : MonoBehaviour
 	public void ShowToolTip()
 	{
 		m_toolTipTime = TOOLTIP_TIME;
-		m_toolTip.SetActive(true);
+		m_toolTip.gameObject.SetActive(true);
 	}
 }

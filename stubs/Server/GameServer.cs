@@ -375,7 +375,10 @@ namespace GameServerStandIn
         {
             if (!m_collections.TryGetValue(collection, out var docs)) m_collections[collection] = docs = new Dictionary<string, JObject>();
             docs[id] = (JObject)doc.DeepClone();
-            if (m_file != null) File.WriteAllText(m_file, JObject.FromObject(m_collections).ToString());
+            if (m_file == null) return;
+            // Written aside and moved in, so a stop half-way leaves the last whole store.
+            File.WriteAllText(m_file + ".tmp", JObject.FromObject(m_collections).ToString());
+            File.Move(m_file + ".tmp", m_file, true);
         }
     }
 }

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace Evrario.Utils
 {
 	/// <summary>
-	/// The cross-promotion interstitial's boot counters, per location. They stay on the device.
+	/// What cross-promotion keeps per location: the interstitial's boot counters, and each location's
+	/// ad index, ad-list hash and day. They stay on the device.
 	/// </summary>
 	public class BucketCrossPromotion : BucketBase
 	{
@@ -22,6 +23,13 @@ namespace Evrario.Utils
 			base.AddKeys(keyBucketDict);
 			keyBucketDict.Add(INTERSTITIAL_BOOT_COUNTER, this);
 			keyBucketDict.Add(INTERSTITIAL_BOOT_FIRST, this);
+			foreach (string location in new[] { CrossPromotionLocations.AMBIENT, CrossPromotionLocations.INTERSTITIAL, CrossPromotionLocations.BOOT_INTERS,
+				CrossPromotionLocations.SETTINGS, CrossPromotionLocations.BANNER, CrossPromotionLocations.FEATURE })
+			{
+				keyBucketDict.Add("CrossPromotionLocIndex" + location, this);
+				keyBucketDict.Add("CrossPromotionLocHash" + location, this);
+				keyBucketDict.Add("CrossPromotionLocDay" + location, this);
+			}
 		}
 
 		public override bool GetAllowsCloudSave()
