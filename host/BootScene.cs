@@ -25,6 +25,7 @@ namespace Host
             GameObject itemCell = Scene.Register<PlinkoInventoryItemCell>("Prefabs/Cells/InventoryItemCell").gameObject;
             GameObject category = Scene.Register<Category>("Prefabs/Cells/Category", c => Scene.Set(c, "m_itemCellGO", itemCell)).gameObject;
             GameObject customiseFtue = Scene.Register<CustomiseFTUE>("Prefabs/FTUE/CustomiseFTUE").gameObject;
+            GameObject crossPromotion = Scene.Register<Evrario.CrossPromotion>("Prefabs/CrossPromotion/CrossPromotionAmbient", c => c.gameObject.AddComponent<CrossPromotionAmbient>()).gameObject;
 
             Scene.Register<LoadingScreen>("Prefabs/Screens/LoadingScreen");
             Scene.Register<HomeMenu>("Prefabs/Screens/HomeMenu", home =>
@@ -35,6 +36,8 @@ namespace Host
                 Scene.Complete(settings.transform.Find("AudioToggle").gameObject);
                 settings.gameObject.SetActive(false);
                 Scene.Set(home, "m_Settings", settings.gameObject);
+                Scene.Set(home, "m_crossPromoAmbientModel", crossPromotion);
+                Scene.Set(home, "m_crossPromoFeatureModel", crossPromotion);
                 RatingWidget rating = Child<RatingWidget>(home, "RatingPopUp");
                 Scene.Complete(rating.gameObject);
                 rating.gameObject.SetActive(false);
@@ -51,7 +54,7 @@ namespace Host
             Scene.Register<PopupForceUpgrade>(PopupForceUpgrade.PREFAB_NAME);
             Scene.Register<LoadingSpinnerWidget>(LoadingSpinnerWidget.PREFAB_NAME);
             Scene.Register<GameOverChallenge>("Prefabs/Menus/GameOverChallenge");
-            Scene.Register<ChallengeWonMenu>("Prefabs/Menus/ChallengeWonMenu");
+            Scene.Register<ChallengeWonMenu>("Prefabs/Menus/ChallengeWonMenu", menu => Scene.Set(menu, "m_crossPromoAmbientModel", crossPromotion));
             Scene.Register<RatingWidget>("Prefabs/PopUps/RatePopUp");
         }
 

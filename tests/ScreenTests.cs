@@ -1,0 +1,108 @@
+using System.IO;
+using System.Linq;
+using Core.Utils;
+using Host;
+using UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Plinko.Tests
+{
+    /// <summary>The game as the host starts it: the boot scene, its screens and popups, driven by clicks.</summary>
+    public class ScreenTests : ServerTest
+    {
+        private readonly GameHost m_host = new GameHost();
+
+        private void Boot()
+        {
+            m_host.BuildScene();
+        }
+
+        private bool Click(string button) => Run("click " + button).StartsWith("clicked");
+
+        private string Run(string command)
+        {
+            var output = new StringWriter();
+            m_host.Execute(command.Split(' '), output);
+            return output.ToString();
+        }
+
+        private static string TopScreen() => MonoSingleton<ScreenManager>.Instance.GetScreens().LastOrDefault()?.name;
+
+        /// <summary>A player who has played before: the tutorial is done, the best endless round and one challenge level.</summary>
+        private void BootReturningPlayer(int bestRound)
+        {
+            Boot();
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
+            MonoSingleton<SaveHelpers>.Instance.SetTutorialComplete();
+            MonoSingleton<SaveHelpers>.Instance.SetHighestEndlessLevel(bestRound);
+            MonoSingleton<SaveHelpers>.Instance.ChallengeCompleted(1);
+            Engine.Quit();
+            Engine.Reset();
+            Boot();
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+            Engine.Frame(Engine.FrameTime);
+        }
+
+        [Fact]
+        public void AFirstStartGoesFromTheLoadingScreenToTheTutorial()
+        {
+            Boot();
+            Assert.Equal("LoadingScreen(Clone)", TopScreen());
+            RunUntil(() => TopScreen() == "GameScreen(Clone)");
+            Assert.NotNull(Object.FindObjectOfType<Tutorial>());
+        }
+
+        [Fact]
+        public void AReturningPlayerReachesTheHomeMenuWithTheBestRound()
+        {
+            BootReturningPlayer(12);
+            string screen = Run("screen");
+            Assert.Contains("text m_bestScore: BEST LEVEL 12", screen);
+            Assert.Contains("text m_TopButtonText: PLAY", screen);
+            Assert.Contains("text m_BottomButtonText: CHALLENGES", screen);
+        }
+
+        [Fact]
+        public void TheChallengeListHasACellPerServerLevelWithTheLevelsPastTheReachedOneLocked()
+        {
+            BootReturningPlayer(3);
+            RunUntil(() => MonoSingleton<LevelManager>.Instance.GetLevels()?.Count == 3);
+            Assert.True(Click("OnChallengeModePressed"));
+            RunUntil(() => TopScreen() == "ChallengeMenu(Clone)");
+            LevelSelectCell[] cells = Object.FindObjectsOfType<LevelSelectCell>();
+            Assert.Equal(3, cells.Length);
+            Assert.Equal(new[] { false, false, true }, cells.Select(cell => cell.IsLocked()));
+
+            // A locked level does nothing when pressed.
+            cells[2].GetComponentsInChildren<Button>().First(b => b.name == "OnButtonPress").Press();
+            Engine.Advance(0.5f);
+            Assert.Equal("ChallengeMenu(Clone)", TopScreen());
+
+            Assert.True(Click("OnBackPressed"));
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+        }
+
+        [Fact]
+        public void CustomiseOpensOverTheHomeMenuAndClosesBackToIt()
+        {
+            BootReturningPlayer(1);
+            Assert.True(Click("OnCustomisePressed"));
+            Assert.Equal("CustomiseScreen(Clone)", TopScreen());
+            Assert.True(Click("OnBackButtonPressed"));
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+        }
+
+        [Fact]
+        public void TheSettingsPopupOpensAndTheBackKeyClosesIt()
+        {
+            BootReturningPlayer(1);
+            Assert.True(Click("OnSettingsbuttonPressed"));
+            Assert.True(GameObject.Find("Settings").activeInHierarchy);
+            Input.PressKey(KeyCode.Escape);
+            Engine.Frame(Engine.FrameTime);
+            Assert.Null(GameObject.Find("Settings"));
+        }
+    }
+}
