@@ -64,6 +64,7 @@ namespace Host
             RegisterPrefabs();
             GamePrefabs.Register();
             Scene.AudioManager();
+            Scene.ThemeManager();
 
             Engine.BuildingPrefab = true;
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();

@@ -20,7 +20,10 @@ namespace Host
         private static GameObject s_vfx;
         private static GameObject s_pegSpinning, s_pegSlow, s_pegDeath, s_pegShrink, s_forcefield;
 
-        /// <summary>Builds the play prefabs; the standard pegs go under the paths that PegSettings names.</summary>
+        /// <summary>
+        /// Builds the play prefabs; the standard pegs go under the paths that PegSettings names. Call it
+        /// after the screens are registered: it gives the game screen its round panel.
+        /// </summary>
         public static void Register()
         {
             Engine.BuildingPrefab = true;
@@ -46,6 +49,14 @@ namespace Host
                 GameOverOpportunityMenu = Screen<GameOverVideoOpportunityMenu>("GameOverVideoOpportunityMenu", "ContinueWithVideo", "OnContinueWithVideoPressed", "NoThanks", "OnWantsGameOverPressed");
                 Tutorial = new GameObject("Tutorial");
                 Tutorial.AddComponent<Tutorial>();
+
+                // The game screen's round panel plays its own "NewLevel" state, whose event sets the number.
+                GameObject gameScreen = Resources.Load<GameObject>("Prefabs/Screens/GameScreen");
+                GameObject panel = Child(gameScreen.transform, "LevelNumberPanel");
+                panel.AddComponent<Animator>();
+                LevelNumberPanel levelNumber = panel.AddComponent<LevelNumberPanel>();
+                Scene.Set(levelNumber, "m_animator", panel.AddComponent<UIAnimator>());
+                Scene.Set(gameScreen.GetComponent<GameplayScreen>(), "m_levelNumberPanel", levelNumber);
             }
             finally
             {
@@ -201,7 +212,9 @@ namespace Host
         {
             GameObject screen = Screen<LevelFinished>("LevelFinished", "ResultsRetry", "OnRetryLevelPressed", "ResultsHome", "OnQuitPressed", "ResultsCustomise", "OnCustomisePressed");
             LevelFinished component = screen.GetComponent<LevelFinished>();
-            Scene.Set(component, "m_newHighScoreObject", Child(screen.transform, "NewHighScore"));
+            GameObject newHighScore = Child(screen.transform, "NewHighScore");
+            newHighScore.SetActive(false);
+            Scene.Set(component, "m_newHighScoreObject", newHighScore);
             Scene.Set(component, "m_crossPromoAmbientContainer", Child(screen.transform, "CrossPromo"));
             return screen;
         }

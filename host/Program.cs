@@ -2,8 +2,10 @@
 // commands that the device and the engine would deliver on standard input:
 //   wait <seconds>    run frames for that much game time
 //   click <name>      press the active button of that name (the EventSystem's part)
+//   touch down|move|up <x> <y>   the finger goes down, moves or lifts at a screen position
+//   contact <a> <b>   a collision or trigger between two objects (see PlayField for the names)
 //   pause / resume    the app goes to the background / comes back (OnApplicationPause)
-//   screen            print the open screens and popups and the active texts and buttons
+//   screen            print the open screens and popups, the active texts and buttons and the play field
 //   quit              send OnApplicationQuit and stop
 using System;
 using System.Globalization;
@@ -62,6 +64,7 @@ namespace Host
                 output.WriteLine("  text " + text.name + ": " + text.text.Replace("\n", " | "));
             foreach (Button button in Object.FindObjectsOfType<Button>().Where(b => b.interactable))
                 output.WriteLine("  button " + button.name);
+            PlayField.Print(output);
         }
 
         /// <summary>Runs one command; returns false on "quit".</summary>
@@ -97,10 +100,12 @@ namespace Host
                     Engine.Frame(Engine.FrameTime);
                     break;
                 case "contact":
-                    // The physics engine's part: two objects touch.
-                    GameObject first = GameObject.Find(words[1]), second = GameObject.Find(words[2]);
-                    if (first == null || second == null) output.WriteLine("no object: " + (first == null ? words[1] : words[2]));
-                    else Engine.Contact(first, second);
+                    // The physics engine's part: two objects touch (names as PlayField.Find takes them).
+                    var firsts = PlayField.Find(words[1]);
+                    GameObject second = PlayField.Find(words[2]).FirstOrDefault();
+                    if (firsts.Count == 0 || second == null) output.WriteLine("no object: " + (firsts.Count == 0 ? words[1] : words[2]));
+                    else foreach (GameObject first in firsts) Engine.Contact(first, second);
+                    Engine.Frame(Engine.FrameTime);
                     break;
                 case "quit":
                     Engine.Quit();
