@@ -1,0 +1,314 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Core.Utils;
+using Core.XP;
+using Host;
+using UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Screen = UnityEngine.Screen;
+
+namespace Plinko.Tests
+{
+    /// <summary>Endless runs played through the host: touches aim and fire, contacts stand in for the physics.</summary>
+    public class PlayTests : ServerTest
+    {
+        private readonly GameHost m_host = new GameHost();
+
+        private static GameManager Game => MonoSingleton<GameManager>.Instance;
+
+        private static SaveHelpers Saves => MonoSingleton<SaveHelpers>.Instance;
+
+        private static string TopScreen => MonoSingleton<ScreenManager>.Instance.GetScreens().LastOrDefault()?.name;
+
+        private static List<Peg> Pegs => Object.FindObjectsOfType<Peg>().Where(peg => !peg.GetIsAwaitingDeath()).ToList();
+
+        private static int BallsInPlay => Object.FindObjectsOfType<Ball>().Length;
+
+        private static string Label(string name) => GameObject.Find(name).GetComponent<Text>().text;
+
+        private string Run(params string[] commands)
+        {
+            var output = new StringWriter();
+            foreach (string command in commands)
+                m_host.Execute(command.Split(' '), output);
+            return output.ToString();
+        }
+
+        /// <summary>The app starts again on the same device and reaches the home menu.</summary>
+        private void Relaunch()
+        {
+            Run("quit");
+            Engine.Reset();
+            m_host.BuildScene();
+            RunUntil(() => TopScreen == "HomeMenu(Clone)");
+        }
+
+        /// <summary>A player past the tutorial and the basket hint presses play on the home menu.</summary>
+        private void StartRun()
+        {
+            m_host.BuildScene();
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
+            Saves.SetTutorialComplete();
+            Saves.SetViewedBucketFTUE();
+            Relaunch();
+            RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings());
+            Play();
+        }
+
+        private void Play()
+        {
+            Assert.Equal("clicked OnPlayPressed\n", Run("click OnPlayPressed"));
+            RunUntil(() => Game.GetLevel() != null);
+        }
+
+        /// <summary>A drag down and to the left, released: the cannon fires all its balls.</summary>
+        private void Fire()
+        {
+            Run("touch down 500 1000", "touch move 300 700", "touch up 300 700");
+            Engine.Advance(2f);
+        }
+
+        /// <summary>A shot whose balls all fall to the floor.</summary>
+        private void PlayRound()
+        {
+            Fire();
+            Run("contact Ball(Clone)* Floor");
+            Engine.Advance(0.5f);
+        }
+
+        private void PlayUntilGameOver()
+        {
+            for (int i = 0; i < 10 && !Game.IsGameOver(); i++)
+                PlayRound();
+            Assert.True(Game.IsGameOver());
+        }
+
+        [Fact]
+        public void AnEndlessRunStartsFromHomeWithThreeRowsOfPegsAndIsSavedAtOnce()
+        {
+            Screen.width = 1125;
+            Screen.height = 2436;
+            try
+            {
+                StartRun();
+            }
+            finally
+            {
+                Screen.width = 750;
+                Screen.height = 1334;
+            }
+            Assert.Equal("GameScreen(Clone)", TopScreen);
+            Assert.Equal(1, Game.GetRoundNumber());
+            Assert.Equal(new[] { 0, 1, 2 }, Pegs.Select(peg => peg.GetPosY()).Distinct().OrderBy(y => y));
+            Assert.Equal(1, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
+            Assert.Contains("round 1, 12 balls, cannon NORMAL ready", Run("screen"));
+            // A screen taller than the design's 1242 x 2208 widens the camera's view.
+            Assert.Equal(11.8f, Object.FindObjectOfType<PlayerCamera>().m_camera.orthographicSize, 1);
+        }
+
+        [Fact]
+        public void ADragAimsAndTheReleaseFiresEveryBallButATapDoesNot()
+        {
+            StartRun();
+            Run("touch down 500 1000", "touch up 500 1000");
+            Engine.Advance(2f);
+            Assert.Equal(0, BallsInPlay);
+
+            Fire();
+            Assert.Equal(12, BallsInPlay);
+            Assert.True(Game.GetLevel().GetCannonController().GetCurrentCannon().GetHasCannonFired());
+            Assert.False(Game.GetCannonInteractionAllowed());
+            Ball ball = Object.FindObjectOfType<Ball>();
+            Assert.True(ball.GetComponent<Rigidbody2D>().velocity.x < 0 && ball.GetComponent<Rigidbody2D>().velocity.y < 0);
+        }
+
+        [Fact]
+        public void HittingAPegLowersItsValueAndAtZeroRemovesIt()
+        {
+            StartRun();
+            Fire();
+            Peg peg = Pegs[0];
+            int value = peg.GetValue(), pegs = Pegs.Count;
+            string name = peg.name + "#0";
+            Run("contact Ball(Clone) " + name);
+            Assert.Equal(value - 1, peg.GetValue());
+            for (int hit = 1; hit < value; hit++)
+                Run("contact Ball(Clone) " + name);
+            Assert.True(peg.GetIsAwaitingDeath());
+            Engine.Advance(0.5f);
+            Assert.True(peg == null);
+            Assert.Equal(pegs - 1, Pegs.Count);
+            // The first hit started the frame-rate check; at 60 frames a second the device is not slow.
+            Engine.Advance(2f);
+            Assert.False(Core.Utils.SlowDeviceCheck.IsSlowDevice());
+        }
+
+        [Fact]
+        public void ABallInTheBasketCountsAndAFullBasketGivesABall()
+        {
+            StartRun();
+            Fire();
+            Assert.Equal("3", Label("m_textCount"));
+            Run("contact Ball(Clone) Winner");
+            Assert.Equal("2", Label("m_textCount"));
+            Assert.Equal(11, BallsInPlay);
+            Run("contact Ball(Clone) Winner", "contact Ball(Clone) Winner", "contact Ball(Clone) Winner");
+            Assert.Equal(13, Game.GetLevel().GetCannonController().GetGameBallsCount());
+            Assert.Equal(8, BallsInPlay);
+
+            Run("contact Ball(Clone)* Floor");
+            Engine.Advance(0.5f);
+            Assert.Equal(2, Game.GetRoundNumber());
+            Assert.Equal("3", Label("m_textCount"));
+        }
+
+        [Fact]
+        public void WhenAllBallsAreBackThePegsClimbANewRowComesAndTheRoundIsSaved()
+        {
+            StartRun();
+            Dictionary<Peg, int> heights = Pegs.ToDictionary(peg => peg, peg => peg.GetPosY());
+            PlayRound();
+            Assert.Equal(2, Game.GetRoundNumber());
+            Assert.Equal("2", Label("m_roundNumber"));
+            Assert.All(heights, pair => Assert.Equal(pair.Value + 1, pair.Key.GetPosY()));
+            Assert.Contains(Pegs, peg => !heights.ContainsKey(peg) && peg.GetPosY() == 0);
+            Assert.True(Game.GetCannonInteractionAllowed());
+            Assert.Equal(2, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
+        }
+
+        [Fact]
+        public void PegsAtTheDeathHeightEndTheRunOnTheResultsWithTheBestAndXP()
+        {
+            StartRun();
+            PlayUntilGameOver();
+            int round = Game.GetRoundNumber();
+            Assert.Contains(Pegs, peg => peg.GetInGameOver());
+            Engine.Advance(1.5f);
+            Assert.Equal(new[] { "LevelFinished(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
+            Assert.Equal(round.ToString(), Label("m_currentScore"));
+            Assert.Equal("BEST " + round, Label("m_bestScore"));
+            Engine.Advance(1f);
+            Assert.NotNull(GameObject.Find("NewHighScore"));
+            Assert.True(MonoSingleton<XPManager>.Instance.GetXP() > 0 || MonoSingleton<XPManager>.Instance.GetLevel() > 1);
+            Assert.Equal(round, Saves.GetHighestEndlessLevel());
+            Assert.True(string.IsNullOrEmpty(Saves.GetEndlessSave()));
+
+            // Customise opens over the results and closes back to them; home leaves the run.
+            Run("click ResultsCustomise");
+            Assert.Equal("CustomiseScreen(Clone)", TopScreen);
+            Run("click OnBackButtonPressed");
+            RunUntil(() => TopScreen == "GameScreen(Clone)");
+            Run("click ResultsHome");
+            RunUntil(() => TopScreen == "HomeMenu(Clone)");
+            Assert.Null(Game.GetLevel());
+
+            // The run's statistics go to analytics, sent when the app goes to the background.
+            Run("pause");
+            RunUntil(() => m_server.Store.All("analytics").SelectMany(batch => batch["events"])
+                .Any(e => (string)e["event"] == "ballblast_endless_stats" && (int)e["params"]["level_reached"] == round));
+        }
+
+        [Fact]
+        public void WithARewardedVideoReadyTheRunIsOfferedOneContinue()
+        {
+            IronSource.TestAgent.SetRewardedVideoReadyForTest(true);
+            StartRun();
+            PlayUntilGameOver();
+            int round = Game.GetRoundNumber();
+            Engine.Advance(1f);
+            Assert.Equal(new[] { "GameOverVideoOpportunityMenu(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
+            Run("click ContinueWithVideo");
+            RunUntil(() => PopupBase.GetPopups().Count() == 0 && Game.GetCannonInteractionAllowed());
+            Assert.False(Game.IsGameOver());
+            Assert.DoesNotContain(Pegs, peg => peg.GetRowsBelowDeathHeight() <= 1);
+            Assert.Equal(round, Game.GetRoundNumber());
+
+            // The offer comes once a run: the next game over goes to the results, and retry starts afresh.
+            PlayUntilGameOver();
+            Engine.Advance(1.5f);
+            Assert.Equal(new[] { "LevelFinished(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
+            Run("click ResultsRetry");
+            RunUntil(() => PopupBase.GetPopups().Count() == 0);
+            Assert.Equal(1, Game.GetRoundNumber());
+            Assert.True(Game.GetCannonInteractionAllowed());
+        }
+
+        [Fact]
+        public void APauseWhileAlreadyPausedDoesNothingAndResumeGoesOn()
+        {
+            StartRun();
+            Run("click OnPausePressed");
+            Assert.True(Game.IsPaused());
+            Assert.Equal(0f, Time.timeScale);
+            Run("click OnPausePressed", "pause", "resume");
+            Assert.Single(Object.FindObjectsOfType<PauseMenu>());
+            Run("click Resume");
+            Assert.False(Game.IsPaused());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Game.GetCannonInteractionAllowed());
+
+            // Going to the background pauses the run; it comes back with the pause menu.
+            Run("pause", "resume");
+            Assert.True(Game.IsPaused());
+            Assert.Single(Object.FindObjectsOfType<PauseMenu>());
+        }
+
+        [Fact]
+        public void RestartFromPauseStartsAfreshAndQuitKeepsTheRunForLater()
+        {
+            StartRun();
+            PlayRound();
+            Run("click OnPausePressed", "click Retry");
+            Assert.NotNull(Object.FindObjectOfType<AreYouSureMenu>());
+            Run("click Confirm");
+            Engine.Advance(0.5f);
+            Assert.Equal(1, Game.GetRoundNumber());
+            Assert.False(Game.IsPaused());
+
+            PlayRound();
+            Run("click OnPausePressed", "click Quit");
+            RunUntil(() => TopScreen == "HomeMenu(Clone)");
+            Assert.Equal(2, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
+        }
+
+        [Fact]
+        public void ASavedRunComesBackAfterARelaunchWithItsPegsAndRound()
+        {
+            StartRun();
+            PlayRound();
+            PlayRound();
+            string Board() => string.Join(" ", Pegs.Select(peg => peg.GetPosX() + "," + peg.GetPosY() + "=" + peg.GetValue()).OrderBy(s => s));
+            string board = Board();
+
+            Relaunch();
+            Play();
+            Assert.Equal(3, Game.GetRoundNumber());
+            Assert.Equal("3", Label("m_roundNumber"));
+            Assert.Equal(board, Board());
+        }
+
+        [Fact]
+        public void TheTutorialFiresOnATapAndFinishesIntoAnEndlessRun()
+        {
+            m_host.BuildScene();
+            RunUntil(() => Game.IsTutorialOn() && Game.GetLevel() != null);
+            Assert.Equal(GameManager.GameType.FTUE, Game.GetGameType());
+            Assert.Contains(Pegs, peg => peg.GetPosX() == 4 && peg.GetPosY() == 1);
+            Run("touch down 500 1000", "touch up 500 1000");
+            Engine.Advance(2f);
+            Assert.Equal(Game.GetLevel().GetCannonController().GetGameBallsCount(), BallsInPlay);
+
+            Run("contact Ball(Clone)* Floor");
+            Engine.Advance(1f);
+            Assert.False(Game.IsTutorialOn());
+            Assert.True(Saves.GetTutorialComplete());
+            Assert.Equal(GameManager.GameType.ENDLESS, Game.GetGameType());
+            Assert.Equal(1, Game.GetRoundNumber());
+            Assert.Equal(0, BallsInPlay);
+            Assert.True(Game.GetCannonInteractionAllowed());
+        }
+    }
+}
