@@ -1,6 +1,7 @@
 // The boot scene and the prefabs of the screens and popups, as the game's scene and prefab files
 // would hold them: each prefab carries the project's real components (no art), with buttons for
 // its handlers and the links to other prefabs set.
+using Core.Utils;
 using Core.XP;
 using UI;
 using UI.Popups;
@@ -56,6 +57,8 @@ namespace Host
             Scene.Register<GameOverChallenge>("Prefabs/Menus/GameOverChallenge");
             Scene.Register<ChallengeWonMenu>("Prefabs/Menus/ChallengeWonMenu", menu => Scene.Set(menu, "m_crossPromoAmbientModel", crossPromotion));
             Scene.Register<RatingWidget>("Prefabs/PopUps/RatePopUp");
+            Scene.Register<PopupBase>(Evrario.CrossPromotionInterstitialPopup.PREFAB_NAME, popup => popup.gameObject.AddComponent<Evrario.CrossPromotion>());
+            Scene.Register<Evrario.CrossPromotion>(Evrario.CrossPromotionBanner.PREFAB_NAME);
         }
 
         /// <summary>Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.</summary>

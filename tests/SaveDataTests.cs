@@ -37,6 +37,19 @@ namespace Plinko.Tests
         }
 
         [Fact]
+        public void WhatSaveHelpersSetIsSavedWhenTheAppGoesToTheBackgroundAndReadOnTheNextStart()
+        {
+            new Host.GameHost().BuildScene();
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
+            MonoSingleton<SaveHelpers>.Instance.SetHighestEndlessLevel(9);
+            Engine.Pause(true);
+
+            // The system ends the app in the background: no quit message, nothing else saved.
+            Engine.Reset();
+            Assert.Equal(9, MonoSingleton<SaveHelpers>.Instance.GetHighestEndlessLevel());
+        }
+
+        [Fact]
         public void TheLegacyBlobIsMovedIntoTheBucketsAndRemoved()
         {
             PlayerPrefs.SetString("saveDataDisk", "{\"experience\": 7, \"level\": 3}");
