@@ -131,6 +131,31 @@ namespace Plinko.Tests
         }
 
         [Fact]
+        public void TheBannerLoadsUntilNoAdsIsBought()
+        {
+            int banners = 0;
+            Action onBanner = () => banners++;
+            IronSourceEvents.onBannerAdLoadedEvent += onBanner;
+            try
+            {
+                IronSource.TestAgent.SetInterstitialFillForTest(true);
+                StartGame();
+                RunUntil(() => banners > 0);
+                PlatformStore.SetPaysForTest(true);
+                BuyNoAds();
+                int before = banners;
+                AdsManager.Instance.EnableBannerAds(false);
+                AdsManager.Instance.EnableBannerAds(true);
+                Engine.Advance(1f);
+                Assert.Equal(before, banners);
+            }
+            finally
+            {
+                IronSourceEvents.onBannerAdLoadedEvent -= onBanner;
+            }
+        }
+
+        [Fact]
         public void RestoringPurchasesGivesNoAdsBackToANewPlayer()
         {
             StartGame();
