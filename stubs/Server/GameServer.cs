@@ -174,7 +174,9 @@ namespace GameServerStandIn
         /// <summary>The player's "bank" or "inventory" (balances by code); a new bank holds the new-player balances.</summary>
         private JObject Holding(Call call, string kind)
         {
-            JObject doc = Store.Get(kind, call.PlayerId) ?? new JObject
+            JObject doc = Store.Get(kind, call.PlayerId);
+            if (doc != null) return doc;
+            doc = new JObject
             {
                 ["type"] = kind, ["objectID"] = kind + "-" + call.PlayerId, ["updated"] = Now,
                 ["balances"] = kind == "bank" ? JObject.Parse(File.ReadAllText(DataFile("/economy.json")))["new_player_bank"] : new JObject()
@@ -191,10 +193,13 @@ namespace GameServerStandIn
                 Catalogue("inventory_groups").Concat(Catalogue("inventory_categories")).Concat(Catalogue("item_rarities"))));
             Map("GET", "/bank", call => Answer(new[] { Holding(call, "bank") }));
             Map("GET", "/inventory", call => Answer(new[] { Holding(call, "inventory") }));
-            // Spends and grants: each mutation once (by its id); none is kept if a balance would fall below 0.
+            // Spends and grants: each mutation once (by its id); none is kept if a balance would fall below 0
+            // or if one grants an item that only a store purchase gives.
             Map("POST", "/economy/mutations", call =>
             {
                 JObject bank = Holding(call, "bank"), inventory = Holding(call, "inventory");
+                var storeOnly = Catalogue("products").Where(p => (bool?)p["requires_store_receipt"] == true)
+                    .SelectMany(p => p["side_effects"]?.Select(e => (string)e["related_code"]) ?? Enumerable.Empty<string>()).ToList();
                 var applied = new List<string>();
                 foreach (JObject mutation in call.Body["mutations"]?.Children<JObject>() ?? Enumerable.Empty<JObject>())
                 {
@@ -203,6 +208,7 @@ namespace GameServerStandIn
                     JObject balances = (JObject)((string)mutation["kind"] == "bank" ? bank : inventory)["balances"];
                     int balance = ((int?)balances[code] ?? 0) + (int)mutation["amount"];
                     if (balance < 0) throw new ServerError(409, "not enough " + code);
+                    if ((string)mutation["kind"] != "bank" && (int)mutation["amount"] > 0 && storeOnly.Contains(code)) throw new ServerError(409, code + " is sold by the store only");
                     balances[code] = balance;
                     applied.Add(id);
                 }
