@@ -5,7 +5,8 @@ namespace FenvaDex {
     
     /// <summary>
     /// The FenvaDex platform server: the Server that the FenvaDex *Server classes talk to, which
-    /// knows the platform's documents (players, high scores, game settings, the market's documents).
+    /// knows the platform's documents (players, high scores, game settings, the market's documents,
+    /// cross-promotion).
     /// </summary>
     public class FenvaDex : Server {
         
@@ -25,6 +26,8 @@ namespace FenvaDex {
             ServerObjectFactory.RegisterType<InventoryGroup>("inventory_group");
             ServerObjectFactory.RegisterType<ItemRarity>("item_rarity");
             ServerObjectFactory.RegisterType<GameStorage>("storage");
+            ServerObjectFactory.RegisterType<CrossPromotionAd>("crosspromotion_ad");
+            ServerObjectFactory.RegisterType<CrossPromotionLocationInfo>("crosspromotion_location");
         }
     }
 }
