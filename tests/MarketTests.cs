@@ -110,14 +110,21 @@ namespace Plinko.Tests
         }
 
         [Fact]
-        public void NoAdsBoughtFromAPayingStoreTurnsAdsOff()
+        public void NoAdsBoughtFromAPayingStoreTurnsAdsOffAndHidesTheButton()
         {
             StartGame();
+            // The menu's button handler alone: the menu stays under an inactive parent, so its own set-up does not run.
+            GameObject screens = new GameObject("Screens");
+            screens.SetActive(false);
+            GameObject menu = UnityEngine.Object.Instantiate(Host.Scene.Register<HomeMenu>("Prefabs/Screens/HomeMenu").gameObject, screens.transform);
+            GameObject noAdsButton = menu.transform.Find("m_noAdsButton").gameObject;
+            Assert.True(noAdsButton.activeSelf);
             PlatformStore.SetPaysForTest(true);
-            Assert.Equal(ProductManager.PurchaseResult.SUCCESS, BuyNoAds());
+            menu.transform.Find("OnNoAdsPressed").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            RunUntil(() => !noAdsButton.activeSelf);
             Assert.True(ProductManager.Instance.HasPurchasedNoAds());
             Assert.False(AdsManager.Instance.GetAdsEnabled());
-            Assert.False(AdsManager.Instance.TryToShowInterstitial("interstitial_game_over_retry"));
+            Assert.False(AdsManager.Instance.TryToShowInterstitial(GameSettingsUtils.INTERSTITIAL_GAME_OVER_RETRY));
         }
 
         [Fact]
@@ -128,6 +135,26 @@ namespace Plinko.Tests
             Assert.False(ProductManager.Instance.HasPurchasedNoAds());
             Assert.True(AdsManager.Instance.GetAdsEnabled());
             Assert.Null(m_server.Store.Get("inventory", PlinkoServer.Instance.AuthDetails.authPlayerId)["balances"]["no_ads"]);
+        }
+
+        [Fact]
+        public void AnInterstitialIsNotShownBeforeItsStartDelay()
+        {
+            StartGame();
+            AdsManager.Instance.SetCanShowIntersitialAtLocationDelegate(GameSettingsUtils.Instance.CanShowInterstitialAtLocation);
+            IronSource.TestAgent.SetInterstitialFillForTest(true);
+            AdsManager.Instance.LoadInterstitial();
+            // Not the first session, and the endless games between interstitials have been played.
+            SaveDataManager.SetInt("session_count", 2);
+            SaveHelpers.Instance.SetEndlessGamesSinceInterstitial(2);
+            RunUntil(() => AdsManager.Instance.IsInterstitialReady());
+
+            bool finished = false;
+            Assert.False(AdsManager.Instance.TryToShowInterstitial(GameSettingsUtils.INTERSTITIAL_GAME_OVER_RETRY, () => finished = true));
+            Assert.True(finished);
+            Engine.Advance(60f);
+            Assert.False(AdsManager.Instance.TryToShowInterstitial("interstitial_before_game_over"));
+            Assert.True(AdsManager.Instance.TryToShowInterstitial(GameSettingsUtils.INTERSTITIAL_GAME_OVER_RETRY));
         }
 
         [Fact]
