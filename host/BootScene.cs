@@ -56,6 +56,7 @@ namespace Host
             Scene.Register<GameOverChallenge>("Prefabs/Menus/GameOverChallenge");
             Scene.Register<ChallengeWonMenu>("Prefabs/Menus/ChallengeWonMenu", menu => Scene.Set(menu, "m_crossPromoAmbientModel", crossPromotion));
             Scene.Register<RatingWidget>("Prefabs/PopUps/RatePopUp");
+            Scene.Register<Evrario.Market.SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
         }
 
         /// <summary>Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.</summary>
@@ -64,6 +65,7 @@ namespace Host
             RegisterPrefabs();
             GamePrefabs.Register();
             Scene.AudioManager();
+            Scene.ThemeManager();
 
             Engine.BuildingPrefab = true;
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();

@@ -99,6 +99,29 @@ namespace Plinko.Tests
         }
 
         [Fact]
+        public void TheHostsCustomiseScreenListsBuysAndEquipsItems()
+        {
+            var host = new Host.GameHost();
+            host.BuildScene();
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
+            SaveHelpers.Instance.SetTutorialComplete();
+            Engine.Quit();
+            Engine.Reset();
+            host.BuildScene();
+            RunUntil(() => UI.ScreenManager.Instance.GetScreens().Exists(screen => screen.name == "HomeMenu(Clone)") && InventoryItemManager.Instance.GetInventoryItems() != null);
+            host.Execute(new[] { "click", "OnCustomisePressed" }, System.IO.TextWriter.Null);
+            Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<InventoryItemCell>().Length);
+
+            // The bank is first asked for by the first purchase.
+            InventoryItemCell blue = Array.Find(UnityEngine.Object.FindObjectsOfType<InventoryItemCell>(), cell => cell.GetComponentInChildren<UnityEngine.UI.Text>().text == "Blue");
+            blue.OnPressed();
+            RunUntil(() => BankManager.Instance.GetCurrencyBalance("coins") == 300);
+            blue.OnPressed();
+            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
+        }
+
+        [Fact]
         public void AnItemThePlayerCannotAffordIsRefused()
         {
             StartGame();
