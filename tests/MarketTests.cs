@@ -99,6 +99,29 @@ namespace Plinko.Tests
         }
 
         [Fact]
+        public void TheHostsCustomiseScreenListsBuysAndEquipsItems()
+        {
+            var host = new Host.GameHost();
+            host.BuildScene();
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
+            SaveHelpers.Instance.SetTutorialComplete();
+            Engine.Quit();
+            Engine.Reset();
+            host.BuildScene();
+            RunUntil(() => UI.ScreenManager.Instance.GetScreens().Exists(screen => screen.name == "HomeMenu(Clone)") && InventoryItemManager.Instance.GetInventoryItems() != null);
+            host.Execute(new[] { "click", "OnCustomisePressed" }, System.IO.TextWriter.Null);
+            Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<InventoryItemCell>().Length);
+
+            // The bank is first asked for by the first purchase.
+            InventoryItemCell blue = Array.Find(UnityEngine.Object.FindObjectsOfType<InventoryItemCell>(), cell => cell.GetComponentInChildren<UnityEngine.UI.Text>().text == "Blue");
+            blue.OnPressed();
+            RunUntil(() => BankManager.Instance.GetCurrencyBalance("coins") == 300);
+            blue.OnPressed();
+            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
+        }
+
+        [Fact]
         public void AnItemThePlayerCannotAffordIsRefused()
         {
             StartGame();
@@ -110,14 +133,21 @@ namespace Plinko.Tests
         }
 
         [Fact]
-        public void NoAdsBoughtFromAPayingStoreTurnsAdsOff()
+        public void NoAdsBoughtFromAPayingStoreTurnsAdsOffAndHidesTheButton()
         {
             StartGame();
+            // The menu's button handler alone: the menu stays under an inactive parent, so its own set-up does not run.
+            GameObject screens = new GameObject("Screens");
+            screens.SetActive(false);
+            GameObject menu = UnityEngine.Object.Instantiate(Host.Scene.Register<HomeMenu>("Prefabs/Screens/HomeMenu").gameObject, screens.transform);
+            GameObject noAdsButton = menu.transform.Find("m_noAdsButton").gameObject;
+            Assert.True(noAdsButton.activeSelf);
             PlatformStore.SetPaysForTest(true);
-            Assert.Equal(ProductManager.PurchaseResult.SUCCESS, BuyNoAds());
+            menu.transform.Find("OnNoAdsPressed").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            RunUntil(() => !noAdsButton.activeSelf);
             Assert.True(ProductManager.Instance.HasPurchasedNoAds());
             Assert.False(AdsManager.Instance.GetAdsEnabled());
-            Assert.False(AdsManager.Instance.TryToShowInterstitial("interstitial_game_over_retry"));
+            Assert.False(AdsManager.Instance.TryToShowInterstitial(GameSettingsUtils.INTERSTITIAL_GAME_OVER_RETRY));
         }
 
         [Fact]
@@ -128,6 +158,53 @@ namespace Plinko.Tests
             Assert.False(ProductManager.Instance.HasPurchasedNoAds());
             Assert.True(AdsManager.Instance.GetAdsEnabled());
             Assert.Null(m_server.Store.Get("inventory", PlinkoServer.Instance.AuthDetails.authPlayerId)["balances"]["no_ads"]);
+        }
+
+        [Fact]
+        public void AnInterstitialIsNotShownBeforeItsStartDelay()
+        {
+            StartGame();
+            AdsManager.Instance.SetCanShowIntersitialAtLocationDelegate(GameSettingsUtils.Instance.CanShowInterstitialAtLocation);
+            IronSource.TestAgent.SetInterstitialFillForTest(true);
+            AdsManager.Instance.LoadInterstitial();
+            // Not the first session, and the endless games between interstitials have been played.
+            SaveDataManager.SetInt("session_count", 2);
+            SaveHelpers.Instance.SetEndlessGamesSinceInterstitial(2);
+            RunUntil(() => AdsManager.Instance.IsInterstitialReady());
+            // The start delay counts from the launch; the frames run so far count too, so it is set a minute ahead of now.
+            PlinkoGameSettingsManager.Instance.GetGameSettings().adSettings.interstitialStartDelay = (long)(Time.realtimeSinceStartup * 1000) + 60000;
+
+            bool finished = false;
+            Assert.False(AdsManager.Instance.TryToShowInterstitial(GameSettingsUtils.INTERSTITIAL_GAME_OVER_RETRY, () => finished = true));
+            Assert.True(finished);
+            Engine.Advance(61f);
+            Assert.False(AdsManager.Instance.TryToShowInterstitial("interstitial_before_game_over"));
+            Assert.True(AdsManager.Instance.TryToShowInterstitial(GameSettingsUtils.INTERSTITIAL_GAME_OVER_RETRY));
+        }
+
+        [Fact]
+        public void TheBannerLoadsUntilNoAdsIsBought()
+        {
+            int banners = 0;
+            Action onBanner = () => banners++;
+            IronSourceEvents.onBannerAdLoadedEvent += onBanner;
+            try
+            {
+                IronSource.TestAgent.SetInterstitialFillForTest(true);
+                StartGame();
+                RunUntil(() => banners > 0);
+                PlatformStore.SetPaysForTest(true);
+                BuyNoAds();
+                int before = banners;
+                AdsManager.Instance.EnableBannerAds(false);
+                AdsManager.Instance.EnableBannerAds(true);
+                Engine.Advance(1f);
+                Assert.Equal(before, banners);
+            }
+            finally
+            {
+                IronSourceEvents.onBannerAdLoadedEvent -= onBanner;
+            }
         }
 
         [Fact]
