@@ -59,6 +59,7 @@ namespace Host
             Scene.Register<RatingWidget>("Prefabs/PopUps/RatePopUp");
             Scene.Register<PopupBase>(Evrario.CrossPromotionInterstitialPopup.PREFAB_NAME, popup => popup.gameObject.AddComponent<Evrario.CrossPromotion>());
             Scene.Register<Evrario.CrossPromotion>(Evrario.CrossPromotionBanner.PREFAB_NAME);
+            Scene.Register<Evrario.Market.SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
         }
 
         /// <summary>Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.</summary>
