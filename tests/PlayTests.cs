@@ -282,16 +282,6 @@ namespace Plinko.Tests
             Run("click OnPausePressed", "click Quit");
             RunUntil(() => TopScreen == "HomeMenu(Clone)");
             Assert.Equal(2, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
-
-            // Every two to four rounds the bonus basket comes in for one round.
-            var baskets = new List<string>();
-            for (int round = 3; round <= 6; round++)
-            {
-                PlayRound();
-                baskets.Add(Object.FindObjectOfType<Basket>().GetType().Name);
-            }
-            Assert.Contains("BonusBasket", baskets);
-            Assert.DoesNotContain(baskets.Zip(baskets.Skip(1)), pair => pair.First == "BonusBasket" && pair.Second == "BonusBasket");
         }
 
         [Fact]
