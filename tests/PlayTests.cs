@@ -17,6 +17,12 @@ namespace Plinko.Tests
     {
         private readonly GameHost m_host = new GameHost();
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            IronSource.ResetForTest();
+        }
+
         private static GameManager Game => MonoSingleton<GameManager>.Instance;
 
         private static SaveHelpers Saves => MonoSingleton<SaveHelpers>.Instance;
