@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Core.Utils;
 using Core.XP;
 using Host;
@@ -8,6 +10,7 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 using Screen = UnityEngine.Screen;
 
 namespace Plinko.Tests
@@ -21,6 +24,18 @@ namespace Plinko.Tests
         {
             base.Dispose();
             IronSource.ResetForTest();
+            ClearStaticEvents();
+        }
+
+        /// <summary>
+        /// A new process starts with the game's static events empty. Without this the managers of
+        /// every earlier start stay subscribed (only a few unsubscribe) and answer each server event again.
+        /// </summary>
+        private static void ClearStaticEvents()
+        {
+            foreach (Type type in new[] { typeof(Evrario.Utils.EvrarioEvents), typeof(GameEvents) })
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                    field.SetValue(null, null);
         }
 
         private static GameManager Game => MonoSingleton<GameManager>.Instance;
@@ -48,6 +63,7 @@ namespace Plinko.Tests
         {
             Run("quit");
             Engine.Reset();
+            ClearStaticEvents();
             m_host.BuildScene();
             RunUntil(() => TopScreen == "HomeMenu(Clone)");
         }
