@@ -63,6 +63,7 @@ namespace Host
         {
             RegisterPrefabs();
             GamePrefabs.Register();
+            PowerUpPrefabs.Register();
             Scene.AudioManager();
 
             Engine.BuildingPrefab = true;
@@ -81,7 +82,7 @@ namespace Host
             Scene.Set(bootstrap, "m_canvas", canvas);
             Engine.BuildingPrefab = false;
 
-            Engine.LoadScene(canvas.gameObject, gameManager.gameObject, bootstrap.gameObject);
+            Engine.LoadScene(canvas.gameObject, gameManager.gameObject, bootstrap.gameObject, PowerUpPrefabs.FTUEManager());
         }
     }
 }
