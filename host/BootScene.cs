@@ -65,6 +65,7 @@ namespace Host
             GamePrefabs.Register();
             PowerUpPrefabs.Register();
             Scene.AudioManager();
+            Scene.ThemeManager();
 
             Engine.BuildingPrefab = true;
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();

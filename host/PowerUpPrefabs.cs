@@ -12,11 +12,19 @@ namespace Host
 {
     public static class PowerUpPrefabs
     {
-        /// <summary>Sets the game screen's power-up offer prefab (call after the game screen is registered).</summary>
+        /// <summary>
+        /// Sets the game screen's power-up offer prefab, and the challenge won menu's button fields to
+        /// its buttons (call after the screens and menus are registered).
+        /// </summary>
         public static void Register()
         {
             GameObject offer = BuildPowerUpAvailable();
             Scene.Set(Resources.Load<GameObject>("Prefabs/Screens/GameScreen").GetComponent<GameplayScreen>(), "m_prefabPowerUpAvailable", offer);
+
+            ChallengeWonMenu won = Resources.Load<GameObject>("Prefabs/Menus/ChallengeWonMenu").GetComponent<ChallengeWonMenu>();
+            Scene.Set(won, "m_nextLevelButton", won.transform.Find("OnNextLevelPressed").GetComponent<Button>());
+            Scene.Set(won, "m_customiseButton", won.transform.Find("OnCustomisePressed").GetComponent<Button>());
+            Scene.Set(won, "m_homeButton", won.transform.Find("OnChallengeMenuButtonPressed").GetComponent<Button>());
         }
 
         /// <summary>The boot scene's FTUE manager with its popup prefabs (not live: the scene load makes it live).</summary>
