@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Core.Utils;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Plinko.Tests
+{
+    /// <summary>Play through the host: a returning player's boot, taps on the game field and the balls' fall.</summary>
+    public abstract class HostPlayTest : ServerTest
+    {
+        private readonly GameHost m_host = new GameHost();
+
+        protected string Run(string command)
+        {
+            var output = new StringWriter();
+            m_host.Execute(command.Split(' '), output);
+            Assert.Empty(Engine.Exceptions);
+            return output.ToString();
+        }
+
+        protected bool Click(string button) => Run("click " + button).StartsWith("clicked");
+
+        /// <summary>A player past the first-play tutorial, at the home menu with the settings and the levels fetched.</summary>
+        protected void BootReturningPlayer()
+        {
+            m_host.BuildScene();
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
+            MonoSingleton<SaveHelpers>.Instance.SetTutorialComplete();
+            MonoSingleton<SaveHelpers>.Instance.ClearEndlessSaveLevel();
+            Engine.Quit();
+            Engine.Reset();
+            m_host.BuildScene();
+            RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings() && MonoSingleton<LevelManager>.Instance.GetLevels()?.Count == 3);
+        }
+
+        /// <summary>Drags down from the top of the screen and lets go: the cannon fires.</summary>
+        protected void Fire()
+        {
+            Run("touch down 300 600");
+            Run("touch move 300 500");
+            Run("touch up 300 500");
+            Run("wait 1.5");
+        }
+
+        protected static List<GameObject> Balls() => GameObject.Find("Balls").transform.Cast<Transform>().Select(t => t.gameObject).ToList();
+
+        /// <summary>A round played out: the cannon fires and every ball falls to the floor.</summary>
+        protected void PlayRound()
+        {
+            Fire();
+            foreach (GameObject ball in Balls())
+                Engine.Contact(ball, GameObject.Find("Floor"));
+            Run("wait 1");
+        }
+
+        protected static List<Peg> Pegs() => Object.FindObjectsOfType<Peg>().ToList();
+    }
+}
