@@ -101,7 +101,7 @@ namespace Plinko.Tests
             Assert.Equal(12, settings.cannonSettings.startBallsCount);
             Assert.Equal(3.5f, settings.ballSettings.explosiveRadius);
             Assert.Equal(new[] { 10, 30, 30, 20, 10 }, settings.pegSpawnSettings.pegSpawnChance);
-            Assert.Equal(new[] { 0.1f, 0.3f, 0.5f }, settings.powerUpSettings.probabilities[1].turnProbabilities);
+            Assert.Equal(new[] { 0.1f, 0.3f, 0.5f, 0.3f, 0.2f, 0.2f, 0.3f }, settings.powerUpSettings.probabilities[1].turnProbabilities);
             Assert.Equal(45000, settings.adSettings.interstitialGlobalCooldown);
             Assert.False(settings.interstitialLocations[3].canShow);
             Assert.Equal(2, settings.noAdsProductNumber);
