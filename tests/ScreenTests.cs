@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using Core.Utils;
+using Core.XP;
+using Facebook.Unity;
 using Host;
 using UI;
 using UnityEngine;
@@ -103,6 +105,55 @@ namespace Plinko.Tests
             Input.PressKey(KeyCode.Escape);
             Engine.Frame(Engine.FrameTime);
             Assert.Null(GameObject.Find("Settings"));
+        }
+
+        [Fact]
+        public void RateUsOpensTheStoreAndTheRatingPromptIsPutOffByNotNow()
+        {
+            BootReturningPlayer(1);
+            RunUntil(() => !string.IsNullOrEmpty(PlinkoGameSettingsManager.Instance.GetGameSettings().links.appstoreURL));
+            Assert.True(Click("OnRateUsPressed"));
+            Assert.Equal("https://store.example/plinko", Application.lastOpenedURL);
+
+            MonoSingleton<MenuObserver>.Instance.FireTrigger(MenuObserver.Triggers.TIMES_HIGHSCORE_BEATEN, 1);
+            Assert.Null(Object.FindObjectOfType<RatingWidget>());
+            MonoSingleton<MenuObserver>.Instance.FireTrigger(MenuObserver.Triggers.TIMES_HIGHSCORE_BEATEN, 4);
+            Assert.NotNull(Object.FindObjectOfType<RatingWidget>());
+            Assert.True(Click("OnNotNowPressed"));
+            MonoSingleton<MenuObserver>.Instance.FireTrigger(MenuObserver.Triggers.TIMES_HIGHSCORE_BEATEN, 5);
+            Assert.Null(Object.FindObjectOfType<RatingWidget>());
+        }
+
+        [Fact]
+        public void TheRankingStaysEmptyWithoutAFacebookLoginAndShowsTheBoardWithOne()
+        {
+            BootReturningPlayer(7);
+            Assert.True(Click("OnRankingPressed"));
+            Engine.Advance(0.5f);
+            RankingScreen ranking = Object.FindObjectOfType<RankingScreen>();
+            Assert.Equal("", ranking.GetComponentInChildren<Text>().text);
+
+            FB.SetLoggedInForTest(true);
+            try
+            {
+                Assert.True(Click("OnRankingPressed"));
+                RunUntil(() => ranking.GetComponentInChildren<Text>().text.Length > 0);
+                Assert.StartsWith("1. ", ranking.GetComponentInChildren<Text>().text);
+            }
+            finally
+            {
+                FB.SetLoggedInForTest(false);
+            }
+        }
+
+        [Fact]
+        public void GivenXPFillsTheBarAndRaisesTheLevel()
+        {
+            BootReturningPlayer(1);
+            MonoSingleton<XPManager>.Instance.GiveXP(150);
+            Engine.Advance(2f);
+            Assert.Equal(2, MonoSingleton<XPManager>.Instance.GetLevel());
+            Assert.Contains("text m_levelText: 2", Run("screen"));
         }
     }
 }
