@@ -155,5 +155,18 @@ namespace Plinko.Tests
             Assert.Equal(2, MonoSingleton<XPManager>.Instance.GetLevel());
             Assert.Contains("text m_levelText: 2", Run("screen"));
         }
+
+        [Fact]
+        public void TheCustomiseHintIsShownOnceAtItsLevel()
+        {
+            BootReturningPlayer(1);
+            Assert.NotNull(Object.FindObjectOfType<CustomiseFTUE>());
+            Engine.Quit();
+            Engine.Reset();
+            Boot();
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+            Engine.Frame(Engine.FrameTime);
+            Assert.Null(Object.FindObjectOfType<CustomiseFTUE>());
+        }
     }
 }
