@@ -309,8 +309,9 @@ namespace GameServerStandIn
             {
                 context.Response.StatusCode = status;
                 context.Response.ContentType = type;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                // The whole answer in one write, with its length, so the connection does not wait on
+                // delayed acknowledgements between headers and body.
+                context.Response.Close(body, false);
             }
             catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException) { }
         }
