@@ -1,7 +1,7 @@
 // The start: plays the engine's part. It builds the scene, runs the frame loop and reads the
 // commands that the device and the engine would deliver on standard input:
 //   wait <seconds>    run frames for that much game time
-//   click <name>      press the active button of that name (the EventSystem's part)
+//   click <name> [n]  press the active button of that name, or the n-th of several (the EventSystem's part)
 //   pause / resume    the app goes to the background / comes back (OnApplicationPause)
 //   screen            print the open screens and popups and the active texts and buttons
 //   quit              send OnApplicationQuit and stop
@@ -78,7 +78,9 @@ namespace Host
                     }
                     break;
                 case "click":
-                    Button button = Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == words[1] && b.interactable);
+                    // "click <name> <n>" presses the n-th of several buttons of that name (e.g. level cells), else the last.
+                    Button[] named = Object.FindObjectsOfType<Button>().Where(b => b.name == words[1] && b.interactable).ToArray();
+                    Button button = words.Length > 2 ? named.ElementAtOrDefault(int.Parse(words[2]) - 1) : named.LastOrDefault();
                     output.WriteLine(button != null && button.Press() ? "clicked " + words[1] : "no button " + words[1]);
                     Engine.Frame(Engine.FrameTime);
                     break;
