@@ -67,6 +67,7 @@ namespace Host
         {
             RegisterPrefabs();
             GamePrefabs.Register();
+            PowerUpPrefabs.Register();
             Scene.AudioManager();
             Scene.ThemeManager();
 
@@ -86,7 +87,7 @@ namespace Host
             Scene.Set(bootstrap, "m_canvas", canvas);
             Engine.BuildingPrefab = false;
 
-            Engine.LoadScene(canvas.gameObject, gameManager.gameObject, bootstrap.gameObject);
+            Engine.LoadScene(canvas.gameObject, gameManager.gameObject, bootstrap.gameObject, PowerUpPrefabs.FTUEManager());
         }
     }
 }
