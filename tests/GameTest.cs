@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +8,7 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Each test starts on an empty scene with its own device folder.</summary>
+    /// <summary>Each test starts on an empty scene with its own device folder, as a new process of the app would.</summary>
     public abstract class GameTest : IDisposable
     {
         protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "plinko-test-" + Guid.NewGuid().ToString("N"));
@@ -17,12 +18,26 @@ namespace Plinko.Tests
             Environment.SetEnvironmentVariable("PLINKO_DATA_PATH", DataPath);
             Debug.quiet = true;
             Engine.Reset();
+            ClearStaticEvents();
         }
 
         public virtual void Dispose()
         {
             Engine.Reset();
+            ClearStaticEvents();
+            IronSource.ResetForTest();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// A new process starts with the game's static events empty. Without this the managers of every
+        /// earlier start stay subscribed (few unsubscribe) and answer each later event again.
+        /// </summary>
+        protected static void ClearStaticEvents()
+        {
+            foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+                foreach (EventInfo e in type.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)?.SetValue(null, null);
         }
     }
 }

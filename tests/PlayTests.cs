@@ -20,24 +20,6 @@ namespace Plinko.Tests
     {
         private readonly GameHost m_host = new GameHost();
 
-        public override void Dispose()
-        {
-            base.Dispose();
-            IronSource.ResetForTest();
-            ClearStaticEvents();
-        }
-
-        /// <summary>
-        /// A new process starts with the game's static events empty. Without this the managers of
-        /// every earlier start stay subscribed (only a few unsubscribe) and answer each server event again.
-        /// </summary>
-        private static void ClearStaticEvents()
-        {
-            foreach (Type type in new[] { typeof(Evrario.Utils.EvrarioEvents), typeof(GameEvents) })
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                    field.SetValue(null, null);
-        }
-
         private static GameManager Game => MonoSingleton<GameManager>.Instance;
 
         private static SaveHelpers Saves => MonoSingleton<SaveHelpers>.Instance;
@@ -76,7 +58,8 @@ namespace Plinko.Tests
             Saves.SetTutorialComplete();
             Saves.SetViewedBucketFTUE();
             Relaunch();
-            RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings());
+            // The server's settings (12 balls), not the defaults the game starts with.
+            RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings() && PlinkoGameSettingsManager.Instance.GetGameSettings().cannonSettings.startBallsCount == 12);
             Play();
         }
 
