@@ -32,7 +32,8 @@ namespace Host
             Scene.Register<HomeMenu>("Prefabs/Screens/HomeMenu", home =>
             {
                 SettingsPopUp settings = Child<SettingsPopUp>(home, "Settings");
-                Child<AudioToggle>(settings, "AudioToggle");
+                // The toggle shows its state through the animator it finds beside it.
+                Child<UIAnimator>(settings, "AudioToggle").gameObject.AddComponent<AudioToggle>();
                 Scene.Complete(settings.gameObject);
                 Scene.Complete(settings.transform.Find("AudioToggle").gameObject);
                 settings.gameObject.SetActive(false);
