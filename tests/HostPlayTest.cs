@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Core.Utils;
 using Host;
+using UI;
 using UnityEngine;
 using Xunit;
 
@@ -23,16 +24,20 @@ namespace Plinko.Tests
 
         protected bool Click(string button) => Run("click " + button).StartsWith("clicked");
 
+        protected void Boot() => m_host.BuildScene();
+
+        protected static string TopScreen() => MonoSingleton<ScreenManager>.Instance.GetScreens().LastOrDefault()?.name;
+
         /// <summary>A player past the first-play tutorial, at the home menu with the settings and the levels fetched.</summary>
         protected void BootReturningPlayer()
         {
-            m_host.BuildScene();
+            Boot();
             RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
             MonoSingleton<SaveHelpers>.Instance.SetTutorialComplete();
             MonoSingleton<SaveHelpers>.Instance.ClearEndlessSaveLevel();
             Engine.Quit();
             Engine.Reset();
-            m_host.BuildScene();
+            Boot();
             RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings() && MonoSingleton<LevelManager>.Instance.GetLevels()?.Count == 3);
         }
 

@@ -1,9 +1,7 @@
-using System.IO;
 using System.Linq;
 using Core.Utils;
 using Core.XP;
 using Facebook.Unity;
-using Host;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,26 +10,8 @@ using Xunit;
 namespace Plinko.Tests
 {
     /// <summary>The game as the host starts it: the boot scene, its screens and popups, driven by clicks.</summary>
-    public class ScreenTests : ServerTest
+    public class ScreenTests : HostPlayTest
     {
-        private readonly GameHost m_host = new GameHost();
-
-        private void Boot()
-        {
-            m_host.BuildScene();
-        }
-
-        private bool Click(string button) => Run("click " + button).StartsWith("clicked");
-
-        private string Run(string command)
-        {
-            var output = new StringWriter();
-            m_host.Execute(command.Split(' '), output);
-            return output.ToString();
-        }
-
-        private static string TopScreen() => MonoSingleton<ScreenManager>.Instance.GetScreens().LastOrDefault()?.name;
-
         /// <summary>A player who has played before: the tutorial is done, the best endless round and one challenge level.</summary>
         private void BootReturningPlayer(int bestRound)
         {
