@@ -41,13 +41,13 @@ namespace Plinko.Tests
             RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings() && MonoSingleton<LevelManager>.Instance.GetLevels()?.Count == 3);
         }
 
-        /// <summary>Drags down from the top of the screen and lets go: the cannon fires.</summary>
+        /// <summary>A drag down and to the left, released: the cannon fires all its balls.</summary>
         protected void Fire()
         {
-            Run("touch down 300 600");
-            Run("touch move 300 500");
-            Run("touch up 300 500");
-            Run("wait 1.5");
+            Run("touch down 500 1000");
+            Run("touch move 300 700");
+            Run("touch up 300 700");
+            Engine.Advance(2f);
         }
 
         protected static List<GameObject> Balls() => GameObject.Find("Balls").transform.Cast<Transform>().Select(t => t.gameObject).ToList();
@@ -56,9 +56,8 @@ namespace Plinko.Tests
         protected void PlayRound()
         {
             Fire();
-            foreach (GameObject ball in Balls())
-                Engine.Contact(ball, GameObject.Find("Floor"));
-            Run("wait 1");
+            Run("contact Ball(Clone)* Floor");
+            Engine.Advance(1f);
         }
 
         protected static List<Peg> Pegs() => Object.FindObjectsOfType<Peg>().ToList();

@@ -1,12 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Core.Utils;
 using Core.XP;
-using Host;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,29 +11,19 @@ using Screen = UnityEngine.Screen;
 namespace Plinko.Tests
 {
     /// <summary>Endless runs played through the host: touches aim and fire, contacts stand in for the physics.</summary>
-    public class PlayTests : ServerTest
+    public class PlayTests : HostPlayTest
     {
-        private readonly GameHost m_host = new GameHost();
-
         private static GameManager Game => MonoSingleton<GameManager>.Instance;
 
         private static SaveHelpers Saves => MonoSingleton<SaveHelpers>.Instance;
 
-        private static string TopScreen => MonoSingleton<ScreenManager>.Instance.GetScreens().LastOrDefault()?.name;
-
-        private static List<Peg> Pegs => Object.FindObjectsOfType<Peg>().Where(peg => !peg.GetIsAwaitingDeath()).ToList();
+        private static List<Peg> LivePegs => Object.FindObjectsOfType<Peg>().Where(peg => !peg.GetIsAwaitingDeath()).ToList();
 
         private static int BallsInPlay => Object.FindObjectsOfType<Ball>().Length;
 
         private static string Label(string name) => GameObject.Find(name).GetComponent<Text>().text;
 
-        private string Run(params string[] commands)
-        {
-            var output = new StringWriter();
-            foreach (string command in commands)
-                m_host.Execute(command.Split(' '), output);
-            return output.ToString();
-        }
+        private string Run(params string[] commands) => string.Concat(commands.Select(Run));
 
         /// <summary>The app starts again on the same device and reaches the home menu.</summary>
         private void Relaunch()
@@ -46,14 +31,14 @@ namespace Plinko.Tests
             Run("quit");
             Engine.Reset();
             ClearStaticEvents();
-            m_host.BuildScene();
-            RunUntil(() => TopScreen == "HomeMenu(Clone)");
+            Boot();
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
         }
 
         /// <summary>A player past the tutorial and the basket hint presses play on the home menu.</summary>
         private void StartRun()
         {
-            m_host.BuildScene();
+            Boot();
             RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
             Saves.SetTutorialComplete();
             Saves.SetViewedBucketFTUE();
@@ -67,21 +52,6 @@ namespace Plinko.Tests
         {
             Assert.Equal("clicked OnPlayPressed\n", Run("click OnPlayPressed"));
             RunUntil(() => Game.GetLevel() != null);
-        }
-
-        /// <summary>A drag down and to the left, released: the cannon fires all its balls.</summary>
-        private void Fire()
-        {
-            Run("touch down 500 1000", "touch move 300 700", "touch up 300 700");
-            Engine.Advance(2f);
-        }
-
-        /// <summary>A shot whose balls all fall to the floor.</summary>
-        private void PlayRound()
-        {
-            Fire();
-            Run("contact Ball(Clone)* Floor");
-            Engine.Advance(0.5f);
         }
 
         private void PlayUntilGameOver()
@@ -105,9 +75,9 @@ namespace Plinko.Tests
                 Screen.width = 750;
                 Screen.height = 1334;
             }
-            Assert.Equal("GameScreen(Clone)", TopScreen);
+            Assert.Equal("GameScreen(Clone)", TopScreen());
             Assert.Equal(1, Game.GetRoundNumber());
-            Assert.Equal(new[] { 0, 1, 2 }, Pegs.Select(peg => peg.GetPosY()).Distinct().OrderBy(y => y));
+            Assert.Equal(new[] { 0, 1, 2 }, LivePegs.Select(peg => peg.GetPosY()).Distinct().OrderBy(y => y));
             Assert.Equal(1, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
             Assert.Contains("round 1, 12 balls, cannon NORMAL ready", Run("screen"));
             // A screen taller than the design's 1242 x 2208 widens the camera's view.
@@ -135,8 +105,8 @@ namespace Plinko.Tests
         {
             StartRun();
             Fire();
-            Peg peg = Pegs[0];
-            int value = peg.GetValue(), pegs = Pegs.Count;
+            Peg peg = LivePegs[0];
+            int value = peg.GetValue(), pegs = LivePegs.Count;
             string name = peg.name + "#0";
             Run("contact Ball(Clone) " + name);
             Assert.Equal(value - 1, peg.GetValue());
@@ -145,7 +115,7 @@ namespace Plinko.Tests
             Assert.True(peg.GetIsAwaitingDeath());
             Engine.Advance(0.5f);
             Assert.True(peg == null);
-            Assert.Equal(pegs - 1, Pegs.Count);
+            Assert.Equal(pegs - 1, LivePegs.Count);
             // The first hit started the frame-rate check; at 60 frames a second the device is not slow.
             Engine.Advance(2f);
             Assert.False(Core.Utils.SlowDeviceCheck.IsSlowDevice());
@@ -174,12 +144,12 @@ namespace Plinko.Tests
         public void WhenAllBallsAreBackThePegsClimbANewRowComesAndTheRoundIsSaved()
         {
             StartRun();
-            Dictionary<Peg, int> heights = Pegs.ToDictionary(peg => peg, peg => peg.GetPosY());
+            Dictionary<Peg, int> heights = LivePegs.ToDictionary(peg => peg, peg => peg.GetPosY());
             PlayRound();
             Assert.Equal(2, Game.GetRoundNumber());
             Assert.Equal("2", Label("m_roundNumber"));
             Assert.All(heights, pair => Assert.Equal(pair.Value + 1, pair.Key.GetPosY()));
-            Assert.Contains(Pegs, peg => !heights.ContainsKey(peg) && peg.GetPosY() == 0);
+            Assert.Contains(LivePegs, peg => !heights.ContainsKey(peg) && peg.GetPosY() == 0);
             Assert.True(Game.GetCannonInteractionAllowed());
             Assert.Equal(2, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
 
@@ -200,7 +170,7 @@ namespace Plinko.Tests
             StartRun();
             PlayUntilGameOver();
             int round = Game.GetRoundNumber();
-            Assert.Contains(Pegs, peg => peg.GetInGameOver());
+            Assert.Contains(LivePegs, peg => peg.GetInGameOver());
             Engine.Advance(1.5f);
             Assert.Equal(new[] { "LevelFinished(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
             Assert.Equal(round.ToString(), Label("m_currentScore"));
@@ -213,11 +183,11 @@ namespace Plinko.Tests
 
             // Customise opens over the results and closes back to them; home leaves the run.
             Run("click ResultsCustomise");
-            Assert.Equal("CustomiseScreen(Clone)", TopScreen);
+            Assert.Equal("CustomiseScreen(Clone)", TopScreen());
             Run("click OnBackButtonPressed");
-            RunUntil(() => TopScreen == "GameScreen(Clone)");
+            RunUntil(() => TopScreen() == "GameScreen(Clone)");
             Run("click ResultsHome");
-            RunUntil(() => TopScreen == "HomeMenu(Clone)");
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
             Assert.Null(Game.GetLevel());
 
             // The run's statistics go to analytics, sent when the app goes to the background.
@@ -238,7 +208,7 @@ namespace Plinko.Tests
             Run("click ContinueWithVideo");
             RunUntil(() => PopupBase.GetPopups().Count() == 0 && Game.GetCannonInteractionAllowed());
             Assert.False(Game.IsGameOver());
-            Assert.DoesNotContain(Pegs, peg => peg.GetRowsBelowDeathHeight() <= 1);
+            Assert.DoesNotContain(LivePegs, peg => peg.GetRowsBelowDeathHeight() <= 1);
             Assert.Equal(round, Game.GetRoundNumber());
 
             // The offer comes once a run: the next game over goes to the results, and retry starts afresh.
@@ -285,7 +255,7 @@ namespace Plinko.Tests
 
             PlayRound();
             Run("click OnPausePressed", "click Quit");
-            RunUntil(() => TopScreen == "HomeMenu(Clone)");
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
             Assert.Equal(2, JsonUtility.FromJson<GameManager.SaveState>(Saves.GetEndlessSave()).m_currentLevelScore);
         }
 
@@ -295,7 +265,7 @@ namespace Plinko.Tests
             StartRun();
             PlayRound();
             PlayRound();
-            string Board() => string.Join(" ", Pegs.Select(peg => peg.GetPosX() + "," + peg.GetPosY() + "=" + peg.GetValue()).OrderBy(s => s));
+            string Board() => string.Join(" ", LivePegs.Select(peg => peg.GetPosX() + "," + peg.GetPosY() + "=" + peg.GetValue()).OrderBy(s => s));
             string board = Board();
 
             Relaunch();
@@ -308,10 +278,10 @@ namespace Plinko.Tests
         [Fact]
         public void TheTutorialFiresOnATapAndFinishesIntoAnEndlessRun()
         {
-            m_host.BuildScene();
+            Boot();
             RunUntil(() => Game.IsTutorialOn() && Game.GetLevel() != null);
             Assert.Equal(GameManager.GameType.FTUE, Game.GetGameType());
-            Assert.Contains(Pegs, peg => peg.GetPosX() == 4 && peg.GetPosY() == 1);
+            Assert.Contains(LivePegs, peg => peg.GetPosX() == 4 && peg.GetPosY() == 1);
             Run("touch down 500 1000", "touch up 500 1000");
             Engine.Advance(2f);
             Assert.Equal(Game.GetLevel().GetCannonController().GetGameBallsCount(), BallsInPlay);
