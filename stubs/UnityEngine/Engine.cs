@@ -18,7 +18,7 @@ namespace UnityEngine
         private static readonly List<Object> s_destroyQueue = new List<Object>();
         private static readonly List<(Object obj, float time)> s_delayedDestroy = new List<(Object, float)>();
         private static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
-        private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static float s_fixedAccumulator;
         private static int s_fillDepth;
 
@@ -199,12 +199,12 @@ namespace UnityEngine
         {
             lock (s_methods)
             {
-                if (s_methods.TryGetValue((type, name + argCount), out MethodInfo cached)) return cached;
+                if (s_methods.TryGetValue((type, name, argCount), out MethodInfo cached)) return cached;
                 MethodInfo found = null;
                 for (Type t = type; t != null && found == null && t != typeof(MonoBehaviour); t = t.BaseType)
                     found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argCount);
-                return s_methods[(type, name + argCount)] = found;
+                return s_methods[(type, name, argCount)] = found;
             }
         }
 
