@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Audio): a mixer asset with named groups and
 // snapshots; no sound. Its data (Resources JSON) names the groups, and for each snapshot the
-// groups it lets be heard: {"groups": [...], "snapshots": {"All": [...], "None": []}}.
+// groups it lets be heard: {"groups": [...], "snapshots": [{"name": "All", "audible": [...]}]}.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,8 +9,15 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
+        [Serializable]
+        public class Snapshot
+        {
+            public string name;
+            public List<string> audible = new List<string>();
+        }
+
         public List<string> groups = new List<string>();
-        public Dictionary<string, List<string>> snapshots = new Dictionary<string, List<string>>();
+        public List<Snapshot> snapshots = new List<Snapshot>();
         private AudioMixerGroup[] m_groups;
         internal HashSet<string> m_audible;
 
@@ -21,7 +29,7 @@ namespace UnityEngine.Audio
         }
 
         public AudioMixerSnapshot FindSnapshot(string name) =>
-            snapshots.ContainsKey(name) ? new AudioMixerSnapshot { name = name, audioMixer = this } : null;
+            snapshots.Exists(s => s.name == name) ? new AudioMixerSnapshot { name = name, audioMixer = this } : null;
 
         /// <summary>An exposed parameter "&lt;group&gt;Volume": 0 dB while the group is heard, -80 dB when muted.</summary>
         public bool GetFloat(string name, out float value)
@@ -40,6 +48,6 @@ namespace UnityEngine.Audio
     {
         public AudioMixer audioMixer { get; internal set; }
 
-        public void TransitionTo(float timeToReach) => audioMixer.m_audible = new HashSet<string>(audioMixer.snapshots[name]);
+        public void TransitionTo(float timeToReach) => audioMixer.m_audible = new HashSet<string>(audioMixer.snapshots.Find(s => s.name == name).audible);
     }
 }

@@ -178,8 +178,7 @@ namespace UnityEngine
             {
                 var so = (Object)Activator.CreateInstance(type, true);
                 Serialization.InitDefaults(so);
-                if (so is Audio.AudioMixer) JsonConvert.PopulateObject(File.ReadAllText(file), so);
-                else JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
                 so.name = name;
                 return so;
             }
