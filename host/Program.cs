@@ -59,7 +59,7 @@ namespace Host
         private static void PrintScreen(TextWriter output)
         {
             output.WriteLine("screens: " + string.Join(" > ", MonoSingleton<ScreenManager>.Instance.GetScreens().Select(s => s.name)));
-            output.WriteLine("popups: " + string.Join(", ", PopupBase.GetPopups().Select(p => p.name)));
+            output.WriteLine("popups: " + string.Join(", ", Object.FindObjectsOfType<PopupBase>().Select(p => p.name)));
             foreach (Text text in Object.FindObjectsOfType<Text>().Where(t => t.text.Length > 0))
                 output.WriteLine("  text " + text.name + ": " + text.text.Replace("\n", " | "));
             foreach (Button button in Object.FindObjectsOfType<Button>().Where(b => b.interactable))

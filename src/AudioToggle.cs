@@ -38,7 +38,7 @@ public class AudioToggle : PlinkoBaseBehaviour
 		// The flag is read before flipping so it still holds the old state, which picks the
 		// transition animation to play.
 		bool onOff = MonoSingleton<AudioManager>.Instance.AudioEnabled;
-		MonoSingleton<AudioManager>.Instance.SetAudioEnable(!onOff, false);
+		MonoSingleton<AudioManager>.Instance.SetAudioEnable(!onOff, true);
 
 		if (onOff)
 		{

@@ -68,6 +68,7 @@ public class Bootstrap : MonoSingleton<Bootstrap>
         PlayerHandler.Instance.Touch();
         RateAppManager.Instance.Touch();
         CrossPromotionManager.Instance.Touch();
+        BankManager.Instance.Touch();
 
         AppDelegateLoudspeaker.Instance.SetReadyForMessages();
 

@@ -560,6 +560,7 @@ public class GameManager : MonoSingleton<GameManager>
 	public void GameOverChallengeMode( bool win )
 	{
 		GameEvents.SendChallengeGameOver( win );
+		MonoSingleton<SaveHelpers>.Instance.SetChallengeGamesSinceInterstitial(MonoSingleton<SaveHelpers>.Instance.GetChallengeGamesSinceInterstitial() + 1);
 		MonoSingleton<GameManager>.Instance.SetCannonInteractionAllowed( false );
 
 		// A win shows its menu at once. A loss waits GAME_OVER_SCREEN_DISPLAY_DELAY so the result
@@ -753,6 +754,7 @@ public class GameManager : MonoSingleton<GameManager>
 			// The finished endless run's save is removed so the next SetupForPlayLevel starts a
 			// new run.
 			MonoSingleton<SaveHelpers>.Instance.ClearEndlessSaveLevel();
+			MonoSingleton<SaveHelpers>.Instance.SetEndlessGamesSinceInterstitial(MonoSingleton<SaveHelpers>.Instance.GetEndlessGamesSinceInterstitial() + 1);
 		}
 	}
 	

@@ -37,11 +37,13 @@ public class GameSettingsUtils : MonoSingleton<GameSettingsUtils>
     public void SetInterstialTimeChallenges(long time)
     {
         m_timeSinceLastChallengeInterstitial = time;
+        MonoSingleton<SaveHelpers>.Instance.SetChallengeGamesSinceInterstitial(0);
     }
 
     public void SetInterstialTimeEndless(long time)
     {
         m_timeSinceLastEndlessInterstitial = time;
+        MonoSingleton<SaveHelpers>.Instance.SetEndlessGamesSinceInterstitial(0);
     }
 
     public bool CanShowAnyInterstitial()

@@ -109,7 +109,7 @@ public class PauseMenu : PlinkoBaseBehaviour
     {
         MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_START);
 
-        // Only standard games ask for confirmation before restarting; every other game type
+        // Only endless games ask for confirmation before restarting; every other game type
         // restarts at once.
         if(MonoSingleton<GameManager>.Instance.GetGameType() == GameManager.GameType.ENDLESS)
         {

@@ -73,7 +73,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 		GameEvents.CannonFired -= HandleCannonFired;
 	}
 
-	public void Initialse(int pegValue, int colorIndex, int posX, int posY, IDelegate myDelegate, float rotSpeed = 0f, int rotDir = 0, PegSpawner.TypeOfPegs pegType = PegSpawner.TypeOfPegs.ROUND)
+	public void Initialse(int pegValue, int colorIndex, int posX, int posY, IDelegate myDelegate, float rotSpeed, int rotDir, PegSpawner.TypeOfPegs pegType)
     {
 		m_saveState = new Peg.SaveState(colorIndex, pegValue, posY, posX, rotSpeed, rotDir, pegType);
 		InitialiseCommon(myDelegate);

@@ -606,9 +606,9 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
     /// <summary>
     /// Next(0, 2) returns only 0 or 1, so freshly spawned pegs are always ROUND or SQUARE.
     /// </summary>
-    GameObject GetPegPrefabType()
+    GameObject GetPegPrefabType(out TypeOfPegs typeOfPegToSpawn)
     {
-        TypeOfPegs typeOfPegToSpawn = (TypeOfPegs)m_random.Next(0, 2);
+        typeOfPegToSpawn = (TypeOfPegs)m_random.Next(0, 2);
 
         switch (typeOfPegToSpawn)
         {
@@ -653,14 +653,15 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
 
     void CreatePeg(Vector3 positon, int posX, int posY)
     {
-        var peg = Instantiate(GetPegPrefabType());
+        TypeOfPegs pegType;
+        var peg = Instantiate(GetPegPrefabType(out pegType));
         peg.transform.SetParent(m_pegContainer, false);
         peg.transform.position = positon;
         Peg pegB = peg.GetComponent<Peg>();
         int value = GetPegValue();
         if (pegB != null)
         {
-            pegB.Initialse(value, 0, posX, posY, this);
+            pegB.Initialse(value, 0, posX, posY, this, 0f, 0, pegType);
         }
 
         // Added even when the prefab has no Peg component, which puts a null in m_pegs.

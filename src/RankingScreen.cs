@@ -1,40 +1,27 @@
-using System.Collections;
-using System.Collections.Generic;
 using System.Text;
-using Core.Utils;
-using EvrarioObjects;
-using FenvaDex;
+using Core.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The ranking widget: the leaderboard's top scores from the game server, one line each.</summary>
-public class RankingScreen : RequestBaseBehaviour, LeaderboardServer.IDelegate
+/// <summary>The ranking widget: the scores the game posts to Facebook, one line each.</summary>
+public class RankingScreen : MonoBehaviour
 {
 	[SerializeField] private Text m_scores;
 
-	private LeaderboardServer m_server;
-
 	public void FetchData()
 	{
-		if (m_server == null)
+		FacebookHelper.GetMyLeaderboardScore((string score) =>
 		{
-			m_server = new LeaderboardServer(this);
-		}
-		m_server.GetLeaderboard();
-	}
-
-	public void LeaderboardSuccess(List<HighScoreObject> scores)
-	{
-		StringBuilder text = new StringBuilder();
-		for (int i = 0; i < scores.Count; i++)
+			FBLeaderboardData data = JsonUtility.FromJson<FBLeaderboardData>(score);
+			StringBuilder text = new StringBuilder();
+			for (int i = 0; i < data.data.Length; i++)
+			{
+				text.Append(i + 1).Append(". ").Append(data.data[i].score).Append('\n');
+			}
+			m_scores.text = text.ToString();
+		}, () =>
 		{
-			text.Append(i + 1).Append(". ").Append(scores[i].score).Append('\n');
-		}
-		m_scores.text = text.ToString();
-	}
-
-	public void LeaderboardFail(Hashtable error)
-	{
-		m_scores.text = string.Empty;
+			m_scores.text = string.Empty;
+		});
 	}
 }

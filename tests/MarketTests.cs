@@ -112,9 +112,8 @@ namespace Plinko.Tests
             host.Execute(new[] { "click", "OnCustomisePressed" }, System.IO.TextWriter.Null);
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<InventoryItemCell>().Length);
 
-            // The bank is first asked for by the first purchase.
+            // The bank is fetched at boot, so the first press buys.
             InventoryItemCell blue = Array.Find(UnityEngine.Object.FindObjectsOfType<InventoryItemCell>(), cell => cell.GetComponentInChildren<UnityEngine.UI.Text>().text == "Blue");
-            blue.OnPressed();
             RunUntil(() => BankManager.Instance.GetCurrencyBalance("coins") == 300);
             blue.OnPressed();
             Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
@@ -246,15 +245,15 @@ namespace Plinko.Tests
             }
         }
 
-        /// <summary>The offer of the data ("offer-noads") shows at "game_over" from the second boot on.</summary>
+        /// <summary>The offer of the data ("offer-noads") shows at "location_endless_game_over" from the second boot on.</summary>
         private void SecondBoot()
         {
             Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
             StartGame();
-            Assert.False(SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("game_over"));
+            Assert.False(SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("location_endless_game_over"));
             Restart();
             Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
-            RunUntil(() => SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("game_over"));
+            RunUntil(() => SpecialOfferManager.Instance.CanShowSpecialOfferAtLocation("location_endless_game_over"));
         }
 
         [Fact]
@@ -262,7 +261,7 @@ namespace Plinko.Tests
         {
             SecondBoot();
             Assert.False(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("level_select"));
-            Assert.True(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("game_over"));
+            Assert.True(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("location_endless_game_over"));
             Assert.True(PopupBase.IsTherePopupActive());
             Assert.Equal(1, SaveDataManager.GetInt("repeat_shown_count", "offer-noads", 0));
         }
@@ -273,7 +272,7 @@ namespace Plinko.Tests
             SecondBoot();
             PlatformStore.SetPaysForTest(true);
             BuyNoAds();
-            Assert.False(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("game_over"));
+            Assert.False(SpecialOfferManager.Instance.TryShowSpecialOfferAtLocation("location_endless_game_over"));
             Assert.False(PopupBase.IsTherePopupActive());
         }
     }

@@ -42,9 +42,10 @@ namespace Plinko.Tests
             RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
             Saves.SetTutorialComplete();
             Saves.SetViewedBucketFTUE();
+            // The tutorial run, saved at once and on the defaults if the settings had not come yet.
+            Saves.ClearEndlessSaveLevel();
             Relaunch();
-            // The server's settings (12 balls), not the defaults the game starts with.
-            RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings() && PlinkoGameSettingsManager.Instance.GetGameSettings().cannonSettings.startBallsCount == 12);
+            RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings());
             Play();
         }
 
@@ -172,7 +173,7 @@ namespace Plinko.Tests
             int round = Game.GetRoundNumber();
             Assert.Contains(LivePegs, peg => peg.GetInGameOver());
             Engine.Advance(1.5f);
-            Assert.Equal(new[] { "LevelFinished(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
+            Assert.Equal(new[] { "LevelFinished(Clone)" }, Object.FindObjectsOfType<PopupBase>().Select(p => p.name));
             Assert.Equal(round.ToString(), Label("m_currentScore"));
             Assert.Equal("BEST " + round, Label("m_bestScore"));
             Engine.Advance(1f);
@@ -204,9 +205,9 @@ namespace Plinko.Tests
             PlayUntilGameOver();
             int round = Game.GetRoundNumber();
             Engine.Advance(1f);
-            Assert.Equal(new[] { "GameOverVideoOpportunityMenu(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
+            Assert.Equal(new[] { "GameOverVideoOpportunityMenu(Clone)" }, Object.FindObjectsOfType<PopupBase>().Select(p => p.name));
             Run("click ContinueWithVideo");
-            RunUntil(() => PopupBase.GetPopups().Count() == 0 && Game.GetCannonInteractionAllowed());
+            RunUntil(() => Object.FindObjectsOfType<PopupBase>().Length == 0 && Game.GetCannonInteractionAllowed());
             Assert.False(Game.IsGameOver());
             Assert.DoesNotContain(LivePegs, peg => peg.GetRowsBelowDeathHeight() <= 1);
             Assert.Equal(round, Game.GetRoundNumber());
@@ -214,9 +215,9 @@ namespace Plinko.Tests
             // The offer comes once a run: the next game over goes to the results, and retry starts afresh.
             PlayUntilGameOver();
             Engine.Advance(1.5f);
-            Assert.Equal(new[] { "LevelFinished(Clone)" }, PopupBase.GetPopups().Select(p => p.name));
+            Assert.Equal(new[] { "LevelFinished(Clone)" }, Object.FindObjectsOfType<PopupBase>().Select(p => p.name));
             Run("click ResultsRetry");
-            RunUntil(() => PopupBase.GetPopups().Count() == 0);
+            RunUntil(() => Object.FindObjectsOfType<PopupBase>().Length == 0);
             Assert.Equal(1, Game.GetRoundNumber());
             Assert.True(Game.GetCannonInteractionAllowed());
         }

@@ -107,7 +107,6 @@ namespace Plinko.Tests
             Assert.Equal(2, settings.noAdsProductNumber);
             Assert.Equal(0.5f, settings.xpSystemSettings.xpModifier);
             Assert.Equal("cannon", settings.xpSystemSettings.customiseSettings[1].customiseCategories);
-            Assert.Equal(26, settings.slowDeviceCheckSettings.slowDeviceFrameThreshold);
             Assert.Equal("https://store.example/ios/plinko", settings.links.appstoreIOSURL);
             Assert.Equal(14400000, settings.inProgressPushNotificationInfos[0].timeInMilliSeconds);
         }

@@ -15,7 +15,7 @@ namespace PlinkoServerObject
 		public bool isChallengeMainGameMode;
 		public bool rateUsGoesToAppStore = true;
 
-		public AdSettings adSettings;
+		public AdSettings adSettings = new AdSettings();
 		public IntersitialLocation[] interstitialLocations;
 
 		public int noAdsProductNumber;

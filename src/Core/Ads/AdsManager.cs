@@ -762,6 +762,7 @@ namespace Core.Ads
 		private void RewardedVideoAdShowFailedEvent(IronSourceError error)
 		{
 			Debugger.Log("Rewarded - Failed: " + error.getErrorCode() + ", desc: " + error.getDescription(), CoreChannel.ADS);
+			OnAdFinished();
 
 			Dispatcher.SendEvent ("ad_reward_failed", new Dispatcher.Param[] { new Dispatcher.Param("location", m_currentAdRewardLocation), new Dispatcher.Param("message", error.getErrorCode() + error.getDescription()) });
 			if (m_userRequestedVideoCallback != null)

@@ -22,6 +22,7 @@ namespace Core.Utils
             GameObject popupObject = Instantiate(prefab, canvas != null ? canvas.transform : null);
             T popup = popupObject.GetComponent<T>();
             popup.m_onClosed = onClosed;
+            s_popups.Add(popup);
             return popup;
         }
 
@@ -29,19 +30,6 @@ namespace Core.Utils
         {
             s_popups.RemoveAll(popup => popup == null);
             return s_popups.Exists(popup => popup.gameObject.activeInHierarchy);
-        }
-
-        /// <summary>The open popups, oldest first.</summary>
-        public static List<PopupBase> GetPopups()
-        {
-            s_popups.RemoveAll(popup => popup == null);
-            return new List<PopupBase>(s_popups);
-        }
-
-        protected override void Awake()
-        {
-            base.Awake();
-            s_popups.Add(this);
         }
 
         protected override void OnDestroy()
