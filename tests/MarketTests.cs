@@ -218,7 +218,7 @@ namespace Plinko.Tests
             Engine.Reset();
             StartGame();
             Assert.False(ProductManager.Instance.HasPurchasedNoAds());
-            ProductManager.Instance.RestorePurchases(null);
+            new GameObject("Settings").AddComponent<SettingsPopUp>().OnRestorePurchasesPressed();
             RunUntil(() => ProductManager.Instance.HasPurchasedNoAds());
             Assert.False(AdsManager.Instance.GetAdsEnabled());
         }

@@ -169,11 +169,14 @@ namespace Plinko.Tests
         public void PegsAtTheDeathHeightEndTheRunOnTheResultsWithTheBestAndXP()
         {
             StartRun();
+            // From the second start on (the first counted one was cut short) the data's special offer shows over the results.
+            Relaunch();
+            Play();
             PlayUntilGameOver();
             int round = Game.GetRoundNumber();
             Assert.Contains(LivePegs, peg => peg.GetInGameOver());
             Engine.Advance(1.5f);
-            Assert.Equal(new[] { "LevelFinished(Clone)" }, Object.FindObjectsOfType<PopupBase>().Select(p => p.name));
+            Assert.Equal(new[] { "LevelFinished(Clone)", "SpecialOfferPopup(Clone)" }, Object.FindObjectsOfType<PopupBase>().Select(p => p.name));
             Assert.Equal(round.ToString(), Label("m_currentScore"));
             Assert.Equal("BEST " + round, Label("m_bestScore"));
             Engine.Advance(1f);
@@ -266,8 +269,9 @@ namespace Plinko.Tests
             StartRun();
             PlayRound();
             PlayRound();
-            string Board() => string.Join(" ", LivePegs.Select(peg => peg.GetPosX() + "," + peg.GetPosY() + "=" + peg.GetValue()).OrderBy(s => s));
+            string Board() => string.Join(" ", LivePegs.Select(peg => peg.name + peg.GetPosX() + "," + peg.GetPosY() + "=" + peg.GetValue()).OrderBy(s => s));
             string board = Board();
+            Assert.Contains("PegSquare", board);
 
             Relaunch();
             Play();

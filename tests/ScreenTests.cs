@@ -1,4 +1,5 @@
 using System.Linq;
+using Core.Audio;
 using Core.Utils;
 using Core.XP;
 using Facebook.Unity;
@@ -82,9 +83,18 @@ namespace Plinko.Tests
             BootReturningPlayer(1);
             Assert.True(Click("OnSettingsbuttonPressed"));
             Assert.True(GameObject.Find("Settings").activeInHierarchy);
+            Assert.True(Click("OnToggleSFX"));
+            Assert.False(MonoSingleton<AudioManager>.Instance.AudioEnabled);
             Input.PressKey(KeyCode.Escape);
             Engine.Frame(Engine.FrameTime);
             Assert.Null(GameObject.Find("Settings"));
+
+            // The sound stays off at the next start.
+            Engine.Quit();
+            Engine.Reset();
+            Boot();
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+            Assert.False(MonoSingleton<AudioManager>.Instance.AudioEnabled);
         }
 
         [Fact]
