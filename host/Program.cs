@@ -5,6 +5,7 @@
 //   touch down|move|up <x> <y>   the finger goes down, moves or lifts at a screen position
 //   contact <a> <b>   a collision or trigger between two objects (see PlayField for the names)
 //   pause / resume    the app goes to the background / comes back (OnApplicationPause)
+//   back              the device's back key (Escape down for one frame)
 //   screen            print the open screens and popups, the active texts and buttons and the play field
 //   quit              send OnApplicationQuit and stop
 using System;
@@ -90,6 +91,10 @@ namespace Host
                 case "pause":
                 case "resume":
                     Engine.Pause(words[0] == "pause");
+                    Engine.Frame(Engine.FrameTime);
+                    break;
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
                     Engine.Frame(Engine.FrameTime);
                     break;
                 case "screen":
