@@ -281,7 +281,8 @@ namespace UnityEngine
                 if (Time.time >= d.time) { s_delayedDestroy.Remove(d); DestroyNow(d.obj); }
             CallAll("LateUpdate");
             RunCoroutines(true);
-            foreach (Object o in s_destroyQueue.ToList()) DestroyNow(o);
+            // Until the queue is empty: a Destroy asked for inside an OnDestroy joins it.
+            for (int i = 0; i < s_destroyQueue.Count; i++) DestroyNow(s_destroyQueue[i]);
             s_destroyQueue.Clear();
             Input.EndFrame();
         }
