@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: 2D physics without simulation. Bodies keep their velocity,
 // colliders their shape; contacts are delivered by the host or a test through Engine.Contact,
-// which sends OnCollisionEnter2D or OnTriggerEnter2D to both objects as Unity would.
+// which puts a moving body where it touches the other (unless a trigger) and sends
+// OnCollisionEnter2D or OnTriggerEnter2D to both objects as Unity would.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -105,10 +106,13 @@ namespace UnityEngine
                 if (b) b.SendMessage("OnTriggerEnter2D", ca, SendMessageOptions.DontRequireReceiver);
                 return;
             }
+            Rigidbody2D ra = a.GetComponent<Rigidbody2D>(), rb = b.GetComponent<Rigidbody2D>();
+            // The moving body is put where it touches the other one before the messages go.
+            if (ca != null && cb != null && ra != null && ra.bodyType == RigidbodyType2D.Dynamic) PutTouching(a, ca, b, cb);
+            else if (ca != null && cb != null && rb != null && rb.bodyType == RigidbodyType2D.Dynamic) PutTouching(b, cb, a, ca);
             Vector2 pa = a.transform.position, pb = b.transform.position;
             Vector2 normal = (pa - pb).normalized;
             Vector2 point = ca != null && cb != null ? pb + normal * cb.WorldRadius : (pa + pb) / 2;
-            Rigidbody2D ra = a.GetComponent<Rigidbody2D>(), rb = b.GetComponent<Rigidbody2D>();
             Vector2 rel = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
             a.SendMessage("OnCollisionEnter2D", new Collision2D
             {
@@ -120,6 +124,12 @@ namespace UnityEngine
                 gameObject = a, collider = ca, otherCollider = cb, rigidbody = ra, relativeVelocity = -rel,
                 contacts = new[] { new ContactPoint2D { point = point, normal = -normal, collider = ca, otherCollider = cb } },
             }, SendMessageOptions.DontRequireReceiver);
+        }
+
+        private static void PutTouching(GameObject mover, Collider2D cm, GameObject other, Collider2D co)
+        {
+            Vector2 at = other.transform.position, from = (Vector2)mover.transform.position - at;
+            mover.transform.position = at + from.normalized * (cm.WorldRadius + co.WorldRadius);
         }
     }
 }
