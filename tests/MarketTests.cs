@@ -165,7 +165,6 @@ namespace Plinko.Tests
         {
             StartGame();
             AdsManager.Instance.SetCanShowIntersitialAtLocationDelegate(GameSettingsUtils.Instance.CanShowInterstitialAtLocation);
-            IronSource.TestAgent.SetInterstitialFillForTest(true);
             AdsManager.Instance.LoadInterstitial();
             // Not the first session, and the endless games between interstitials have been played.
             SaveDataManager.SetInt("session_count", 2);
@@ -190,7 +189,6 @@ namespace Plinko.Tests
             IronSourceEvents.onBannerAdLoadedEvent += onBanner;
             try
             {
-                IronSource.TestAgent.SetInterstitialFillForTest(true);
                 StartGame();
                 RunUntil(() => banners > 0);
                 PlatformStore.SetPaysForTest(true);
@@ -228,6 +226,7 @@ namespace Plinko.Tests
         public void RewardedVideosReportFinishedSkippedAndFailed()
         {
             StartGame();
+            IronSource.TestAgent.SetRewardedVideoReadyForTest(false);
             AdsManager.VideoResult? result = null;
             Action<AdsManager.VideoResult> onFinish = r => result = r;
             Assert.False(AdsManager.Instance.CanShowUserRequestedAd("endless_continue"));

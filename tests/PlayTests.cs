@@ -167,6 +167,7 @@ namespace Plinko.Tests
         [Fact]
         public void PegsAtTheDeathHeightEndTheRunOnTheResultsWithTheBestAndXP()
         {
+            IronSource.TestAgent.SetRewardedVideoReadyForTest(false); // no continue offer
             StartRun();
             PlayUntilGameOver();
             int round = Game.GetRoundNumber();
@@ -199,7 +200,6 @@ namespace Plinko.Tests
         [Fact]
         public void WithARewardedVideoReadyTheRunIsOfferedOneContinue()
         {
-            IronSource.TestAgent.SetRewardedVideoReadyForTest(true);
             StartRun();
             PlayUntilGameOver();
             int round = Game.GetRoundNumber();

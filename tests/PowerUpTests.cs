@@ -23,7 +23,6 @@ namespace Plinko.Tests
 
             GameEvents.SendPowerUpWonEvent();
             Assert.True(Click("OnContinuePressed")); // the power-up FTUE
-            IronSource.TestAgent.SetRewardedVideoReadyForTest(true);
             Assert.True(Click("OnUsePowerUpPressed"));
             Assert.True(Click("OnConfirmPressed"));
             Run("wait 4");

@@ -1,6 +1,8 @@
-// Stand-in for the IronSource mediation SDK (ads; a service that cannot be had here). Plain: no
-// ad is ready unless a test's own call makes one ready. A shown ad then raises the events the
-// SDK raises, in the SDK's order, on the next frames (as the SDK calls back on the main thread).
+// Stand-in for the IronSource mediation SDK (ads; a service that cannot be had here). It fills as a
+// live ad network would: an interstitial is ready once loaded, a rewarded video is available and
+// watched to its end, a banner loads, unless a test's own call takes the fill away. A shown ad then
+// raises the events the SDK raises, in the SDK's order, on the next frames (as the SDK calls back on
+// the main thread).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -62,17 +64,17 @@ public class IronSource : IronSourceIAgent
 {
     private const int NO_FILL = 509;
     private static IronSource s_agent;
-    private bool m_interstitialFill, m_interstitialReady, m_videoReady, m_videoCompletes = true, m_bannerFill;
+    private bool m_interstitialFill = true, m_interstitialReady, m_videoReady = true, m_videoCompletes = true, m_bannerFill = true;
 
     public static IronSourceIAgent Agent => s_agent ??= new IronSource();
 
     /// <summary>The stand-in agent, for a test's own calls.</summary>
     public static IronSource TestAgent => (IronSource)Agent;
 
-    /// <summary>For a test's own call: an interstitial (and banner) fill is available from now on.</summary>
+    /// <summary>For a test's own call: whether an interstitial (and banner) fill is available from now on.</summary>
     public void SetInterstitialFillForTest(bool fill) { m_interstitialFill = fill; m_bannerFill = fill; }
 
-    /// <summary>For a test's own call: a rewarded video is ready; completes says whether the player watches it to the end.</summary>
+    /// <summary>For a test's own call: whether a rewarded video is ready; completes says whether the player watches it to the end.</summary>
     public void SetRewardedVideoReadyForTest(bool ready, bool completes = true)
     {
         m_videoReady = ready;
@@ -122,7 +124,6 @@ public class IronSource : IronSourceIAgent
             IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
             return;
         }
-        m_videoReady = false;
         bool completes = m_videoCompletes;
         IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke());
         IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(false));
@@ -133,6 +134,7 @@ public class IronSource : IronSourceIAgent
             IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement(placementName, "Virtual Item", 1)));
         }
         IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke());
+        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(m_videoReady)); // the next one is loaded
     }
 
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
