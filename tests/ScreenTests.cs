@@ -108,12 +108,13 @@ namespace Plinko.Tests
         public void TheRankingStaysEmptyWithoutAFacebookLoginAndShowsTheBoardWithOne()
         {
             BootReturningPlayer(7);
+            FB.SetLoggedInForTest(false, true); // the player turns the login down
             Assert.True(Click("OnRankingPressed"));
             Engine.Advance(0.5f);
             RankingScreen ranking = Object.FindObjectOfType<RankingScreen>();
             Assert.Equal("", ranking.GetComponentInChildren<Text>().text);
 
-            FB.SetLoggedInForTest(true);
+            FB.SetLoggedInForTest(false); // and accepts it the next time
             try
             {
                 Assert.True(Click("OnRankingPressed"));

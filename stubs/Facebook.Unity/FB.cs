@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): sign-in is a service that cannot be
-// had here, so this is plain: it initialises, and the player is never logged in unless a test's
-// own call says so; logins then fail. Graph calls need a login; with one, posted scores are kept
-// in memory and read back.
+// had here, so this is plain: it initialises, and a login the game asks for succeeds (the player
+// accepts the dialog) unless a test's own call makes the player turn it down. Graph calls need a
+// login; with one, posted scores are kept in memory and read back.
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
@@ -32,6 +32,7 @@ namespace Facebook.Unity
     public sealed class FB
     {
         private static int? s_score;
+        private static bool s_refusesLogin;
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
@@ -44,15 +45,22 @@ namespace Facebook.Unity
 
         public static void ActivateApp() { }
 
-        /// <summary>For a test's own call only: makes the player logged in (or out).</summary>
-        public static void SetLoggedInForTest(bool loggedIn) => IsLoggedIn = loggedIn;
+        /// <summary>For a test's own call only: makes the player logged in (or out), and whether the player turns the login dialog down.</summary>
+        public static void SetLoggedInForTest(bool loggedIn, bool refusesLogin = false)
+        {
+            IsLoggedIn = loggedIn;
+            s_refusesLogin = refusesLogin;
+        }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) => Login(callback);
 
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) => Login(callback);
 
-        private static void Login(FacebookDelegate<ILoginResult> callback) =>
-            callback?.Invoke(IsLoggedIn ? new Result() : new Result { Error = "Facebook sign-in is not available" });
+        private static void Login(FacebookDelegate<ILoginResult> callback)
+        {
+            IsLoggedIn |= !s_refusesLogin;
+            callback?.Invoke(IsLoggedIn ? new Result() : new Result { Cancelled = true });
+        }
 
         /// <summary>"me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
