@@ -7,7 +7,7 @@
 //   pause / resume    the app goes to the background / comes back (OnApplicationPause)
 //   back              the device's back key (Escape down for one frame)
 //   screen            print the open screens and popups, the active texts and buttons and the play field
-//   quit              send OnApplicationQuit and stop
+//   quit              send OnApplicationQuit, let the requests in flight finish and stop
 using System;
 using System.Globalization;
 using System.IO;
@@ -31,6 +31,8 @@ namespace Host
             var host = new GameHost();
             host.BuildScene();
             host.Run(Console.In, Console.Out);
+            // The save that quitting sends lands before the server stand-in stops.
+            WWW.WaitForRequestsInFlight();
             return 0;
         }
     }

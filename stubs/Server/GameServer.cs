@@ -249,7 +249,7 @@ namespace GameServerStandIn
             Map("GET", "/storage", call => Answer(new[] { find(call, call.Query["storageKey"]) }));
             Map("POST", "/storage", call =>
             {
-                string key = (string)call.Body["storageKey"];
+                string key = (string)call.Body["storageKey"] ?? throw new ServerError(400, "no storage key");
                 var doc = new JObject { ["type"] = "storage", ["objectID"] = call.PlayerId + "/" + key, ["storageKey"] = key, ["data"] = call.Body["data"], ["updated"] = Now };
                 Store.Put("storage", call.PlayerId + "/" + key, doc);
                 return Answer(new[] { doc });

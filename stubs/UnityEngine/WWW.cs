@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -12,6 +13,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        private static int s_inFlight;
         private volatile bool m_done;
         private byte[] m_bytes = Array.Empty<byte>();
         private string m_error;
@@ -40,6 +42,7 @@ namespace UnityEngine
             if (headers != null)
                 foreach (var h in headers)
                     if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+            Interlocked.Increment(ref s_inFlight);
             Task.Run(async () =>
             {
                 try
@@ -50,8 +53,12 @@ namespace UnityEngine
                 }
                 catch (Exception e) { m_error = e.Message; }
                 m_done = true;
+                Interlocked.Decrement(ref s_inFlight);
             });
         }
+
+        /// <summary>The host's part on quit: waits until every request sent so far has its answer (or its timeout).</summary>
+        public static void WaitForRequestsInFlight() => SpinWait.SpinUntil(() => Volatile.Read(ref s_inFlight) == 0);
 
         public string url { get; }
         public bool isDone => m_done;
