@@ -121,7 +121,7 @@ namespace Plinko.Tests
             leaderboard.PostLeaderboardData(120, "weekly");
             leaderboard.PostLeaderboardData(80, "weekly");
             leaderboard.GetLeaderboard("weekly");
-            RunUntil(() => board.scores != null && board.scores.Count == 2 && board.scores[0].score == 120);
+            RunUntil(() => board.scores != null && board.scores.Count == 1 && board.scores[0].score == 120);
             Assert.Null(board.error);
         }
 

@@ -144,7 +144,7 @@ namespace GameServerStandIn
             });
         }
 
-        /// <summary>A board per code ("default" without codes): each player's best score.</summary>
+        /// <summary>A board per code ("default" without codes): the caller's best score (hit 0) and the others' (helpers).</summary>
         private void MapLeaderboards()
         {
             Func<Call, string[], JObject> board = (call, codes) =>
@@ -153,7 +153,7 @@ namespace GameServerStandIn
                 var scores = Store.All("scores").Where(s => (string)s["code"] == code).OrderByDescending(s => (int)s["score"]).ToList();
                 JObject own = scores.FirstOrDefault(s => (string)s["player"] == call.PlayerId)
                     ?? new JObject { ["type"] = "highscore", ["objectID"] = code + "/" + call.PlayerId, ["code"] = code, ["player"] = call.PlayerId, ["score"] = 0 };
-                return Answer(new[] { own }, scores.Take(10));
+                return Answer(new[] { own }, scores.Where(s => (string)s["player"] != call.PlayerId).Take(10));
             };
             Map("GET", "/leaderboards", call => board(call, (call.Query["codes"] ?? "").Split(',')));
             Map("POST", "/leaderboards", call =>
