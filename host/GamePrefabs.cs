@@ -216,6 +216,7 @@ namespace Host
             newHighScore.SetActive(false);
             Scene.Set(component, "m_newHighScoreObject", newHighScore);
             Scene.Set(component, "m_crossPromoAmbientContainer", Child(screen.transform, "CrossPromo"));
+            Scene.Set(component, "m_crossPromoAmbientModel", Resources.Load<GameObject>("Prefabs/CrossPromotion/CrossPromotionAmbient"));
             return screen;
         }
 
