@@ -70,7 +70,7 @@ namespace Host
             GamePrefabs.Register();
             PowerUpPrefabs.Register();
             Scene.AudioManager();
-            Scene.ThemeManager();
+            InventoryItemThemeManager themeManager = Scene.ThemeManager();
 
             Engine.BuildingPrefab = true;
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
@@ -86,6 +86,7 @@ namespace Host
             Scene.Set(gameManager, "m_ratePopUpPrefab", Resources.Load<GameObject>("Prefabs/PopUps/RatePopUp"));
             Bootstrap bootstrap = new GameObject("Bootstrap").AddComponent<Bootstrap>();
             Scene.Set(bootstrap, "m_canvas", canvas);
+            Scene.Set(bootstrap, "m_themeManager", themeManager.gameObject);
             Engine.BuildingPrefab = false;
 
             Engine.LoadScene(canvas.gameObject, gameManager.gameObject, bootstrap.gameObject, PowerUpPrefabs.FTUEManager());

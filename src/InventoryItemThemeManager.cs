@@ -58,7 +58,6 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 	private void HandleRecievedGameSettings()
 	{
 		GameSettings gameSettingsManager = Evrario.GameSettingsManager.Instance.GetGameSettings();
-		if (gameSettingsManager == null) return;
 		GameSettings.XPSystemSettings xPSystemSettings = gameSettingsManager.xpSystemSettings;
 		// With XP switched off, every saved choice is wiped and persisted, so each category falls
 		// back to its default item.

@@ -39,7 +39,7 @@ namespace Plinko.Tests
             Start();
             Host.Scene.AudioManager();
             RunUntil(() => PlinkoGameSettingsManager.Instance.GetGameSettings() != null);
-            Host.Scene.ThemeManager();
+            UnityEngine.Object.Instantiate(Host.Scene.ThemeManager());
             AdsManager.Instance.Touch();
             ProductManager.Instance.RegisterProducts(new PlinkoProducts());
             BankManager.Instance.Touch();
