@@ -39,7 +39,7 @@ namespace Plinko.Tests
             Start();
             Host.Scene.AudioManager();
             RunUntil(() => PlinkoGameSettingsManager.Instance.GetGameSettings() != null);
-            Host.Scene.ThemeManager();
+            UnityEngine.Object.Instantiate(Host.Scene.ThemeManager());
             AdsManager.Instance.Touch();
             ProductManager.Instance.RegisterProducts(new PlinkoProducts());
             BankManager.Instance.Touch();
@@ -164,7 +164,6 @@ namespace Plinko.Tests
         {
             StartGame();
             AdsManager.Instance.SetCanShowIntersitialAtLocationDelegate(GameSettingsUtils.Instance.CanShowInterstitialAtLocation);
-            IronSource.TestAgent.SetInterstitialFillForTest(true);
             AdsManager.Instance.LoadInterstitial();
             // Not the first session, and the endless games between interstitials have been played.
             SaveDataManager.SetInt("session_count", 2);
@@ -189,7 +188,6 @@ namespace Plinko.Tests
             IronSourceEvents.onBannerAdLoadedEvent += onBanner;
             try
             {
-                IronSource.TestAgent.SetInterstitialFillForTest(true);
                 StartGame();
                 RunUntil(() => banners > 0);
                 PlatformStore.SetPaysForTest(true);
@@ -227,6 +225,7 @@ namespace Plinko.Tests
         public void RewardedVideosReportFinishedSkippedAndFailed()
         {
             StartGame();
+            IronSource.TestAgent.SetRewardedVideoReadyForTest(false);
             AdsManager.VideoResult? result = null;
             Action<AdsManager.VideoResult> onFinish = r => result = r;
             Assert.False(AdsManager.Instance.CanShowUserRequestedAd("endless_continue"));

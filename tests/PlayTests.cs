@@ -168,6 +168,7 @@ namespace Plinko.Tests
         [Fact]
         public void PegsAtTheDeathHeightEndTheRunOnTheResultsWithTheBestAndXP()
         {
+            IronSource.TestAgent.SetRewardedVideoReadyForTest(false); // no continue offer
             StartRun();
             // From the second start on (the first counted one was cut short) the data's special offer shows over the results.
             Relaunch();
@@ -203,7 +204,6 @@ namespace Plinko.Tests
         [Fact]
         public void WithARewardedVideoReadyTheRunIsOfferedOneContinue()
         {
-            IronSource.TestAgent.SetRewardedVideoReadyForTest(true);
             StartRun();
             PlayUntilGameOver();
             int round = Game.GetRoundNumber();

@@ -144,7 +144,7 @@ namespace GameServerStandIn
             });
         }
 
-        /// <summary>A board per code ("default" without codes): each player's best score.</summary>
+        /// <summary>A board per code ("default" without codes): the caller's best score (hit 0) and the others' (helpers).</summary>
         private void MapLeaderboards()
         {
             Func<Call, string[], JObject> board = (call, codes) =>
@@ -153,7 +153,7 @@ namespace GameServerStandIn
                 var scores = Store.All("scores").Where(s => (string)s["code"] == code).OrderByDescending(s => (int)s["score"]).ToList();
                 JObject own = scores.FirstOrDefault(s => (string)s["player"] == call.PlayerId)
                     ?? new JObject { ["type"] = "highscore", ["objectID"] = code + "/" + call.PlayerId, ["code"] = code, ["player"] = call.PlayerId, ["score"] = 0 };
-                return Answer(new[] { own }, scores.Take(10));
+                return Answer(new[] { own }, scores.Where(s => (string)s["player"] != call.PlayerId).Take(10));
             };
             Map("GET", "/leaderboards", call => board(call, (call.Query["codes"] ?? "").Split(',')));
             Map("POST", "/leaderboards", call =>
@@ -249,7 +249,7 @@ namespace GameServerStandIn
             Map("GET", "/storage", call => Answer(new[] { find(call, call.Query["storageKey"]) }));
             Map("POST", "/storage", call =>
             {
-                string key = (string)call.Body["storageKey"];
+                string key = (string)call.Body["storageKey"] ?? throw new ServerError(400, "no storage key");
                 var doc = new JObject { ["type"] = "storage", ["objectID"] = call.PlayerId + "/" + key, ["storageKey"] = key, ["data"] = call.Body["data"], ["updated"] = Now };
                 Store.Put("storage", call.PlayerId + "/" + key, doc);
                 return Answer(new[] { doc });
