@@ -170,7 +170,8 @@ namespace Plinko.Tests
         {
             IronSource.TestAgent.SetRewardedVideoReadyForTest(false); // no continue offer
             StartRun();
-            // From the second start on (the first counted one was cut short) the data's special offer shows over the results.
+            // The data's special offer shows over the results from the second start that has fetched the offers.
+            RunUntil(() => SaveDataManager.GetInt("boot_count", 0) == 1);
             Relaunch();
             Play();
             PlayUntilGameOver();
