@@ -26,6 +26,7 @@ namespace Plinko.Tests
             Engine.Reset();
             ClearStaticEvents();
             IronSource.ResetForTest();
+            Facebook.Unity.FB.SetLoggedInForTest(false);
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }
 

@@ -232,6 +232,8 @@ namespace Plinko.Tests
             AdsManager.Instance.ShowUserRequestedAd(onFinish, "endless_continue");
             RunUntil(() => result != null);
             Assert.Equal(AdsManager.VideoResult.Failed, result);
+            // The sound muted for the video comes back.
+            Assert.True(Core.Audio.AudioManager.Instance.AudioEnabled);
 
             foreach (bool completes in new[] { true, false })
             {

@@ -115,7 +115,7 @@ namespace Plinko.Tests
         }
 
         [Fact]
-        public void TheRankingStaysEmptyWithoutAFacebookLoginAndShowsTheBoardWithOne()
+        public void TheRankingStaysEmptyWithoutAFacebookLoginAndListsThePostedBestWithOne()
         {
             BootReturningPlayer(7);
             FB.SetLoggedInForTest(false, true); // the player turns the login down
@@ -124,17 +124,11 @@ namespace Plinko.Tests
             RankingScreen ranking = Object.FindObjectOfType<RankingScreen>();
             Assert.Equal("", ranking.GetComponentInChildren<Text>().text);
 
-            FB.SetLoggedInForTest(false); // and accepts it the next time
-            try
-            {
-                Assert.True(Click("OnRankingPressed"));
-                RunUntil(() => ranking.GetComponentInChildren<Text>().text.Length > 0);
-                Assert.StartsWith("1. ", ranking.GetComponentInChildren<Text>().text);
-            }
-            finally
-            {
-                FB.SetLoggedInForTest(false);
-            }
+            // Accepted the next time: the best round is posted and listed once.
+            FB.SetLoggedInForTest(false);
+            Assert.True(Click("OnRankingPressed"));
+            RunUntil(() => ranking.GetComponentInChildren<Text>().text.Length > 0);
+            Assert.Equal("1. 7\n", ranking.GetComponentInChildren<Text>().text);
         }
 
         [Fact]

@@ -45,9 +45,10 @@ namespace Facebook.Unity
 
         public static void ActivateApp() { }
 
-        /// <summary>For a test's own call only: makes the player logged in (or out), and whether the player turns the login dialog down.</summary>
+        /// <summary>For a test's own call only: a new account, logged in (or out), and whether the player turns the login dialog down.</summary>
         public static void SetLoggedInForTest(bool loggedIn, bool refusesLogin = false)
         {
+            s_score = null;
             IsLoggedIn = loggedIn;
             s_refusesLogin = refusesLogin;
         }
