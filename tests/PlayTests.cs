@@ -227,6 +227,25 @@ namespace Plinko.Tests
         }
 
         [Fact]
+        public void RetryShowsAnInterstitialOnlyAfterTheSettingsNumberOfGames()
+        {
+            IronSource.TestAgent.SetRewardedVideoReadyForTest(false);
+            StartRun();
+            // Past the settings' delays before a first session's interstitials.
+            Engine.Advance(180f);
+            int interstitials = 0;
+            Core.Events.AdEvents.InterstitialAdShown += () => interstitials++;
+            for (int game = 1; game <= 2; game++)
+            {
+                PlayUntilGameOver();
+                Engine.Advance(1.5f);
+                Run("click ResultsRetry");
+                RunUntil(() => Game.GetRoundNumber() == 1 && Game.GetCannonInteractionAllowed());
+                Assert.Equal(game == 2 ? 1 : 0, interstitials);
+            }
+        }
+
+        [Fact]
         public void APauseWhileAlreadyPausedDoesNothingAndResumeGoesOn()
         {
             StartRun();
