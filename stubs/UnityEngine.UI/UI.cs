@@ -16,7 +16,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEventBase
+    public class UnityEvent
     {
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
@@ -24,7 +24,7 @@ namespace UnityEngine.Events
         public void AddPersistentCall(Object target, string methodName, string argument = null) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
 
-        protected void InvokePersistent()
+        public void Invoke()
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
@@ -34,34 +34,6 @@ namespace UnityEngine.Events
                 object[] args = ps.Length == 0 ? Array.Empty<object>() : new[] { Convert.ChangeType(call.argument, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
                 method.Invoke(call.target, args);
             }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        private readonly List<Action> m_listeners = new List<Action>();
-        public void AddListener(Action call) => m_listeners.Add(call);
-        public void RemoveListener(Action call) => m_listeners.Remove(call);
-        public void RemoveAllListeners() => m_listeners.Clear();
-        public void Invoke()
-        {
-            InvokePersistent();
-            foreach (Action a in m_listeners.ToArray()) a();
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        private readonly List<Action<T0>> m_listeners = new List<Action<T0>>();
-        public void AddListener(Action<T0> call) => m_listeners.Add(call);
-        public void RemoveListener(Action<T0> call) => m_listeners.Remove(call);
-        public void RemoveAllListeners() => m_listeners.Clear();
-        public void Invoke(T0 arg)
-        {
-            InvokePersistent();
-            foreach (Action<T0> a in m_listeners.ToArray()) a(arg);
         }
     }
 }
@@ -76,15 +48,12 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
 
@@ -122,35 +91,18 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
-    {
-        public class ToggleEvent : Events.UnityEvent<bool> { }
-
-        private bool m_isOn;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public bool isOn
-        {
-            get => m_isOn;
-            set { if (m_isOn == value) return; m_isOn = value; onValueChanged.Invoke(value); }
-        }
-    }
-
     public class Dropdown : Selectable
     {
         public int value { get; set; }
     }
 
-    public class InputField : Selectable, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class InputField : Selectable
     {
         public string text { get; set; } = "";
-        public void OnBeginDrag(PointerEventData eventData) { }
-        public void OnDrag(PointerEventData eventData) { }
-        public void OnEndDrag(PointerEventData eventData) { }
     }
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
-        public RectTransform content { get; set; }
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1f;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
@@ -159,16 +111,10 @@ namespace UnityEngine.UI
         public virtual void OnScroll(PointerEventData data) { }
     }
 
-    public abstract class LayoutGroup : UIBehaviour { }
-
-    public class GridLayoutGroup : LayoutGroup
+    public class GridLayoutGroup : UIBehaviour
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
         public int constraintCount { get; set; } = 2;
     }
-
-    public class HorizontalLayoutGroup : LayoutGroup { }
-
-    public class VerticalLayoutGroup : LayoutGroup { }
 }

@@ -12,33 +12,16 @@ namespace UnityEngine
     {
         public static Camera main => FindObjectOfType<Camera>();
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float aspect => (float)Screen.width / Screen.height;
     }
 
-    public sealed class Canvas : Behaviour
-    {
-        public int sortingOrder { get; set; }
-    }
+    public sealed class Canvas : Behaviour { }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
-    }
-
-    public sealed class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-    }
+    public sealed class SpriteRenderer : Component { }
 
     /// <summary>Plays silently: a clip "plays" for its length in game time.</summary>
     public sealed class AudioSource : Behaviour
@@ -48,9 +31,7 @@ namespace UnityEngine
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; }
-        public float time { get; set; }
         public bool isPlaying => m_endTime >= 0 && (loop || Time.time < m_endTime);
 
         public void Play() => m_endTime = Time.time + (clip != null ? clip.length : 0f);
@@ -68,8 +49,6 @@ namespace UnityEngine
         public float length { get; internal set; }
         public bool loop { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) => m_name == name;
-        internal string m_name;
     }
 
     public class Animator : Behaviour
@@ -82,7 +61,6 @@ namespace UnityEngine
         }
 
         private static Dictionary<string, StateData> s_states;
-        private string m_state;
         private StateData m_data;
         private float m_time;
 
@@ -110,7 +88,6 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            m_state = stateName;
             m_data = Data(stateName);
             float before = m_time;
             m_time = normalizedTime * m_data.length;
@@ -118,11 +95,8 @@ namespace UnityEngine
             else FireEvents(Math.Min(before, m_time), m_time);
         }
 
-        public void SetTrigger(string name) => Play(name);
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo
         {
-            m_name = m_state,
             length = m_data?.length ?? 0f,
             loop = m_data?.loop ?? false,
             normalizedTime = m_data == null || m_data.length <= 0 ? 1f : m_time / m_data.length,

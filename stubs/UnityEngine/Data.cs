@@ -42,7 +42,6 @@ namespace UnityEngine
         public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void SetInt(string key, int value) => Values[key] = value;
-        public static void SetFloat(string key, float value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
@@ -110,15 +109,7 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            var so = (T)Activator.CreateInstance(typeof(T), true);
-            Serialization.InitDefaults(so);
-            return so;
-        }
-    }
+    public class ScriptableObject : Object { }
 
     public class TextAsset : Object
     {
@@ -131,7 +122,7 @@ namespace UnityEngine
         public int height { get; protected set; }
     }
 
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 }
 
     /// <summary>A blank texture: pixels are not kept (nothing renders here).</summary>
     public sealed class Texture2D : Texture
@@ -140,15 +131,12 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
     }
 
     /// <summary>A blank sprite.</summary>
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; internal set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture?.name ?? "" };
     }
 
     /// <summary>A silent clip with a length, so playing it takes time.</summary>
@@ -164,8 +152,6 @@ namespace UnityEngine
             Environment.GetEnvironmentVariable("PLINKO_RESOURCES") is string s && s.Length > 0 ? s : Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {

@@ -37,9 +37,6 @@ namespace UnityEngine
 
         internal static GameObject FindPrefab(string path) => s_prefabs.TryGetValue(path, out GameObject go) ? go : null;
 
-        /// <summary>Makes a new prefab root (not live); its children are built while BuildingPrefab is set.</summary>
-        public static GameObject NewPrefab(string name) => new GameObject(name, false);
-
         // ---------------------------------------------------------------- lifecycle
 
         /// <summary>
@@ -438,12 +435,5 @@ namespace UnityEngine
         private readonly Func<bool> m_predicate;
         public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
         public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 }

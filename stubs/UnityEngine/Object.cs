@@ -44,8 +44,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) Engine.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -74,9 +72,6 @@ namespace UnityEngine
             T copy = Instantiate(original, null, false, (go) => { go.transform.position = position; go.transform.rotation = rotation; });
             return copy;
         }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            Instantiate(original, parent, false, (go) => { go.transform.position = position; go.transform.rotation = rotation; });
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             Instantiate(original, parent, worldPositionStays, null);

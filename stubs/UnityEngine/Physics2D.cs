@@ -2,22 +2,18 @@
 // colliders their shape; contacts are delivered by the host or a test through Engine.Contact,
 // which puts a moving body where it touches the other (unless a trigger) and sends
 // OnCollisionEnter2D or OnTriggerEnter2D to both objects as Unity would.
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public sealed class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get; set; }
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public float mass { get; set; } = 1f;
-        public float gravityScale { get; set; } = 1f;
-        public bool simulated { get; set; } = true;
 
         /// <summary>A force over one fixed step changes the velocity by force / mass * step.</summary>
         public void AddForce(Vector2 force) => velocity += force * (Time.fixedDeltaTime / mass);
@@ -27,7 +23,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         /// <summary>Radius of the shape's bounding circle in world units.</summary>
         internal virtual float WorldRadius
@@ -74,7 +69,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
-        public Transform transform => gameObject.transform;
         public ContactPoint2D[] contacts { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
     }
@@ -82,7 +76,6 @@ namespace UnityEngine
     public class Physics2D
     {
         public static bool autoSimulation { get; set; } = true;
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 
         /// <summary>The colliders whose bounding circles reach within radius of point.</summary>
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) =>

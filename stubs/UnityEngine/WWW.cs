@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private static int s_inFlight;
@@ -67,6 +67,5 @@ namespace UnityEngine
         public string text => m_done ? Encoding.UTF8.GetString(m_bytes) : "";
         public Texture2D texture => new Texture2D(1, 1);
         public override bool keepWaiting => !m_done;
-        public void Dispose() { }
     }
 }
