@@ -4,14 +4,10 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public abstract class TMP_Text : MaskableGraphic
+    public class TextMeshPro : MaskableGraphic
     {
         [SerializeField] private string m_text = "";
         public string text { get => m_text; set => m_text = value ?? ""; }
         public void SetText(string text) => this.text = text;
     }
-
-    public class TextMeshPro : TMP_Text { }
-
-    public class TextMeshProUGUI : TMP_Text { }
 }

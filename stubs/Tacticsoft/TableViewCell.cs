@@ -3,8 +3,5 @@ using UnityEngine;
 
 namespace Tacticsoft
 {
-    public class TableViewCell : MonoBehaviour
-    {
-        public virtual string reuseIdentifier => GetType().Name;
-    }
+    public class TableViewCell : MonoBehaviour { }
 }
