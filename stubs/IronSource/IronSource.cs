@@ -29,13 +29,11 @@ public static class IronSourceAdUnits
     public static string BANNER = "banner";
 }
 
-public enum IronSourceBannerPosition { TOP = 1, BOTTOM = 2 }
+public enum IronSourceBannerPosition { TOP, BOTTOM }
 
 public class IronSourceBannerSize
 {
-    public static IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
-    public string Description { get; }
-    public IronSourceBannerSize(string description) { Description = description; }
+    public static IronSourceBannerSize BANNER = new IronSourceBannerSize();
 }
 
 public class IronSourceError
@@ -47,18 +45,7 @@ public class IronSourceError
     public string getDescription() => m_description;
 }
 
-public class IronSourcePlacement
-{
-    public string placementName { get; }
-    public string rewardName { get; }
-    public int rewardAmount { get; }
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
-}
+public class IronSourcePlacement { }
 
 public class IronSource : IronSourceIAgent
 {
@@ -131,7 +118,7 @@ public class IronSource : IronSourceIAgent
         if (completes)
         {
             IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdEndedEvent?.Invoke());
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement(placementName, "Virtual Item", 1)));
+            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement()));
         }
         IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke());
         IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(m_videoReady)); // the next one is loaded
