@@ -24,7 +24,6 @@ namespace GameServerStandIn
     /// <summary>One request as a route sees it; Player is the caller's player document, or null.</summary>
     public sealed class Call
     {
-        public string Method, Path;
         public NameValueCollection Query;
         public JObject Body;
         public JObject Player;
@@ -114,7 +113,7 @@ namespace GameServerStandIn
             Map("POST", "/users", call =>
             {
                 string id = "p-" + Guid.NewGuid().ToString("N").Substring(0, 12), token = Guid.NewGuid().ToString("N");
-                var player = new JObject { ["type"] = "player", ["objectID"] = id, ["country_code"] = call.Body["country_code"], ["created"] = Now, ["updated"] = Now };
+                var player = new JObject { ["type"] = "player", ["objectID"] = id, ["country_code"] = call.Body["country_code"], ["updated"] = Now };
                 Store.Put("players", id, player);
                 Store.Put("tokens", token, new JObject { ["player"] = id });
                 JObject answer = Answer(new[] { player });
@@ -288,7 +287,7 @@ namespace GameServerStandIn
                 lock (m_lock)
                 {
                     if (m_routes.TryGetValue(request.HttpMethod + " " + path, out var route))
-                        body = Encoding.UTF8.GetBytes(route.handler(NewCall(request, path, route.auth)).ToString());
+                        body = Encoding.UTF8.GetBytes(route.handler(NewCall(request, route.auth)).ToString());
                     else if (request.HttpMethod == "GET" && path.Split('/')[1].EndsWith(".example", StringComparison.Ordinal))
                     {
                         body = File.ReadAllBytes(DataFile(path) ?? throw new ServerError(404, "no such file"));
@@ -316,14 +315,12 @@ namespace GameServerStandIn
             catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException) { }
         }
 
-        private Call NewCall(HttpListenerRequest request, string path, bool auth)
+        private Call NewCall(HttpListenerRequest request, bool auth)
         {
             string text;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
             var call = new Call
             {
-                Method = request.HttpMethod,
-                Path = path,
                 Query = HttpUtility.ParseQueryString(request.Url.Query),
                 Body = text.Trim().Length > 0 ? JObject.Parse(text) : new JObject()
             };
