@@ -40,7 +40,7 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             IsInitialized = true;
-            onInitComplete?.Invoke();
+            if (onInitComplete != null) onInitComplete();
         }
 
         public static void ActivateApp() { }
@@ -60,7 +60,7 @@ namespace Facebook.Unity
         private static void Login(FacebookDelegate<ILoginResult> callback)
         {
             IsLoggedIn |= !s_refusesLogin;
-            callback?.Invoke(IsLoggedIn ? new Result() : new Result { Cancelled = true });
+            if (callback != null) callback(IsLoggedIn ? new Result() : new Result { Cancelled = true });
         }
 
         /// <summary>"me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].</summary>
@@ -68,13 +68,13 @@ namespace Facebook.Unity
         {
             if (!IsLoggedIn)
             {
-                callback?.Invoke(new Result { Error = "Not logged in" });
+                if (callback != null) callback(new Result { Error = "Not logged in" });
                 return;
             }
             if (method == HttpMethod.POST && formData != null && formData.TryGetValue("score", out string score)) s_score = int.Parse(score);
             var data = new List<object>();
             if (s_score.HasValue) data.Add(new { score = s_score.Value });
-            callback?.Invoke(new Result { RawResult = JsonConvert.SerializeObject(new { data }) });
+            if (callback != null) callback(new Result { RawResult = JsonConvert.SerializeObject(new { data }) });
         }
     }
 }

@@ -66,7 +66,7 @@ public class IronSource : IronSourceIAgent
     {
         m_videoReady = ready;
         m_videoCompletes = completes;
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(ready));
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(ready); });
     }
 
     /// <summary>Forgets all test settings (a fresh device).</summary>
@@ -80,9 +80,9 @@ public class IronSource : IronSourceIAgent
         if (m_interstitialFill)
         {
             m_interstitialReady = true;
-            IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdReadyEvent?.Invoke());
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdReadyEvent != null) IronSourceEvents.onInterstitialAdReadyEvent(); });
         }
-        else IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdLoadFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No Fill")));
+        else IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdLoadFailedEvent != null) IronSourceEvents.onInterstitialAdLoadFailedEvent(new IronSourceError(NO_FILL, "No Fill")); });
     }
 
     public bool isInterstitialReady() => m_interstitialReady;
@@ -92,13 +92,13 @@ public class IronSource : IronSourceIAgent
     {
         if (!m_interstitialReady)
         {
-            IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdShowFailedEvent != null) IronSourceEvents.onInterstitialAdShowFailedEvent(new IronSourceError(NO_FILL, "No ads to show")); });
             return;
         }
         m_interstitialReady = false;
-        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdOpenedEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdShowSucceededEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdClosedEvent?.Invoke());
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdOpenedEvent != null) IronSourceEvents.onInterstitialAdOpenedEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdShowSucceededEvent != null) IronSourceEvents.onInterstitialAdShowSucceededEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdClosedEvent != null) IronSourceEvents.onInterstitialAdClosedEvent(); });
     }
 
     public bool isRewardedVideoAvailable() => m_videoReady;
@@ -108,26 +108,26 @@ public class IronSource : IronSourceIAgent
     {
         if (!m_videoReady)
         {
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdShowFailedEvent != null) IronSourceEvents.onRewardedVideoAdShowFailedEvent(new IronSourceError(NO_FILL, "No ads to show")); });
             return;
         }
         bool completes = m_videoCompletes;
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(false));
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdStartedEvent?.Invoke());
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdOpenedEvent != null) IronSourceEvents.onRewardedVideoAdOpenedEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(false); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdStartedEvent != null) IronSourceEvents.onRewardedVideoAdStartedEvent(); });
         if (completes)
         {
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdEndedEvent?.Invoke());
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement()));
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdEndedEvent != null) IronSourceEvents.onRewardedVideoAdEndedEvent(); });
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdRewardedEvent != null) IronSourceEvents.onRewardedVideoAdRewardedEvent(new IronSourcePlacement()); });
         }
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(m_videoReady)); // the next one is loaded
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdClosedEvent != null) IronSourceEvents.onRewardedVideoAdClosedEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(m_videoReady); }); // the next one is loaded
     }
 
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
     {
-        if (m_bannerFill) IronSourceEvents.Raise(() => IronSourceEvents.onBannerAdLoadedEvent?.Invoke());
-        else IronSourceEvents.Raise(() => IronSourceEvents.onBannerAdLoadFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No Fill")));
+        if (m_bannerFill) IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadedEvent != null) IronSourceEvents.onBannerAdLoadedEvent(); });
+        else IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadFailedEvent != null) IronSourceEvents.onBannerAdLoadFailedEvent(new IronSourceError(NO_FILL, "No Fill")); });
     }
 
     public void destroyBanner() { }

@@ -301,7 +301,7 @@ namespace GameServerStandIn
             }
             catch (Exception e)
             {
-                status = e is ServerError se ? se.Code : 500;
+                status = e is ServerError ? ((ServerError)e).Code : 500;
                 body = Encoding.UTF8.GetBytes(new JObject { ["code"] = status, ["status"] = e.Message }.ToString());
             }
             try

@@ -140,7 +140,7 @@ namespace UnityEngine.Purchasing
         {
             foreach (Product owned in s_owned.Where(p => m_types.ContainsKey(p.definition.id)).ToList())
                 Later(() => m_listener.ProcessPurchase(new PurchaseEventArgs(owned)));
-            Later(() => callback?.Invoke(true));
+            Later(() => { if (callback != null) callback(true); });
         }
 
         /// <summary>Hands out the store's answers, one a frame.</summary>

@@ -76,7 +76,8 @@ namespace UnityEngine
                     foreach (var p in JObject.Parse(File.ReadAllText(file)).Properties())
                     {
                         var d = new StateData { length = p.Value.Value<float?>("length") ?? 0f, loop = p.Value.Value<bool?>("loop") ?? false };
-                        if (p.Value["events"] is JArray events)
+                        var events = p.Value["events"] as JArray;
+                        if (events != null)
                             foreach (JToken e in events) d.events.Add((e.Value<float>("time"), e.Value<string>("function"), e.Value<string>("parameter")));
                         s_states[p.Name] = d;
                     }

@@ -43,10 +43,10 @@ namespace UnityEngine
         public static void DeleteAll() => Values.Clear();
         public static void SetInt(string key, int value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int ? (int)v : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float ? (float)v : defaultValue;
         public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string ? (string)v : defaultValue;
 
         public static void Save()
         {
@@ -148,8 +148,14 @@ namespace UnityEngine
     public static class Resources
     {
         /// <summary>The game's data folder: "Resources" beside the program, or the setting PLINKO_RESOURCES.</summary>
-        public static string Folder =>
-            Environment.GetEnvironmentVariable("PLINKO_RESOURCES") is string s && s.Length > 0 ? s : Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static string Folder
+        {
+            get
+            {
+                string folder = Environment.GetEnvironmentVariable("PLINKO_RESOURCES");
+                return string.IsNullOrEmpty(folder) ? Path.Combine(AppContext.BaseDirectory, "Resources") : folder;
+            }
+        }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 

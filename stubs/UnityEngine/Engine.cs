@@ -92,7 +92,8 @@ namespace UnityEngine
 
         private static void Activate(Component c)
         {
-            if (c.m_destroyed || !(c is MonoBehaviour mb)) return;
+            if (c.m_destroyed || !(c is MonoBehaviour)) return;
+            var mb = (MonoBehaviour)c;
             if (!c.m_awoken)
             {
                 c.m_awoken = true;
@@ -109,7 +110,8 @@ namespace UnityEngine
 
         private static void Deactivate(Component c, bool stopCoroutines)
         {
-            if (!(c is MonoBehaviour mb)) return;
+            if (!(c is MonoBehaviour)) return;
+            var mb = (MonoBehaviour)c;
             if (stopCoroutines) StopAllCoroutines(mb);
             if (c.m_enabledCalled)
             {
@@ -157,18 +159,19 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj.m_destroyed) return;
-            if (obj is GameObject go)
+            if (obj is GameObject)
             {
+                var go = (GameObject)obj;
                 var all = new List<GameObject>();
                 Gather(go, all);
                 bool wasActive = go.activeInHierarchy;
                 foreach (GameObject g in all)
                     foreach (Component c in g.m_components.ToList())
-                        if (wasActive) Deactivate(c, true); else if (c is MonoBehaviour mb) StopAllCoroutines(mb);
+                        if (wasActive) Deactivate(c, true); else if (c is MonoBehaviour) StopAllCoroutines((MonoBehaviour)c);
                 foreach (GameObject g in all)
                     foreach (Component c in g.m_components.ToList())
                     {
-                        if (c.m_awoken && c is MonoBehaviour mb) Invoke(mb, "OnDestroy");
+                        if (c.m_awoken && c is MonoBehaviour) Invoke((MonoBehaviour)c, "OnDestroy");
                         c.m_destroyed = true;
                     }
                 go.transform.m_parent?.m_children.Remove(go.transform);
@@ -179,11 +182,12 @@ namespace UnityEngine
                     s_objects.Remove(g);
                 }
             }
-            else if (obj is Component c)
+            else if (obj is Component)
             {
+                var c = (Component)obj;
                 if (c is Transform) { DestroyNow(c.gameObject); return; }
                 Deactivate(c, true);
-                if (c.m_awoken && c is MonoBehaviour mb) Invoke(mb, "OnDestroy");
+                if (c.m_awoken && c is MonoBehaviour) Invoke((MonoBehaviour)c, "OnDestroy");
                 c.m_destroyed = true;
                 c.gameObject?.m_components.Remove(c);
             }
@@ -213,11 +217,11 @@ namespace UnityEngine
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
             for (int i = 0; i < args.Length; i++)
-                if (ps[i].ParameterType.IsEnum && args[i] is string name2) args[i] = Enum.Parse(ps[i].ParameterType, name2);
+                if (ps[i].ParameterType.IsEnum && args[i] is string) args[i] = Enum.Parse(ps[i].ParameterType, (string)args[i]);
             try
             {
                 object result = m.Invoke(target, args);
-                if (result is IEnumerator routine && target.gameObject.activeInHierarchy) StartCoroutine(target, routine);
+                if (result is IEnumerator && target.gameObject.activeInHierarchy) StartCoroutine(target, (IEnumerator)result);
             }
             catch (TargetInvocationException e) { LogException(e.InnerException ?? e); }
             return true;
@@ -235,7 +239,7 @@ namespace UnityEngine
             foreach (GameObject go in LiveObjects())
                 if (go.activeInHierarchy)
                     foreach (Component c in go.m_components.ToList())
-                        if (c is MonoBehaviour mb && !c.m_destroyed) Invoke(mb, name, args);
+                        if (c is MonoBehaviour && !c.m_destroyed) Invoke((MonoBehaviour)c, name, args);
         }
 
         public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
@@ -262,9 +266,9 @@ namespace UnityEngine
             foreach (Component c in s_pendingStart.ToList())
             {
                 s_pendingStart.Remove(c);
-                if (c.m_destroyed || c.m_started || !(c is MonoBehaviour mb) || !mb.isActiveAndEnabled) continue;
+                if (c.m_destroyed || c.m_started || !(c is MonoBehaviour) || !((MonoBehaviour)c).isActiveAndEnabled) continue;
                 c.m_started = true;
-                Invoke(mb, "Start");
+                Invoke((MonoBehaviour)c, "Start");
             }
             s_fixedAccumulator += Time.deltaTime;
             while (s_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
@@ -292,8 +296,8 @@ namespace UnityEngine
                 foreach (Component c in go.m_components.ToList())
                 {
                     if (c.m_destroyed || !c.m_started && c is MonoBehaviour) continue;
-                    if (c is MonoBehaviour mb) { if (mb.m_enabled) Invoke(mb, message); }
-                    else if (message == "Update" && c is Behaviour b && b.m_enabled) b.EngineUpdate();
+                    if (c is MonoBehaviour) { if (((MonoBehaviour)c).m_enabled) Invoke((MonoBehaviour)c, message); }
+                    else if (message == "Update" && c is Behaviour && ((Behaviour)c).m_enabled) ((Behaviour)c).EngineUpdate();
                 }
             }
         }
@@ -346,7 +350,7 @@ namespace UnityEngine
         {
             co.m_done = true;
             s_coroutines.Remove(co);
-            if (co.m_waitingFor is Coroutine child) Stop(child);
+            if (co.m_waitingFor is Coroutine) Stop((Coroutine)co.m_waitingFor);
         }
 
         private static void Step(Coroutine co)
@@ -363,8 +367,8 @@ namespace UnityEngine
             }
             object y = co.m_routine.Current;
             co.m_frame = Time.frameCount;
-            if (y is IEnumerator nested) y = StartCoroutine(co.m_owner, nested);
-            if (y is WaitForSeconds w) co.m_resumeAt = Time.time + w.m_seconds;
+            if (y is IEnumerator) y = StartCoroutine(co.m_owner, (IEnumerator)y);
+            if (y is WaitForSeconds) co.m_resumeAt = Time.time + ((WaitForSeconds)y).m_seconds;
             co.m_waitingFor = y;
         }
 
@@ -379,8 +383,8 @@ namespace UnityEngine
                 if (w is WaitForEndOfFrame) ready = endOfFrame;
                 else if (endOfFrame) ready = false;
                 else if (w is WaitForSeconds) ready = Time.time >= co.m_resumeAt;
-                else if (w is Coroutine child) ready = child.m_done;
-                else if (w is CustomYieldInstruction cy) ready = !cy.keepWaiting;
+                else if (w is Coroutine) ready = ((Coroutine)w).m_done;
+                else if (w is CustomYieldInstruction) ready = !((CustomYieldInstruction)w).keepWaiting;
                 else ready = Time.frameCount > co.m_frame;
                 if (ready) Step(co);
             }

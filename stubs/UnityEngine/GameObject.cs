@@ -106,8 +106,8 @@ namespace UnityEngine
         {
             bool received = false;
             foreach (Component c in m_components.ToList())
-                if (c is MonoBehaviour mb && !c.m_destroyed)
-                    received |= Engine.Invoke(mb, methodName, value == null ? Array.Empty<object>() : new[] { value });
+                if (c is MonoBehaviour && !c.m_destroyed)
+                    received |= Engine.Invoke((MonoBehaviour)c, methodName, value == null ? Array.Empty<object>() : new[] { value });
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
         }

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override int GetHashCode() => m_id;
-        public override bool Equals(object other) => other is Object o ? this == o : other == null && !IsAlive(this);
+        public override bool Equals(object other) => other is Object ? this == (Object)other : other == null && !IsAlive(this);
 
         private static bool IsAlive(Object o) => (object)o != null && !o.m_destroyed;
 
@@ -55,7 +55,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.m_components)
-                    if (type.IsInstanceOfType(c) && !c.m_destroyed && (!(c is Behaviour b) || b.enabled)) return c;
+                    if (type.IsInstanceOfType(c) && !c.m_destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled)) return c;
             }
             return null;
         }
@@ -79,20 +79,21 @@ namespace UnityEngine
         private static T Instantiate<T>(T original, Transform parent, bool worldPositionStays, Action<GameObject> place) where T : Object
         {
             if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is ScriptableObject so)
+            if (original is ScriptableObject)
             {
+                var so = (ScriptableObject)(Object)original;
                 var copySo = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
                 Serialization.CopyFields(so, copySo, new Dictionary<object, object>());
                 copySo.name = so.name + "(Clone)";
                 return (T)(Object)copySo;
             }
-            GameObject source = original is Component comp ? comp.gameObject : original as GameObject;
+            GameObject source = original is Component ? ((Component)(Object)original).gameObject : original as GameObject;
             if (source == null) throw new ArgumentException("Cannot instantiate " + original.GetType().Name);
             var map = new Dictionary<object, object>();
             GameObject copy = Serialization.CloneHierarchy(source, map);
             copy.name = source.name + "(Clone)";
             if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
-            place?.Invoke(copy);
+            if (place != null) place(copy);
             Engine.MakeLive(copy);
             return original is GameObject ? (T)(Object)copy : (T)map[original];
         }
@@ -186,14 +187,18 @@ namespace UnityEngine
             ct.m_localPosition = st.m_localPosition;
             ct.m_localRotation = st.m_localRotation;
             ct.m_localScale = st.m_localScale;
-            if (st is RectTransform sr && ct is RectTransform cr) { cr.sizeDelta = sr.sizeDelta; cr.anchoredPosition = sr.anchoredPosition; cr.pivot = sr.pivot; }
+            if (st is RectTransform && ct is RectTransform)
+            {
+                RectTransform sr = (RectTransform)st, cr = (RectTransform)ct;
+                cr.sizeDelta = sr.sizeDelta; cr.anchoredPosition = sr.anchoredPosition; cr.pivot = sr.pivot;
+            }
             map[st] = ct;
             foreach (Component c in source.m_components)
             {
                 if (c is Transform) continue;
                 var nc = (Component)Activator.CreateInstance(c.GetType(), true);
                 nc.m_gameObject = copy;
-                if (c is Behaviour b) ((Behaviour)nc).m_enabled = b.m_enabled;
+                if (c is Behaviour) ((Behaviour)nc).m_enabled = ((Behaviour)c).m_enabled;
                 copy.m_components.Add(nc);
                 map[c] = nc;
             }
@@ -211,16 +216,18 @@ namespace UnityEngine
         private static object CopyValue(object v, Dictionary<object, object> map, int depth)
         {
             if (v == null) return null;
-            if (v is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
+            if (v is Object) return map.TryGetValue(v, out object mapped) ? mapped : v;
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
-            if (v is Array arr)
+            var arr = v as Array;
+            if (arr != null)
             {
                 Array na = Array.CreateInstance(t.GetElementType(), arr.Length);
                 for (int i = 0; i < arr.Length; i++) na.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return na;
             }
-            if (v is IList list && t.IsGenericType)
+            var list = v as IList;
+            if (list != null && t.IsGenericType)
             {
                 var nl = (IList)Activator.CreateInstance(t);
                 foreach (object item in list) nl.Add(CopyValue(item, map, depth + 1));

@@ -18,8 +18,14 @@ namespace UnityEngine
         private byte[] m_bytes = Array.Empty<byte>();
         private string m_error;
 
-        public static string ServerUrl =>
-            (Environment.GetEnvironmentVariable("PLINKO_SERVER_URL") is string s && s.Length > 0 ? s : "http://127.0.0.1:5080").TrimEnd('/');
+        public static string ServerUrl
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("PLINKO_SERVER_URL");
+                return (string.IsNullOrEmpty(url) ? "http://127.0.0.1:5080" : url).TrimEnd('/');
+            }
+        }
 
         /// <summary>Sends an ".example" host (with or without a scheme) to the local server stand-in.</summary>
         public static string Resolve(string url)
