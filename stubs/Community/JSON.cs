@@ -6,7 +6,9 @@ using Newtonsoft.Json.Linq;
 
 public static class JSON
 {
-    /// <summary>Returns Hashtable, ArrayList, double, string, bool or null; null also for invalid text.</summary>
+    /// <summary>
+    /// Returns Hashtable, ArrayList, double, string, bool or null; null also for invalid text.
+    /// </summary>
     public static object JsonDecode(string json)
     {
         if (json == null) return null;

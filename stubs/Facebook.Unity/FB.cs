@@ -45,7 +45,10 @@ namespace Facebook.Unity
 
         public static void ActivateApp() { }
 
-        /// <summary>For a test's own call only: a new account, logged in (or out), and whether the player turns the login dialog down.</summary>
+        /// <summary>
+        /// For a test's own call only: a new account, logged in (or out), and whether the player turns
+        /// the login dialog down.
+        /// </summary>
         public static void SetLoggedInForTest(bool loggedIn, bool refusesLogin = false)
         {
             s_score = null;
@@ -63,7 +66,9 @@ namespace Facebook.Unity
             if (callback != null) callback(IsLoggedIn ? new Result() : new Result { Cancelled = true });
         }
 
-        /// <summary>"me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].</summary>
+        /// <summary>
+        /// "me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].
+        /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
         {
             if (!IsLoggedIn)

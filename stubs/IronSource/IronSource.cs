@@ -55,13 +55,20 @@ public class IronSource : IronSourceIAgent
 
     public static IronSourceIAgent Agent => s_agent ??= new IronSource();
 
-    /// <summary>The stand-in agent, for a test's own calls.</summary>
+    /// <summary>
+    /// The stand-in agent, for a test's own calls.
+    /// </summary>
     public static IronSource TestAgent => (IronSource)Agent;
 
-    /// <summary>For a test's own call: whether an interstitial (and banner) fill is available from now on.</summary>
+    /// <summary>
+    /// For a test's own call: whether an interstitial (and banner) fill is available from now on.
+    /// </summary>
     public void SetInterstitialFillForTest(bool fill) { m_interstitialFill = fill; m_bannerFill = fill; }
 
-    /// <summary>For a test's own call: whether a rewarded video is ready; completes says whether the player watches it to the end.</summary>
+    /// <summary>
+    /// For a test's own call: whether a rewarded video is ready; completes says whether the player
+    /// watches it to the end.
+    /// </summary>
     public void SetRewardedVideoReadyForTest(bool ready, bool completes = true)
     {
         m_videoReady = ready;
@@ -69,7 +76,9 @@ public class IronSource : IronSourceIAgent
         IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(ready); });
     }
 
-    /// <summary>Forgets all test settings (a fresh device).</summary>
+    /// <summary>
+    /// Forgets all test settings (a fresh device).
+    /// </summary>
     public static void ResetForTest() => s_agent = null;
 
     public void init(string appKey, params string[] adUnits) { }
@@ -133,7 +142,9 @@ public class IronSource : IronSourceIAgent
     public void destroyBanner() { }
 }
 
-/// <summary>The SDK's event holder: the game adds it to an object, and it raises queued events one a frame.</summary>
+/// <summary>
+/// The SDK's event holder: the game adds it to an object, and it raises queued events one a frame.
+/// </summary>
 public class IronSourceEvents : MonoBehaviour
 {
     private static readonly Queue<Action> s_queue = new Queue<Action>();

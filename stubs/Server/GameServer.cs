@@ -21,7 +21,9 @@ using UnityEngine.Purchasing;
 
 namespace GameServerStandIn
 {
-    /// <summary>One request as a route sees it; Player is the caller's player document, or null.</summary>
+    /// <summary>
+    /// One request as a route sees it; Player is the caller's player document, or null.
+    /// </summary>
     public sealed class Call
     {
         public NameValueCollection Query;
@@ -30,7 +32,9 @@ namespace GameServerStandIn
         public string PlayerId => (string)Player?["objectID"];
     }
 
-    /// <summary>Thrown by a route to answer with an error status.</summary>
+    /// <summary>
+    /// Thrown by a route to answer with an error status.
+    /// </summary>
     public sealed class ServerError : Exception
     {
         public readonly int Code;
@@ -47,8 +51,10 @@ namespace GameServerStandIn
         public Store Store { get; }
         public string Url { get; }
 
-        /// <summary>Starts on 127.0.0.1:port. dataFolder defaults to ServerData beside the program; without a
-        /// storeFolder what is posted is kept in memory only.</summary>
+        /// <summary>
+        /// Starts on 127.0.0.1:port. dataFolder defaults to ServerData beside the program; without a
+        /// storeFolder what is posted is kept in memory only.
+        /// </summary>
         public GameServer(int port, string dataFolder = null, string storeFolder = null)
         {
             m_dataFolder = dataFolder ?? Path.Combine(AppContext.BaseDirectory, "ServerData");
@@ -70,7 +76,9 @@ namespace GameServerStandIn
             Task.Run(Listen);
         }
 
-        /// <summary>Starts a server for a base URL on this machine if its port is free; else null.</summary>
+        /// <summary>
+        /// Starts a server for a base URL on this machine if its port is free; else null.
+        /// </summary>
         public static GameServer StartIfFree(string url, string storeFolder = null)
         {
             var uri = new Uri(url);
@@ -92,10 +100,14 @@ namespace GameServerStandIn
             return port;
         }
 
-        /// <summary>Adds an endpoint. With auth, the call needs the X-Auth-Token of a player.</summary>
+        /// <summary>
+        /// Adds an endpoint. With auth, the call needs the X-Auth-Token of a player.
+        /// </summary>
         public void Map(string method, string path, Func<Call, object> handler, bool auth = true) => m_routes[method + " " + path] = (handler, auth);
 
-        /// <summary>An answer in the client's shape: hits (in order), helpers, and anything else.</summary>
+        /// <summary>
+        /// An answer in the client's shape: hits (in order), helpers, and anything else.
+        /// </summary>
         public static JObject Answer(IEnumerable<JObject> hits, IEnumerable<JObject> helpers = null) =>
             new JObject { ["hits"] = new JArray(hits), ["helpers"] = new JArray(helpers ?? new JObject[0]) };
 
@@ -143,7 +155,10 @@ namespace GameServerStandIn
             });
         }
 
-        /// <summary>A board per code ("default" without codes): the caller's best score (hit 0) and the others' (helpers).</summary>
+        /// <summary>
+        /// A board per code ("default" without codes): the caller's best score (hit 0) and the
+        /// others' (helpers).
+        /// </summary>
         private void MapLeaderboards()
         {
             Func<Call, string[], JObject> board = (call, codes) =>
@@ -172,7 +187,9 @@ namespace GameServerStandIn
 
         private JObject[] Catalogue(string key) => JObject.Parse(File.ReadAllText(DataFile("/economy.json")))[key].ToObject<JObject[]>();
 
-        /// <summary>The player's "bank" or "inventory" (balances by code); a new bank holds the new-player balances.</summary>
+        /// <summary>
+        /// The player's "bank" or "inventory" (balances by code); a new bank holds the new-player balances.
+        /// </summary>
         private JObject Holding(Call call, string kind)
         {
             JObject doc = Store.Get(kind, call.PlayerId);
@@ -240,7 +257,9 @@ namespace GameServerStandIn
             });
         }
 
-        /// <summary>Each player's saved game: a document per storage key, and the legacy blob.</summary>
+        /// <summary>
+        /// Each player's saved game: a document per storage key, and the legacy blob.
+        /// </summary>
         private void MapStorage()
         {
             Func<Call, string, JObject> find = (call, key) =>
@@ -330,15 +349,19 @@ namespace GameServerStandIn
             return call;
         }
 
-        /// <summary>The file of the data folder at the path, or null; never outside the folder.</summary>
+        /// <summary>
+        /// The file of the data folder at the path, or null; never outside the folder.
+        /// </summary>
         private string DataFile(string path)
         {
             string root = Path.GetFullPath(m_dataFolder), file = Path.GetFullPath(Path.Combine(root, path.TrimStart('/')));
             return file.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.Ordinal) && (File.Exists(file) || Directory.Exists(file)) ? file : null;
         }
 
-        /// <summary>The document at data/&lt;path&gt;.json, or each document in data/&lt;path&gt;/ by file name. A document's
-        /// objectID defaults to its file name and its "updated" to the file's time.</summary>
+        /// <summary>
+        /// The document at data/&lt;path&gt;.json, or each document in data/&lt;path&gt;/ by file name.
+        /// A document's objectID defaults to its file name and its "updated" to the file's time.
+        /// </summary>
         private IEnumerable<JObject> Documents(string path)
         {
             string file = DataFile(path + ".json"), folder = DataFile(path);
@@ -355,7 +378,9 @@ namespace GameServerStandIn
         }
     }
 
-    /// <summary>What the server keeps: documents by collection and id, in memory, and in a folder when given one.</summary>
+    /// <summary>
+    /// What the server keeps: documents by collection and id, in memory, and in a folder when given one.
+    /// </summary>
     public sealed class Store
     {
         private readonly Dictionary<string, Dictionary<string, JObject>> m_collections = new Dictionary<string, Dictionary<string, JObject>>();

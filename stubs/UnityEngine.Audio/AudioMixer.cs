@@ -21,7 +21,9 @@ namespace UnityEngine.Audio
         private AudioMixerGroup[] m_groups;
         internal HashSet<string> m_audible;
 
-        /// <summary>The groups whose name contains subPath; an empty path matches every group.</summary>
+        /// <summary>
+        /// The groups whose name contains subPath; an empty path matches every group.
+        /// </summary>
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
             m_groups ??= groups.Select(g => new AudioMixerGroup { name = g }).ToArray();
@@ -31,7 +33,9 @@ namespace UnityEngine.Audio
         public AudioMixerSnapshot FindSnapshot(string name) =>
             snapshots.Exists(s => s.name == name) ? new AudioMixerSnapshot { name = name, audioMixer = this } : null;
 
-        /// <summary>An exposed parameter "&lt;group&gt;Volume": 0 dB while the group is heard, -80 dB when muted.</summary>
+        /// <summary>
+        /// An exposed parameter "&lt;group&gt;Volume": 0 dB while the group is heard, -80 dB when muted.
+        /// </summary>
         public bool GetFloat(string name, out float value)
         {
             string group = name.EndsWith("Volume") ? name.Substring(0, name.Length - 6) : null;

@@ -58,7 +58,9 @@ namespace UnityEngine.Purchasing
 
     public interface IAppleExtensions : IStoreExtension
     {
-        /// <summary>Sends each non-consumable the store account owns to ProcessPurchase again.</summary>
+        /// <summary>
+        /// Sends each non-consumable the store account owns to ProcessPurchase again.
+        /// </summary>
         void RestoreTransactions(Action<bool> callback);
     }
 
@@ -67,7 +69,9 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) => PlatformStore.Connect(listener, builder);
     }
 
-    /// <summary>The store and the device's store account; kept for the process, as a store keeps what an account bought.</summary>
+    /// <summary>
+    /// The store and the device's store account; kept for the process, as a store keeps what an account bought.
+    /// </summary>
     public sealed class PlatformStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         private const string PRICE = "$0.99";
@@ -88,10 +92,14 @@ namespace UnityEngine.Purchasing
             products = new ProductCollection(m_types.Keys.Select(id => new Product(new ProductDefinition(id, id), new ProductMetadata(PRICE, 0.99m, "USD"))).ToArray());
         }
 
-        /// <summary>For a test's own call: from now on purchases are paid (true) or fail unpaid (false).</summary>
+        /// <summary>
+        /// For a test's own call: from now on purchases are paid (true) or fail unpaid (false).
+        /// </summary>
         public static void SetPaysForTest(bool pays) => s_pays = pays;
 
-        /// <summary>Forgets the test settings and what the account bought (a fresh store account).</summary>
+        /// <summary>
+        /// Forgets the test settings and what the account bought (a fresh store account).
+        /// </summary>
         public static void ResetForTest()
         {
             s_pays = false;
@@ -100,7 +108,9 @@ namespace UnityEngine.Purchasing
             s_answers.Clear();
         }
 
-        /// <summary>The product id a receipt payload was issued for by a paid purchase, or null.</summary>
+        /// <summary>
+        /// The product id a receipt payload was issued for by a paid purchase, or null.
+        /// </summary>
         public static string VerifyPayload(string payload)
         {
             lock (s_paidPayloads) return payload != null && s_paidPayloads.TryGetValue(payload, out string id) ? id : null;
@@ -143,7 +153,9 @@ namespace UnityEngine.Purchasing
             Later(() => { if (callback != null) callback(true); });
         }
 
-        /// <summary>Hands out the store's answers, one a frame.</summary>
+        /// <summary>
+        /// Hands out the store's answers, one a frame.
+        /// </summary>
         private sealed class StoreAnswers : MonoBehaviour
         {
             private void Update()

@@ -6,7 +6,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-    /// <summary>A call set up in the editor (here by the host): a method of a component, with an optional argument.</summary>
+    /// <summary>
+    /// A call set up in the editor (here by the host): a method of a component, with an optional argument.
+    /// </summary>
     [Serializable]
     public class PersistentCall
     {
@@ -20,7 +22,9 @@ namespace UnityEngine.Events
     {
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        /// <summary>The host's part of the scene file: a call to a method (by name) of target, as the editor sets up.</summary>
+        /// <summary>
+        /// The host's part of the scene file: a call to a method (by name) of target, as the editor sets up.
+        /// </summary>
         public void AddPersistentCall(Object target, string methodName, string argument = null) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
 
@@ -82,7 +86,9 @@ namespace UnityEngine.UI
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
 
-        /// <summary>The EventSystem's part: a press on an active, interactable button invokes onClick.</summary>
+        /// <summary>
+        /// The EventSystem's part: a press on an active, interactable button invokes onClick.
+        /// </summary>
         public bool Press()
         {
             if (!isActiveAndEnabled || !interactable) return false;

@@ -10,7 +10,9 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>Folder for saved data: the setting PLINKO_DATA_PATH, else a folder in the user's local data.</summary>
+        /// <summary>
+        /// Folder for saved data: the setting PLINKO_DATA_PATH, else a folder in the user's local data.
+        /// </summary>
         public static string persistentDataPath
         {
             get
@@ -26,12 +28,16 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
-        /// <summary>Set by the host or a test to go offline.</summary>
+        /// <summary>
+        /// Set by the host or a test to go offline.
+        /// </summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>The last URL the game asked the device to open (no browser here).</summary>
+        /// <summary>
+        /// The last URL the game asked the device to open (no browser here).
+        /// </summary>
         public static string lastOpenedURL { get; private set; }
 
         public static void OpenURL(string url)

@@ -34,7 +34,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Per-frame work of the stand-in's own engine components (Animator).</summary>
+        /// <summary>
+        /// Per-frame work of the stand-in's own engine components (Animator).
+        /// </summary>
         internal virtual void EngineUpdate() { }
 
         public bool isActiveAndEnabled => m_enabled && !m_destroyed && m_gameObject != null && m_gameObject.activeInHierarchy;

@@ -23,7 +23,9 @@ namespace UnityEngine
 
     public sealed class SpriteRenderer : Component { }
 
-    /// <summary>Plays silently: a clip "plays" for its length in game time.</summary>
+    /// <summary>
+    /// Plays silently: a clip "plays" for its length in game time.
+    /// </summary>
     public sealed class AudioSource : Behaviour
     {
         private float m_endTime = -1;

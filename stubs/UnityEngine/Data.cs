@@ -35,7 +35,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Forgets what is held in memory, so the file is read again (a new start of the app).</summary>
+        /// <summary>
+        /// Forgets what is held in memory, so the file is read again (a new start of the app).
+        /// </summary>
         public static void Reload() => s_values = null;
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
@@ -124,7 +126,9 @@ namespace UnityEngine
 
     public enum TextureFormat { RGB24 }
 
-    /// <summary>A blank texture: pixels are not kept (nothing renders here).</summary>
+    /// <summary>
+    /// A blank texture: pixels are not kept (nothing renders here).
+    /// </summary>
     public sealed class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
@@ -133,13 +137,17 @@ namespace UnityEngine
         public void Apply() { }
     }
 
-    /// <summary>A blank sprite.</summary>
+    /// <summary>
+    /// A blank sprite.
+    /// </summary>
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; internal set; }
     }
 
-    /// <summary>A silent clip with a length, so playing it takes time.</summary>
+    /// <summary>
+    /// A silent clip with a length, so playing it takes time.
+    /// </summary>
     public sealed class AudioClip : Object
     {
         public float length { get; internal set; } = 1f;
@@ -147,7 +155,9 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>The game's data folder: "Resources" beside the program, or the setting PLINKO_RESOURCES.</summary>
+        /// <summary>
+        /// The game's data folder: "Resources" beside the program, or the setting PLINKO_RESOURCES.
+        /// </summary>
         public static string Folder
         {
             get

@@ -22,17 +22,23 @@ namespace UnityEngine
         private static float s_fixedAccumulator;
         private static int s_fillDepth;
 
-        /// <summary>Exceptions thrown by game code inside messages and coroutines, as Unity logs them.</summary>
+        /// <summary>
+        /// Exceptions thrown by game code inside messages and coroutines, as Unity logs them.
+        /// </summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        /// <summary>While set, new GameObjects are prefabs: not live, no lifecycle.</summary>
+        /// <summary>
+        /// While set, new GameObjects are prefabs: not live, no lifecycle.
+        /// </summary>
         public static bool BuildingPrefab { get; set; }
 
         public static float FrameTime { get; set; } = 1f / 60f;
 
         internal static IEnumerable<GameObject> LiveObjects() => s_objects.Where(g => !g.m_destroyed).ToList();
 
-        /// <summary>Registers a prefab under a Resources path ("Prefabs/Screens/HomeMenu").</summary>
+        /// <summary>
+        /// Registers a prefab under a Resources path ("Prefabs/Screens/HomeMenu").
+        /// </summary>
         public static void RegisterPrefab(string path, GameObject prefab) => s_prefabs[path] = prefab;
 
         internal static GameObject FindPrefab(string path) => s_prefabs.TryGetValue(path, out GameObject go) ? go : null;
@@ -69,7 +75,9 @@ namespace UnityEngine
             foreach (Transform t in go.transform.m_children.ToList()) Gather(t.gameObject, all);
         }
 
-        /// <summary>Serialized Component fields that a scene would fill get a blank child carrying that component.</summary>
+        /// <summary>
+        /// Serialized Component fields that a scene would fill get a blank child carrying that component.
+        /// </summary>
         private static void FillSerializedFields(Component c)
         {
             if (!(c is MonoBehaviour) || s_fillDepth > 2 || c.GetType().Namespace?.StartsWith("UnityEngine") == true) return;
@@ -209,7 +217,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a message method (public or private) as Unity does; returns whether one was found.</summary>
+        /// <summary>
+        /// Calls a message method (public or private) as Unity does; returns whether one was found.
+        /// </summary>
         internal static bool Invoke(MonoBehaviour target, string name, params object[] args)
         {
             MethodInfo m = FindMethod(target.GetType(), name, args.Length);
@@ -233,7 +243,9 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        /// <summary>Sends a message to every live, active MonoBehaviour (application pause and quit).</summary>
+        /// <summary>
+        /// Sends a message to every live, active MonoBehaviour (application pause and quit).
+        /// </summary>
         public static void Broadcast(string name, params object[] args)
         {
             foreach (GameObject go in LiveObjects())
@@ -252,14 +264,18 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- frame loop
 
-        /// <summary>Runs frames of FrameTime until the given seconds of real time have passed.</summary>
+        /// <summary>
+        /// Runs frames of FrameTime until the given seconds of real time have passed.
+        /// </summary>
         public static void Advance(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
             for (int i = 0; i < frames; i++) Frame(FrameTime);
         }
 
-        /// <summary>Runs one frame of the player loop that lasts dt seconds of real time.</summary>
+        /// <summary>
+        /// Runs one frame of the player loop that lasts dt seconds of real time.
+        /// </summary>
         public static void Frame(float dt)
         {
             Time.BeginFrame(dt);
@@ -302,7 +318,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every live object and clears all engine state (for a fresh scene).</summary>
+        /// <summary>
+        /// Destroys every live object and clears all engine state (for a fresh scene).
+        /// </summary>
         public static void Reset()
         {
             foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null).ToList()) DestroyNow(go);

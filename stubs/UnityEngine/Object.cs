@@ -99,7 +99,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Unity's serialization rules, as the stand-in applies them to prefabs and data.</summary>
+    /// <summary>
+    /// Unity's serialization rules, as the stand-in applies them to prefabs and data.
+    /// </summary>
     internal static class Serialization
     {
         private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
@@ -131,7 +133,10 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
         }
 
-        /// <summary>Gives null serialized strings, lists, arrays and serializable classes their empty values, as Unity does.</summary>
+        /// <summary>
+        /// Gives null serialized strings, lists, arrays and serializable classes their empty values,
+        /// as Unity does.
+        /// </summary>
         public static void InitDefaults(object target, int depth = 0)
         {
             if (depth > 6) return;
@@ -164,7 +169,10 @@ namespace UnityEngine
             return root;
         }
 
-        /// <summary>An engine component keeps its settings (collider shape, trigger flag, body type...) as in a prefab file.</summary>
+        /// <summary>
+        /// An engine component keeps its settings (collider shape, trigger flag, body type...) as in
+        /// a prefab file.
+        /// </summary>
         private static void CopyEngineSettings(Component from, Component to, Dictionary<object, object> map)
         {
             if (from is Transform || from.GetType().Namespace?.StartsWith("UnityEngine") != true) return;

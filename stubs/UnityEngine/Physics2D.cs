@@ -15,7 +15,9 @@ namespace UnityEngine
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public float mass { get; set; } = 1f;
 
-        /// <summary>A force over one fixed step changes the velocity by force / mass * step.</summary>
+        /// <summary>
+        /// A force over one fixed step changes the velocity by force / mass * step.
+        /// </summary>
         public void AddForce(Vector2 force) => velocity += force * (Time.fixedDeltaTime / mass);
     }
 
@@ -24,7 +26,9 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
-        /// <summary>Radius of the shape's bounding circle in world units.</summary>
+        /// <summary>
+        /// Radius of the shape's bounding circle in world units.
+        /// </summary>
         internal virtual float WorldRadius
         {
             get { Vector3 s = transform.lossyScale; return 0.5f * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
@@ -77,7 +81,9 @@ namespace UnityEngine
     {
         public static bool autoSimulation { get; set; } = true;
 
-        /// <summary>The colliders whose bounding circles reach within radius of point.</summary>
+        /// <summary>
+        /// The colliders whose bounding circles reach within radius of point.
+        /// </summary>
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) =>
             Object.FindObjectsOfType<Collider2D>()
                 .Where(c => c.isActiveAndEnabled && (c.WorldCenter - point).magnitude <= radius + c.WorldRadius)

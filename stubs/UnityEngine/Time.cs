@@ -47,10 +47,14 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => s_mouseDown[button];
         public static bool GetMouseButtonUp(int button) => s_mouseUp[button];
 
-        /// <summary>The host's part: a key pressed during the next frame.</summary>
+        /// <summary>
+        /// The host's part: a key pressed during the next frame.
+        /// </summary>
         public static void PressKey(KeyCode key) => s_keysDown.Add(key);
 
-        /// <summary>The host's part: the pointer (mouse or touch) goes down, moves or goes up at a screen position.</summary>
+        /// <summary>
+        /// The host's part: the pointer (mouse or touch) goes down, moves or goes up at a screen position.
+        /// </summary>
         public static void SetPointer(Vector3 position, bool? down)
         {
             mousePosition = position;

@@ -99,7 +99,9 @@ namespace UnityEngine
 
     public sealed class RectTransformUtility
     {
-        /// <summary>The rect in screen space is its world rect: the stand-in's canvas is in screen pixels.</summary>
+        /// <summary>
+        /// The rect in screen space is its world rect: the stand-in's canvas is in screen pixels.
+        /// </summary>
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             if (rect == null || !rect.gameObject.activeInHierarchy) return false;

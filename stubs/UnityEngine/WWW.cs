@@ -27,7 +27,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends an ".example" host (with or without a scheme) to the local server stand-in.</summary>
+        /// <summary>
+        /// Sends an ".example" host (with or without a scheme) to the local server stand-in.
+        /// </summary>
         public static string Resolve(string url)
         {
             string rest = url;
@@ -63,7 +65,9 @@ namespace UnityEngine
             });
         }
 
-        /// <summary>The host's part on quit: waits until every request sent so far has its answer (or its timeout).</summary>
+        /// <summary>
+        /// The host's part on quit: waits until every request sent so far has its answer (or its timeout).
+        /// </summary>
         public static void WaitForRequestsInFlight() => SpinWait.SpinUntil(() => Volatile.Read(ref s_inFlight) == 0);
 
         public string url { get; }
