@@ -50,7 +50,6 @@ namespace UnityEngine
     {
         public float length { get; internal set; }
         public bool loop { get; internal set; }
-        public float normalizedTime { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -65,8 +64,6 @@ namespace UnityEngine
         private static Dictionary<string, StateData> s_states;
         private StateData m_data;
         private float m_time;
-
-        public float speed { get; set; } = 1f;
 
         private static StateData Data(string state)
         {
@@ -102,14 +99,13 @@ namespace UnityEngine
         {
             length = m_data?.length ?? 0f,
             loop = m_data?.loop ?? false,
-            normalizedTime = m_data == null || m_data.length <= 0 ? 1f : m_time / m_data.length,
         };
 
         internal override void EngineUpdate()
         {
             if (m_data == null || (m_time >= m_data.length && !m_data.loop)) return;
             float before = m_time;
-            m_time += Time.deltaTime * speed;
+            m_time += Time.deltaTime;
             FireEvents(before, Math.Min(m_time, m_data.length));
             if (m_data.loop && m_data.length > 0 && m_time >= m_data.length)
             {

@@ -118,11 +118,7 @@ namespace UnityEngine
         public string text { get; internal set; }
     }
 
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
     public enum TextureFormat { RGB24 }
 
@@ -131,8 +127,8 @@ namespace UnityEngine
     /// </summary>
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
     }
@@ -140,10 +136,7 @@ namespace UnityEngine
     /// <summary>
     /// A blank sprite.
     /// </summary>
-    public sealed class Sprite : Object
-    {
-        public Texture2D texture { get; internal set; }
-    }
+    public sealed class Sprite : Object { }
 
     /// <summary>
     /// A silent clip with a length, so playing it takes time.
@@ -190,7 +183,7 @@ namespace UnityEngine
                     if (File.Exists(candidate)) return new TextAsset { text = File.ReadAllText(candidate), name = name };
                 return null;
             }
-            if (type == typeof(Sprite)) return new Sprite { name = name, texture = new Texture2D(1, 1) { name = name } };
+            if (type == typeof(Sprite)) return new Sprite { name = name };
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1) { name = name };
             if (type == typeof(AudioClip)) return new AudioClip { name = name };
             return null;

@@ -16,7 +16,6 @@ namespace UnityEngine
         private readonly Transform m_transform;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject() : this("New Game Object") { }
 

@@ -185,7 +185,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name, false);
             copy.tag = source.tag;
-            copy.layer = source.layer;
             copy.m_activeSelf = source.m_activeSelf;
             map[source] = copy;
             pairs.Add((source, copy));

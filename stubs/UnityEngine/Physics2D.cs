@@ -59,22 +59,12 @@ namespace UnityEngine
 
     public sealed class PolygonCollider2D : Collider2D { }
 
-    public struct ContactPoint2D
-    {
-        public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-    }
+    public struct ContactPoint2D { }
 
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public class Physics2D
@@ -109,20 +99,8 @@ namespace UnityEngine
             // The moving body is put where it touches the other one before the messages go.
             if (ca != null && cb != null && ra != null && ra.bodyType == RigidbodyType2D.Dynamic) PutTouching(a, ca, b, cb);
             else if (ca != null && cb != null && rb != null && rb.bodyType == RigidbodyType2D.Dynamic) PutTouching(b, cb, a, ca);
-            Vector2 pa = a.transform.position, pb = b.transform.position;
-            Vector2 normal = (pa - pb).normalized;
-            Vector2 point = ca != null && cb != null ? pb + normal * cb.WorldRadius : (pa + pb) / 2;
-            Vector2 rel = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
-            a.SendMessage("OnCollisionEnter2D", new Collision2D
-            {
-                gameObject = b, collider = cb, otherCollider = ca, rigidbody = rb, relativeVelocity = rel,
-                contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = cb, otherCollider = ca } },
-            }, SendMessageOptions.DontRequireReceiver);
-            if (b) b.SendMessage("OnCollisionEnter2D", new Collision2D
-            {
-                gameObject = a, collider = ca, otherCollider = cb, rigidbody = ra, relativeVelocity = -rel,
-                contacts = new[] { new ContactPoint2D { point = point, normal = -normal, collider = ca, otherCollider = cb } },
-            }, SendMessageOptions.DontRequireReceiver);
+            a.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = b, contacts = new[] { new ContactPoint2D() } }, SendMessageOptions.DontRequireReceiver);
+            if (b) b.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = a, contacts = new[] { new ContactPoint2D() } }, SendMessageOptions.DontRequireReceiver);
         }
 
         private static void PutTouching(GameObject mover, Collider2D cm, GameObject other, Collider2D co)

@@ -44,7 +44,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Resolve(url));
             if (postData != null) request.Content = new ByteArrayContent(postData);
             if (headers != null)
@@ -70,7 +69,6 @@ namespace UnityEngine
         /// </summary>
         public static void WaitForRequestsInFlight() => SpinWait.SpinUntil(() => Volatile.Read(ref s_inFlight) == 0);
 
-        public string url { get; }
         public bool isDone => m_done;
         public string error => m_done ? m_error : null;
         public byte[] bytes => m_done ? m_bytes : Array.Empty<byte>();
