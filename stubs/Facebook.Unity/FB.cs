@@ -10,7 +10,7 @@ namespace Facebook.Unity
     public delegate void InitDelegate();
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET, POST }
 
     public interface IResult
     {
@@ -40,12 +40,15 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             IsInitialized = true;
-            onInitComplete?.Invoke();
+            if (onInitComplete != null) onInitComplete();
         }
 
         public static void ActivateApp() { }
 
-        /// <summary>For a test's own call only: a new account, logged in (or out), and whether the player turns the login dialog down.</summary>
+        /// <summary>
+        /// For a test's own call only: a new account, logged in (or out), and whether the player turns
+        /// the login dialog down.
+        /// </summary>
         public static void SetLoggedInForTest(bool loggedIn, bool refusesLogin = false)
         {
             s_score = null;
@@ -60,21 +63,23 @@ namespace Facebook.Unity
         private static void Login(FacebookDelegate<ILoginResult> callback)
         {
             IsLoggedIn |= !s_refusesLogin;
-            callback?.Invoke(IsLoggedIn ? new Result() : new Result { Cancelled = true });
+            if (callback != null) callback(IsLoggedIn ? new Result() : new Result { Cancelled = true });
         }
 
-        /// <summary>"me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].</summary>
+        /// <summary>
+        /// "me/scores": GET gives {"data":[{"score":n}]} (empty before a post), POST keeps formData["score"].
+        /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
         {
             if (!IsLoggedIn)
             {
-                callback?.Invoke(new Result { Error = "Not logged in" });
+                if (callback != null) callback(new Result { Error = "Not logged in" });
                 return;
             }
             if (method == HttpMethod.POST && formData != null && formData.TryGetValue("score", out string score)) s_score = int.Parse(score);
             var data = new List<object>();
             if (s_score.HasValue) data.Add(new { score = s_score.Value });
-            callback?.Invoke(new Result { RawResult = JsonConvert.SerializeObject(new { data }) });
+            if (callback != null) callback(new Result { RawResult = JsonConvert.SerializeObject(new { data }) });
         }
     }
 }

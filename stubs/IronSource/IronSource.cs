@@ -29,13 +29,11 @@ public static class IronSourceAdUnits
     public static string BANNER = "banner";
 }
 
-public enum IronSourceBannerPosition { TOP = 1, BOTTOM = 2 }
+public enum IronSourceBannerPosition { TOP, BOTTOM }
 
 public class IronSourceBannerSize
 {
-    public static IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
-    public string Description { get; }
-    public IronSourceBannerSize(string description) { Description = description; }
+    public static IronSourceBannerSize BANNER = new IronSourceBannerSize();
 }
 
 public class IronSourceError
@@ -47,18 +45,7 @@ public class IronSourceError
     public string getDescription() => m_description;
 }
 
-public class IronSourcePlacement
-{
-    public string placementName { get; }
-    public string rewardName { get; }
-    public int rewardAmount { get; }
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
-}
+public class IronSourcePlacement { }
 
 public class IronSource : IronSourceIAgent
 {
@@ -68,21 +55,30 @@ public class IronSource : IronSourceIAgent
 
     public static IronSourceIAgent Agent => s_agent ??= new IronSource();
 
-    /// <summary>The stand-in agent, for a test's own calls.</summary>
+    /// <summary>
+    /// The stand-in agent, for a test's own calls.
+    /// </summary>
     public static IronSource TestAgent => (IronSource)Agent;
 
-    /// <summary>For a test's own call: whether an interstitial (and banner) fill is available from now on.</summary>
+    /// <summary>
+    /// For a test's own call: whether an interstitial (and banner) fill is available from now on.
+    /// </summary>
     public void SetInterstitialFillForTest(bool fill) { m_interstitialFill = fill; m_bannerFill = fill; }
 
-    /// <summary>For a test's own call: whether a rewarded video is ready; completes says whether the player watches it to the end.</summary>
+    /// <summary>
+    /// For a test's own call: whether a rewarded video is ready; completes says whether the player
+    /// watches it to the end.
+    /// </summary>
     public void SetRewardedVideoReadyForTest(bool ready, bool completes = true)
     {
         m_videoReady = ready;
         m_videoCompletes = completes;
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(ready));
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(ready); });
     }
 
-    /// <summary>Forgets all test settings (a fresh device).</summary>
+    /// <summary>
+    /// Forgets all test settings (a fresh device).
+    /// </summary>
     public static void ResetForTest() => s_agent = null;
 
     public void init(string appKey, params string[] adUnits) { }
@@ -93,9 +89,9 @@ public class IronSource : IronSourceIAgent
         if (m_interstitialFill)
         {
             m_interstitialReady = true;
-            IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdReadyEvent?.Invoke());
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdReadyEvent != null) IronSourceEvents.onInterstitialAdReadyEvent(); });
         }
-        else IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdLoadFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No Fill")));
+        else IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdLoadFailedEvent != null) IronSourceEvents.onInterstitialAdLoadFailedEvent(new IronSourceError(NO_FILL, "No Fill")); });
     }
 
     public bool isInterstitialReady() => m_interstitialReady;
@@ -105,13 +101,13 @@ public class IronSource : IronSourceIAgent
     {
         if (!m_interstitialReady)
         {
-            IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdShowFailedEvent != null) IronSourceEvents.onInterstitialAdShowFailedEvent(new IronSourceError(NO_FILL, "No ads to show")); });
             return;
         }
         m_interstitialReady = false;
-        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdOpenedEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdShowSucceededEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onInterstitialAdClosedEvent?.Invoke());
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdOpenedEvent != null) IronSourceEvents.onInterstitialAdOpenedEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdShowSucceededEvent != null) IronSourceEvents.onInterstitialAdShowSucceededEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdClosedEvent != null) IronSourceEvents.onInterstitialAdClosedEvent(); });
     }
 
     public bool isRewardedVideoAvailable() => m_videoReady;
@@ -121,32 +117,34 @@ public class IronSource : IronSourceIAgent
     {
         if (!m_videoReady)
         {
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdShowFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No ads to show")));
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdShowFailedEvent != null) IronSourceEvents.onRewardedVideoAdShowFailedEvent(new IronSourceError(NO_FILL, "No ads to show")); });
             return;
         }
         bool completes = m_videoCompletes;
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(false));
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdStartedEvent?.Invoke());
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdOpenedEvent != null) IronSourceEvents.onRewardedVideoAdOpenedEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(false); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdStartedEvent != null) IronSourceEvents.onRewardedVideoAdStartedEvent(); });
         if (completes)
         {
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdEndedEvent?.Invoke());
-            IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement(placementName, "Virtual Item", 1)));
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdEndedEvent != null) IronSourceEvents.onRewardedVideoAdEndedEvent(); });
+            IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdRewardedEvent != null) IronSourceEvents.onRewardedVideoAdRewardedEvent(new IronSourcePlacement()); });
         }
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke());
-        IronSourceEvents.Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(m_videoReady)); // the next one is loaded
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAdClosedEvent != null) IronSourceEvents.onRewardedVideoAdClosedEvent(); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onRewardedVideoAvailabilityChangedEvent != null) IronSourceEvents.onRewardedVideoAvailabilityChangedEvent(m_videoReady); }); // the next one is loaded
     }
 
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
     {
-        if (m_bannerFill) IronSourceEvents.Raise(() => IronSourceEvents.onBannerAdLoadedEvent?.Invoke());
-        else IronSourceEvents.Raise(() => IronSourceEvents.onBannerAdLoadFailedEvent?.Invoke(new IronSourceError(NO_FILL, "No Fill")));
+        if (m_bannerFill) IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadedEvent != null) IronSourceEvents.onBannerAdLoadedEvent(); });
+        else IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadFailedEvent != null) IronSourceEvents.onBannerAdLoadFailedEvent(new IronSourceError(NO_FILL, "No Fill")); });
     }
 
     public void destroyBanner() { }
 }
 
-/// <summary>The SDK's event holder: the game adds it to an object, and it raises queued events one a frame.</summary>
+/// <summary>
+/// The SDK's event holder: the game adds it to an object, and it raises queued events one a frame.
+/// </summary>
 public class IronSourceEvents : MonoBehaviour
 {
     private static readonly Queue<Action> s_queue = new Queue<Action>();

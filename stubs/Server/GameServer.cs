@@ -21,17 +21,20 @@ using UnityEngine.Purchasing;
 
 namespace GameServerStandIn
 {
-    /// <summary>One request as a route sees it; Player is the caller's player document, or null.</summary>
+    /// <summary>
+    /// One request as a route sees it; Player is the caller's player document, or null.
+    /// </summary>
     public sealed class Call
     {
-        public string Method, Path;
         public NameValueCollection Query;
         public JObject Body;
         public JObject Player;
         public string PlayerId => (string)Player?["objectID"];
     }
 
-    /// <summary>Thrown by a route to answer with an error status.</summary>
+    /// <summary>
+    /// Thrown by a route to answer with an error status.
+    /// </summary>
     public sealed class ServerError : Exception
     {
         public readonly int Code;
@@ -48,8 +51,10 @@ namespace GameServerStandIn
         public Store Store { get; }
         public string Url { get; }
 
-        /// <summary>Starts on 127.0.0.1:port. dataFolder defaults to ServerData beside the program; without a
-        /// storeFolder what is posted is kept in memory only.</summary>
+        /// <summary>
+        /// Starts on 127.0.0.1:port. dataFolder defaults to ServerData beside the program; without a
+        /// storeFolder what is posted is kept in memory only.
+        /// </summary>
         public GameServer(int port, string dataFolder = null, string storeFolder = null)
         {
             m_dataFolder = dataFolder ?? Path.Combine(AppContext.BaseDirectory, "ServerData");
@@ -71,7 +76,9 @@ namespace GameServerStandIn
             Task.Run(Listen);
         }
 
-        /// <summary>Starts a server for a base URL on this machine if its port is free; else null.</summary>
+        /// <summary>
+        /// Starts a server for a base URL on this machine if its port is free; else null.
+        /// </summary>
         public static GameServer StartIfFree(string url, string storeFolder = null)
         {
             var uri = new Uri(url);
@@ -93,10 +100,14 @@ namespace GameServerStandIn
             return port;
         }
 
-        /// <summary>Adds an endpoint. With auth, the call needs the X-Auth-Token of a player.</summary>
+        /// <summary>
+        /// Adds an endpoint. With auth, the call needs the X-Auth-Token of a player.
+        /// </summary>
         public void Map(string method, string path, Func<Call, object> handler, bool auth = true) => m_routes[method + " " + path] = (handler, auth);
 
-        /// <summary>An answer in the client's shape: hits (in order), helpers, and anything else.</summary>
+        /// <summary>
+        /// An answer in the client's shape: hits (in order), helpers, and anything else.
+        /// </summary>
         public static JObject Answer(IEnumerable<JObject> hits, IEnumerable<JObject> helpers = null) =>
             new JObject { ["hits"] = new JArray(hits), ["helpers"] = new JArray(helpers ?? new JObject[0]) };
 
@@ -114,7 +125,7 @@ namespace GameServerStandIn
             Map("POST", "/users", call =>
             {
                 string id = "p-" + Guid.NewGuid().ToString("N").Substring(0, 12), token = Guid.NewGuid().ToString("N");
-                var player = new JObject { ["type"] = "player", ["objectID"] = id, ["country_code"] = call.Body["country_code"], ["created"] = Now, ["updated"] = Now };
+                var player = new JObject { ["type"] = "player", ["objectID"] = id, ["country_code"] = call.Body["country_code"], ["updated"] = Now };
                 Store.Put("players", id, player);
                 Store.Put("tokens", token, new JObject { ["player"] = id });
                 JObject answer = Answer(new[] { player });
@@ -144,7 +155,10 @@ namespace GameServerStandIn
             });
         }
 
-        /// <summary>A board per code ("default" without codes): the caller's best score (hit 0) and the others' (helpers).</summary>
+        /// <summary>
+        /// A board per code ("default" without codes): the caller's best score (hit 0) and the
+        /// others' (helpers).
+        /// </summary>
         private void MapLeaderboards()
         {
             Func<Call, string[], JObject> board = (call, codes) =>
@@ -173,7 +187,9 @@ namespace GameServerStandIn
 
         private JObject[] Catalogue(string key) => JObject.Parse(File.ReadAllText(DataFile("/economy.json")))[key].ToObject<JObject[]>();
 
-        /// <summary>The player's "bank" or "inventory" (balances by code); a new bank holds the new-player balances.</summary>
+        /// <summary>
+        /// The player's "bank" or "inventory" (balances by code); a new bank holds the new-player balances.
+        /// </summary>
         private JObject Holding(Call call, string kind)
         {
             JObject doc = Store.Get(kind, call.PlayerId);
@@ -241,7 +257,9 @@ namespace GameServerStandIn
             });
         }
 
-        /// <summary>Each player's saved game: a document per storage key, and the legacy blob.</summary>
+        /// <summary>
+        /// Each player's saved game: a document per storage key, and the legacy blob.
+        /// </summary>
         private void MapStorage()
         {
             Func<Call, string, JObject> find = (call, key) =>
@@ -288,7 +306,7 @@ namespace GameServerStandIn
                 lock (m_lock)
                 {
                     if (m_routes.TryGetValue(request.HttpMethod + " " + path, out var route))
-                        body = Encoding.UTF8.GetBytes(route.handler(NewCall(request, path, route.auth)).ToString());
+                        body = Encoding.UTF8.GetBytes(route.handler(NewCall(request, route.auth)).ToString());
                     else if (request.HttpMethod == "GET" && path.Split('/')[1].EndsWith(".example", StringComparison.Ordinal))
                     {
                         body = File.ReadAllBytes(DataFile(path) ?? throw new ServerError(404, "no such file"));
@@ -302,7 +320,7 @@ namespace GameServerStandIn
             }
             catch (Exception e)
             {
-                status = e is ServerError se ? se.Code : 500;
+                status = e is ServerError ? ((ServerError)e).Code : 500;
                 body = Encoding.UTF8.GetBytes(new JObject { ["code"] = status, ["status"] = e.Message }.ToString());
             }
             try
@@ -316,14 +334,12 @@ namespace GameServerStandIn
             catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException) { }
         }
 
-        private Call NewCall(HttpListenerRequest request, string path, bool auth)
+        private Call NewCall(HttpListenerRequest request, bool auth)
         {
             string text;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
             var call = new Call
             {
-                Method = request.HttpMethod,
-                Path = path,
                 Query = HttpUtility.ParseQueryString(request.Url.Query),
                 Body = text.Trim().Length > 0 ? JObject.Parse(text) : new JObject()
             };
@@ -333,15 +349,19 @@ namespace GameServerStandIn
             return call;
         }
 
-        /// <summary>The file of the data folder at the path, or null; never outside the folder.</summary>
+        /// <summary>
+        /// The file of the data folder at the path, or null; never outside the folder.
+        /// </summary>
         private string DataFile(string path)
         {
             string root = Path.GetFullPath(m_dataFolder), file = Path.GetFullPath(Path.Combine(root, path.TrimStart('/')));
             return file.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.Ordinal) && (File.Exists(file) || Directory.Exists(file)) ? file : null;
         }
 
-        /// <summary>The document at data/&lt;path&gt;.json, or each document in data/&lt;path&gt;/ by file name. A document's
-        /// objectID defaults to its file name and its "updated" to the file's time.</summary>
+        /// <summary>
+        /// The document at data/&lt;path&gt;.json, or each document in data/&lt;path&gt;/ by file name.
+        /// A document's objectID defaults to its file name and its "updated" to the file's time.
+        /// </summary>
         private IEnumerable<JObject> Documents(string path)
         {
             string file = DataFile(path + ".json"), folder = DataFile(path);
@@ -358,7 +378,9 @@ namespace GameServerStandIn
         }
     }
 
-    /// <summary>What the server keeps: documents by collection and id, in memory, and in a folder when given one.</summary>
+    /// <summary>
+    /// What the server keeps: documents by collection and id, in memory, and in a folder when given one.
+    /// </summary>
     public sealed class Store
     {
         private readonly Dictionary<string, Dictionary<string, JObject>> m_collections = new Dictionary<string, Dictionary<string, JObject>>();

@@ -4,13 +4,15 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+    public enum RuntimePlatform { IPhonePlayer, Android, LinuxPlayer }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum ScreenOrientation { Portrait }
 
     public static class Application
     {
-        /// <summary>Folder for saved data: the setting PLINKO_DATA_PATH, else a folder in the user's local data.</summary>
+        /// <summary>
+        /// Folder for saved data: the setting PLINKO_DATA_PATH, else a folder in the user's local data.
+        /// </summary>
         public static string persistentDataPath
         {
             get
@@ -26,13 +28,16 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
-        /// <summary>Set by the host or a test to go offline.</summary>
+        /// <summary>
+        /// Set by the host or a test to go offline.
+        /// </summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static int targetFrameRate { get; set; } = -1;
-        public static string version => "1.3.1";
 
-        /// <summary>The last URL the game asked the device to open (no browser here).</summary>
+        /// <summary>
+        /// The last URL the game asked the device to open (no browser here).
+        /// </summary>
         public static string lastOpenedURL { get; private set; }
 
         public static void OpenURL(string url)
@@ -67,7 +72,5 @@ namespace UnityEngine
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 }

@@ -35,19 +35,20 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Forgets what is held in memory, so the file is read again (a new start of the app).</summary>
+        /// <summary>
+        /// Forgets what is held in memory, so the file is read again (a new start of the app).
+        /// </summary>
         public static void Reload() => s_values = null;
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void SetInt(string key, int value) => Values[key] = value;
-        public static void SetFloat(string key, float value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int ? (int)v : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float ? (float)v : defaultValue;
         public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string ? (string)v : defaultValue;
 
         public static void Save()
         {
@@ -110,48 +111,36 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            var so = (T)Activator.CreateInstance(typeof(T), true);
-            Serialization.InitDefaults(so);
-            return so;
-        }
-    }
+    public class ScriptableObject : Object { }
 
     public class TextAsset : Object
     {
         public string text { get; internal set; }
     }
 
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 }
 
-    /// <summary>A blank texture: pixels are not kept (nothing renders here).</summary>
+    /// <summary>
+    /// A blank texture: pixels are not kept (nothing renders here).
+    /// </summary>
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
     }
 
-    /// <summary>A blank sprite.</summary>
-    public sealed class Sprite : Object
-    {
-        public Texture2D texture { get; internal set; }
+    /// <summary>
+    /// A blank sprite.
+    /// </summary>
+    public sealed class Sprite : Object { }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture?.name ?? "" };
-    }
-
-    /// <summary>A silent clip with a length, so playing it takes time.</summary>
+    /// <summary>
+    /// A silent clip with a length, so playing it takes time.
+    /// </summary>
     public sealed class AudioClip : Object
     {
         public float length { get; internal set; } = 1f;
@@ -159,13 +148,19 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>The game's data folder: "Resources" beside the program, or the setting PLINKO_RESOURCES.</summary>
-        public static string Folder =>
-            Environment.GetEnvironmentVariable("PLINKO_RESOURCES") is string s && s.Length > 0 ? s : Path.Combine(AppContext.BaseDirectory, "Resources");
+        /// <summary>
+        /// The game's data folder: "Resources" beside the program, or the setting PLINKO_RESOURCES.
+        /// </summary>
+        public static string Folder
+        {
+            get
+            {
+                string folder = Environment.GetEnvironmentVariable("PLINKO_RESOURCES");
+                return string.IsNullOrEmpty(folder) ? Path.Combine(AppContext.BaseDirectory, "Resources") : folder;
+            }
+        }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {
@@ -188,7 +183,7 @@ namespace UnityEngine
                     if (File.Exists(candidate)) return new TextAsset { text = File.ReadAllText(candidate), name = name };
                 return null;
             }
-            if (type == typeof(Sprite)) return new Sprite { name = name, texture = new Texture2D(1, 1) { name = name } };
+            if (type == typeof(Sprite)) return new Sprite { name = name };
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1) { name = name };
             if (type == typeof(AudioClip)) return new AudioClip { name = name };
             return null;

@@ -22,23 +22,26 @@ namespace UnityEngine
         private static float s_fixedAccumulator;
         private static int s_fillDepth;
 
-        /// <summary>Exceptions thrown by game code inside messages and coroutines, as Unity logs them.</summary>
+        /// <summary>
+        /// Exceptions thrown by game code inside messages and coroutines, as Unity logs them.
+        /// </summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        /// <summary>While set, new GameObjects are prefabs: not live, no lifecycle.</summary>
+        /// <summary>
+        /// While set, new GameObjects are prefabs: not live, no lifecycle.
+        /// </summary>
         public static bool BuildingPrefab { get; set; }
 
         public static float FrameTime { get; set; } = 1f / 60f;
 
         internal static IEnumerable<GameObject> LiveObjects() => s_objects.Where(g => !g.m_destroyed).ToList();
 
-        /// <summary>Registers a prefab under a Resources path ("Prefabs/Screens/HomeMenu").</summary>
+        /// <summary>
+        /// Registers a prefab under a Resources path ("Prefabs/Screens/HomeMenu").
+        /// </summary>
         public static void RegisterPrefab(string path, GameObject prefab) => s_prefabs[path] = prefab;
 
         internal static GameObject FindPrefab(string path) => s_prefabs.TryGetValue(path, out GameObject go) ? go : null;
-
-        /// <summary>Makes a new prefab root (not live); its children are built while BuildingPrefab is set.</summary>
-        public static GameObject NewPrefab(string name) => new GameObject(name, false);
 
         // ---------------------------------------------------------------- lifecycle
 
@@ -72,7 +75,9 @@ namespace UnityEngine
             foreach (Transform t in go.transform.m_children.ToList()) Gather(t.gameObject, all);
         }
 
-        /// <summary>Serialized Component fields that a scene would fill get a blank child carrying that component.</summary>
+        /// <summary>
+        /// Serialized Component fields that a scene would fill get a blank child carrying that component.
+        /// </summary>
         private static void FillSerializedFields(Component c)
         {
             if (!(c is MonoBehaviour) || s_fillDepth > 2 || c.GetType().Namespace?.StartsWith("UnityEngine") == true) return;
@@ -95,7 +100,8 @@ namespace UnityEngine
 
         private static void Activate(Component c)
         {
-            if (c.m_destroyed || !(c is MonoBehaviour mb)) return;
+            if (c.m_destroyed || !(c is MonoBehaviour)) return;
+            var mb = (MonoBehaviour)c;
             if (!c.m_awoken)
             {
                 c.m_awoken = true;
@@ -112,7 +118,8 @@ namespace UnityEngine
 
         private static void Deactivate(Component c, bool stopCoroutines)
         {
-            if (!(c is MonoBehaviour mb)) return;
+            if (!(c is MonoBehaviour)) return;
+            var mb = (MonoBehaviour)c;
             if (stopCoroutines) StopAllCoroutines(mb);
             if (c.m_enabledCalled)
             {
@@ -160,18 +167,19 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj.m_destroyed) return;
-            if (obj is GameObject go)
+            if (obj is GameObject)
             {
+                var go = (GameObject)obj;
                 var all = new List<GameObject>();
                 Gather(go, all);
                 bool wasActive = go.activeInHierarchy;
                 foreach (GameObject g in all)
                     foreach (Component c in g.m_components.ToList())
-                        if (wasActive) Deactivate(c, true); else if (c is MonoBehaviour mb) StopAllCoroutines(mb);
+                        if (wasActive) Deactivate(c, true); else if (c is MonoBehaviour) StopAllCoroutines((MonoBehaviour)c);
                 foreach (GameObject g in all)
                     foreach (Component c in g.m_components.ToList())
                     {
-                        if (c.m_awoken && c is MonoBehaviour mb) Invoke(mb, "OnDestroy");
+                        if (c.m_awoken && c is MonoBehaviour) Invoke((MonoBehaviour)c, "OnDestroy");
                         c.m_destroyed = true;
                     }
                 go.transform.m_parent?.m_children.Remove(go.transform);
@@ -182,11 +190,12 @@ namespace UnityEngine
                     s_objects.Remove(g);
                 }
             }
-            else if (obj is Component c)
+            else if (obj is Component)
             {
+                var c = (Component)obj;
                 if (c is Transform) { DestroyNow(c.gameObject); return; }
                 Deactivate(c, true);
-                if (c.m_awoken && c is MonoBehaviour mb) Invoke(mb, "OnDestroy");
+                if (c.m_awoken && c is MonoBehaviour) Invoke((MonoBehaviour)c, "OnDestroy");
                 c.m_destroyed = true;
                 c.gameObject?.m_components.Remove(c);
             }
@@ -208,7 +217,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a message method (public or private) as Unity does; returns whether one was found.</summary>
+        /// <summary>
+        /// Calls a message method (public or private) as Unity does; returns whether one was found.
+        /// </summary>
         internal static bool Invoke(MonoBehaviour target, string name, params object[] args)
         {
             MethodInfo m = FindMethod(target.GetType(), name, args.Length);
@@ -216,11 +227,11 @@ namespace UnityEngine
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
             for (int i = 0; i < args.Length; i++)
-                if (ps[i].ParameterType.IsEnum && args[i] is string name2) args[i] = Enum.Parse(ps[i].ParameterType, name2);
+                if (ps[i].ParameterType.IsEnum && args[i] is string) args[i] = Enum.Parse(ps[i].ParameterType, (string)args[i]);
             try
             {
                 object result = m.Invoke(target, args);
-                if (result is IEnumerator routine && target.gameObject.activeInHierarchy) StartCoroutine(target, routine);
+                if (result is IEnumerator && target.gameObject.activeInHierarchy) StartCoroutine(target, (IEnumerator)result);
             }
             catch (TargetInvocationException e) { LogException(e.InnerException ?? e); }
             return true;
@@ -232,13 +243,15 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        /// <summary>Sends a message to every live, active MonoBehaviour (application pause and quit).</summary>
+        /// <summary>
+        /// Sends a message to every live, active MonoBehaviour (application pause and quit).
+        /// </summary>
         public static void Broadcast(string name, params object[] args)
         {
             foreach (GameObject go in LiveObjects())
                 if (go.activeInHierarchy)
                     foreach (Component c in go.m_components.ToList())
-                        if (c is MonoBehaviour mb && !c.m_destroyed) Invoke(mb, name, args);
+                        if (c is MonoBehaviour && !c.m_destroyed) Invoke((MonoBehaviour)c, name, args);
         }
 
         public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
@@ -251,23 +264,27 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- frame loop
 
-        /// <summary>Runs frames of FrameTime until the given seconds of real time have passed.</summary>
+        /// <summary>
+        /// Runs frames of FrameTime until the given seconds of real time have passed.
+        /// </summary>
         public static void Advance(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
             for (int i = 0; i < frames; i++) Frame(FrameTime);
         }
 
-        /// <summary>Runs one frame of the player loop that lasts dt seconds of real time.</summary>
+        /// <summary>
+        /// Runs one frame of the player loop that lasts dt seconds of real time.
+        /// </summary>
         public static void Frame(float dt)
         {
             Time.BeginFrame(dt);
             foreach (Component c in s_pendingStart.ToList())
             {
                 s_pendingStart.Remove(c);
-                if (c.m_destroyed || c.m_started || !(c is MonoBehaviour mb) || !mb.isActiveAndEnabled) continue;
+                if (c.m_destroyed || c.m_started || !(c is MonoBehaviour) || !((MonoBehaviour)c).isActiveAndEnabled) continue;
                 c.m_started = true;
-                Invoke(mb, "Start");
+                Invoke((MonoBehaviour)c, "Start");
             }
             s_fixedAccumulator += Time.deltaTime;
             while (s_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
@@ -295,13 +312,15 @@ namespace UnityEngine
                 foreach (Component c in go.m_components.ToList())
                 {
                     if (c.m_destroyed || !c.m_started && c is MonoBehaviour) continue;
-                    if (c is MonoBehaviour mb) { if (mb.m_enabled) Invoke(mb, message); }
-                    else if (message == "Update" && c is Behaviour b && b.m_enabled) b.EngineUpdate();
+                    if (c is MonoBehaviour) { if (((MonoBehaviour)c).m_enabled) Invoke((MonoBehaviour)c, message); }
+                    else if (message == "Update" && c is Behaviour && ((Behaviour)c).m_enabled) ((Behaviour)c).EngineUpdate();
                 }
             }
         }
 
-        /// <summary>Destroys every live object and clears all engine state (for a fresh scene).</summary>
+        /// <summary>
+        /// Destroys every live object and clears all engine state (for a fresh scene).
+        /// </summary>
         public static void Reset()
         {
             foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
@@ -349,7 +368,7 @@ namespace UnityEngine
         {
             co.m_done = true;
             s_coroutines.Remove(co);
-            if (co.m_waitingFor is Coroutine child) Stop(child);
+            if (co.m_waitingFor is Coroutine) Stop((Coroutine)co.m_waitingFor);
         }
 
         private static void Step(Coroutine co)
@@ -366,8 +385,8 @@ namespace UnityEngine
             }
             object y = co.m_routine.Current;
             co.m_frame = Time.frameCount;
-            if (y is IEnumerator nested) y = StartCoroutine(co.m_owner, nested);
-            if (y is WaitForSeconds w) co.m_resumeAt = Time.time + w.m_seconds;
+            if (y is IEnumerator) y = StartCoroutine(co.m_owner, (IEnumerator)y);
+            if (y is WaitForSeconds) co.m_resumeAt = Time.time + ((WaitForSeconds)y).m_seconds;
             co.m_waitingFor = y;
         }
 
@@ -382,8 +401,8 @@ namespace UnityEngine
                 if (w is WaitForEndOfFrame) ready = endOfFrame;
                 else if (endOfFrame) ready = false;
                 else if (w is WaitForSeconds) ready = Time.time >= co.m_resumeAt;
-                else if (w is Coroutine child) ready = child.m_done;
-                else if (w is CustomYieldInstruction cy) ready = !cy.keepWaiting;
+                else if (w is Coroutine) ready = ((Coroutine)w).m_done;
+                else if (w is CustomYieldInstruction) ready = !((CustomYieldInstruction)w).keepWaiting;
                 else ready = Time.frameCount > co.m_frame;
                 if (ready) Step(co);
             }
@@ -438,12 +457,5 @@ namespace UnityEngine
         private readonly Func<bool> m_predicate;
         public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
         public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         private readonly Transform m_transform;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject() : this("New Game Object") { }
 
@@ -36,7 +35,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public bool activeSelf => m_activeSelf;
         public bool isLive => m_live && !m_destroyed;
 
@@ -57,8 +55,6 @@ namespace UnityEngine
             m_activeSelf = value;
             Engine.ActiveChanged(this, before);
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -109,13 +105,11 @@ namespace UnityEngine
         {
             bool received = false;
             foreach (Component c in m_components.ToList())
-                if (c is MonoBehaviour mb && !c.m_destroyed)
-                    received |= Engine.Invoke(mb, methodName, value == null ? Array.Empty<object>() : new[] { value });
+                if (c is MonoBehaviour && !c.m_destroyed)
+                    received |= Engine.Invoke((MonoBehaviour)c, methodName, value == null ? Array.Empty<object>() : new[] { value });
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
         }
-
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public static GameObject Find(string name)
         {
@@ -135,7 +129,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 }

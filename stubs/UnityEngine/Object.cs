@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override int GetHashCode() => m_id;
-        public override bool Equals(object other) => other is Object o ? this == o : other == null && !IsAlive(this);
+        public override bool Equals(object other) => other is Object ? this == (Object)other : other == null && !IsAlive(this);
 
         private static bool IsAlive(Object o) => (object)o != null && !o.m_destroyed;
 
@@ -44,8 +44,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) Engine.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -57,7 +55,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.m_components)
-                    if (type.IsInstanceOfType(c) && !c.m_destroyed && (!(c is Behaviour b) || b.enabled)) return c;
+                    if (type.IsInstanceOfType(c) && !c.m_destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled)) return c;
             }
             return null;
         }
@@ -75,35 +73,35 @@ namespace UnityEngine
             return copy;
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            Instantiate(original, parent, false, (go) => { go.transform.position = position; go.transform.rotation = rotation; });
-
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             Instantiate(original, parent, worldPositionStays, null);
 
         private static T Instantiate<T>(T original, Transform parent, bool worldPositionStays, Action<GameObject> place) where T : Object
         {
             if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is ScriptableObject so)
+            if (original is ScriptableObject)
             {
+                var so = (ScriptableObject)(Object)original;
                 var copySo = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
                 Serialization.CopyFields(so, copySo, new Dictionary<object, object>());
                 copySo.name = so.name + "(Clone)";
                 return (T)(Object)copySo;
             }
-            GameObject source = original is Component comp ? comp.gameObject : original as GameObject;
+            GameObject source = original is Component ? ((Component)(Object)original).gameObject : original as GameObject;
             if (source == null) throw new ArgumentException("Cannot instantiate " + original.GetType().Name);
             var map = new Dictionary<object, object>();
             GameObject copy = Serialization.CloneHierarchy(source, map);
             copy.name = source.name + "(Clone)";
             if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
-            place?.Invoke(copy);
+            if (place != null) place(copy);
             Engine.MakeLive(copy);
             return original is GameObject ? (T)(Object)copy : (T)map[original];
         }
     }
 
-    /// <summary>Unity's serialization rules, as the stand-in applies them to prefabs and data.</summary>
+    /// <summary>
+    /// Unity's serialization rules, as the stand-in applies them to prefabs and data.
+    /// </summary>
     internal static class Serialization
     {
         private static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
@@ -135,7 +133,10 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
         }
 
-        /// <summary>Gives null serialized strings, lists, arrays and serializable classes their empty values, as Unity does.</summary>
+        /// <summary>
+        /// Gives null serialized strings, lists, arrays and serializable classes their empty values,
+        /// as Unity does.
+        /// </summary>
         public static void InitDefaults(object target, int depth = 0)
         {
             if (depth > 6) return;
@@ -168,7 +169,10 @@ namespace UnityEngine
             return root;
         }
 
-        /// <summary>An engine component keeps its settings (collider shape, trigger flag, body type...) as in a prefab file.</summary>
+        /// <summary>
+        /// An engine component keeps its settings (collider shape, trigger flag, body type...) as in
+        /// a prefab file.
+        /// </summary>
         private static void CopyEngineSettings(Component from, Component to, Dictionary<object, object> map)
         {
             if (from is Transform || from.GetType().Namespace?.StartsWith("UnityEngine") != true) return;
@@ -181,7 +185,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name, false);
             copy.tag = source.tag;
-            copy.layer = source.layer;
             copy.m_activeSelf = source.m_activeSelf;
             map[source] = copy;
             pairs.Add((source, copy));
@@ -191,14 +194,18 @@ namespace UnityEngine
             ct.m_localPosition = st.m_localPosition;
             ct.m_localRotation = st.m_localRotation;
             ct.m_localScale = st.m_localScale;
-            if (st is RectTransform sr && ct is RectTransform cr) { cr.sizeDelta = sr.sizeDelta; cr.anchoredPosition = sr.anchoredPosition; cr.pivot = sr.pivot; }
+            if (st is RectTransform && ct is RectTransform)
+            {
+                RectTransform sr = (RectTransform)st, cr = (RectTransform)ct;
+                cr.sizeDelta = sr.sizeDelta; cr.anchoredPosition = sr.anchoredPosition; cr.pivot = sr.pivot;
+            }
             map[st] = ct;
             foreach (Component c in source.m_components)
             {
                 if (c is Transform) continue;
                 var nc = (Component)Activator.CreateInstance(c.GetType(), true);
                 nc.m_gameObject = copy;
-                if (c is Behaviour b) ((Behaviour)nc).m_enabled = b.m_enabled;
+                if (c is Behaviour) ((Behaviour)nc).m_enabled = ((Behaviour)c).m_enabled;
                 copy.m_components.Add(nc);
                 map[c] = nc;
             }
@@ -216,16 +223,18 @@ namespace UnityEngine
         private static object CopyValue(object v, Dictionary<object, object> map, int depth)
         {
             if (v == null) return null;
-            if (v is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
+            if (v is Object) return map.TryGetValue(v, out object mapped) ? mapped : v;
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
-            if (v is Array arr)
+            var arr = v as Array;
+            if (arr != null)
             {
                 Array na = Array.CreateInstance(t.GetElementType(), arr.Length);
                 for (int i = 0; i < arr.Length; i++) na.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return na;
             }
-            if (v is IList list && t.IsGenericType)
+            var list = v as IList;
+            if (list != null && t.IsGenericType)
             {
                 var nl = (IList)Activator.CreateInstance(t);
                 foreach (object item in list) nl.Add(CopyValue(item, map, depth + 1));

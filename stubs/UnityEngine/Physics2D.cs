@@ -2,24 +2,22 @@
 // colliders their shape; contacts are delivered by the host or a test through Engine.Contact,
 // which puts a moving body where it touches the other (unless a trigger) and sends
 // OnCollisionEnter2D or OnTriggerEnter2D to both objects as Unity would.
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public sealed class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get; set; }
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public float mass { get; set; } = 1f;
-        public float gravityScale { get; set; } = 1f;
-        public bool simulated { get; set; } = true;
 
-        /// <summary>A force over one fixed step changes the velocity by force / mass * step.</summary>
+        /// <summary>
+        /// A force over one fixed step changes the velocity by force / mass * step.
+        /// </summary>
         public void AddForce(Vector2 force) => velocity += force * (Time.fixedDeltaTime / mass);
     }
 
@@ -27,9 +25,10 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        /// <summary>Radius of the shape's bounding circle in world units.</summary>
+        /// <summary>
+        /// Radius of the shape's bounding circle in world units.
+        /// </summary>
         internal virtual float WorldRadius
         {
             get { Vector3 s = transform.lossyScale; return 0.5f * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
@@ -60,31 +59,21 @@ namespace UnityEngine
 
     public sealed class PolygonCollider2D : Collider2D { }
 
-    public struct ContactPoint2D
-    {
-        public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-    }
+    public struct ContactPoint2D { }
 
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Transform transform => gameObject.transform;
         public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public class Physics2D
     {
         public static bool autoSimulation { get; set; } = true;
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 
-        /// <summary>The colliders whose bounding circles reach within radius of point.</summary>
+        /// <summary>
+        /// The colliders whose bounding circles reach within radius of point.
+        /// </summary>
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) =>
             Object.FindObjectsOfType<Collider2D>()
                 .Where(c => c.isActiveAndEnabled && (c.WorldCenter - point).magnitude <= radius + c.WorldRadius)
@@ -110,20 +99,8 @@ namespace UnityEngine
             // The moving body is put where it touches the other one before the messages go.
             if (ca != null && cb != null && ra != null && ra.bodyType == RigidbodyType2D.Dynamic) PutTouching(a, ca, b, cb);
             else if (ca != null && cb != null && rb != null && rb.bodyType == RigidbodyType2D.Dynamic) PutTouching(b, cb, a, ca);
-            Vector2 pa = a.transform.position, pb = b.transform.position;
-            Vector2 normal = (pa - pb).normalized;
-            Vector2 point = ca != null && cb != null ? pb + normal * cb.WorldRadius : (pa + pb) / 2;
-            Vector2 rel = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
-            a.SendMessage("OnCollisionEnter2D", new Collision2D
-            {
-                gameObject = b, collider = cb, otherCollider = ca, rigidbody = rb, relativeVelocity = rel,
-                contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = cb, otherCollider = ca } },
-            }, SendMessageOptions.DontRequireReceiver);
-            if (b) b.SendMessage("OnCollisionEnter2D", new Collision2D
-            {
-                gameObject = a, collider = ca, otherCollider = cb, rigidbody = ra, relativeVelocity = -rel,
-                contacts = new[] { new ContactPoint2D { point = point, normal = -normal, collider = ca, otherCollider = cb } },
-            }, SendMessageOptions.DontRequireReceiver);
+            a.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = b, contacts = new[] { new ContactPoint2D() } }, SendMessageOptions.DontRequireReceiver);
+            if (b) b.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = a, contacts = new[] { new ContactPoint2D() } }, SendMessageOptions.DontRequireReceiver);
         }
 
         private static void PutTouching(GameObject mover, Collider2D cm, GameObject other, Collider2D co)

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
@@ -21,19 +20,18 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0;
             timeScale = 1f;
             frameCount = 0;
         }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape }
 
     public static class Input
     {
@@ -47,10 +45,14 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => s_mouseDown[button];
         public static bool GetMouseButtonUp(int button) => s_mouseUp[button];
 
-        /// <summary>The host's part: a key pressed during the next frame.</summary>
+        /// <summary>
+        /// The host's part: a key pressed during the next frame.
+        /// </summary>
         public static void PressKey(KeyCode key) => s_keysDown.Add(key);
 
-        /// <summary>The host's part: the pointer (mouse or touch) goes down, moves or goes up at a screen position.</summary>
+        /// <summary>
+        /// The host's part: the pointer (mouse or touch) goes down, moves or goes up at a screen position.
+        /// </summary>
         public static void SetPointer(Vector3 position, bool? down)
         {
             mousePosition = position;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private static int s_inFlight;
@@ -18,10 +18,18 @@ namespace UnityEngine
         private byte[] m_bytes = Array.Empty<byte>();
         private string m_error;
 
-        public static string ServerUrl =>
-            (Environment.GetEnvironmentVariable("PLINKO_SERVER_URL") is string s && s.Length > 0 ? s : "http://127.0.0.1:5080").TrimEnd('/');
+        public static string ServerUrl
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("PLINKO_SERVER_URL");
+                return (string.IsNullOrEmpty(url) ? "http://127.0.0.1:5080" : url).TrimEnd('/');
+            }
+        }
 
-        /// <summary>Sends an ".example" host (with or without a scheme) to the local server stand-in.</summary>
+        /// <summary>
+        /// Sends an ".example" host (with or without a scheme) to the local server stand-in.
+        /// </summary>
         public static string Resolve(string url)
         {
             string rest = url;
@@ -36,7 +44,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Resolve(url));
             if (postData != null) request.Content = new ByteArrayContent(postData);
             if (headers != null)
@@ -57,16 +64,16 @@ namespace UnityEngine
             });
         }
 
-        /// <summary>The host's part on quit: waits until every request sent so far has its answer (or its timeout).</summary>
+        /// <summary>
+        /// The host's part on quit: waits until every request sent so far has its answer (or its timeout).
+        /// </summary>
         public static void WaitForRequestsInFlight() => SpinWait.SpinUntil(() => Volatile.Read(ref s_inFlight) == 0);
 
-        public string url { get; }
         public bool isDone => m_done;
         public string error => m_done ? m_error : null;
         public byte[] bytes => m_done ? m_bytes : Array.Empty<byte>();
         public string text => m_done ? Encoding.UTF8.GetString(m_bytes) : "";
         public Texture2D texture => new Texture2D(1, 1);
         public override bool keepWaiting => !m_done;
-        public void Dispose() { }
     }
 }
