@@ -9,8 +9,8 @@ namespace Evrario
 {
 	/// <summary>
 	/// Shows the current ad of a cross-promotion location: m_content with the ad's image, fetched from
-	/// the cross-promotion host, in m_image. A showing that does not loop ends after the ad's timer or
-	/// when closed. Each showing moves its location on to the next ad.
+	/// the cross-promotion host, in m_image. A showing that does not loop ends after the ad's timer.
+	/// Each showing moves its location on to the next ad.
 	/// </summary>
 	public class CrossPromotion : MonoBehaviour
 	{
@@ -135,12 +135,6 @@ namespace Evrario
 		public string GetCurrentAdAnalyticName()
 		{
 			return m_ad != null ? m_ad.objectID : string.Empty;
-		}
-
-		/// <summary>The close button: ends the showing.</summary>
-		public void OnClosePressed()
-		{
-			Finish();
 		}
 
 		private void Finish()

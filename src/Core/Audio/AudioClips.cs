@@ -17,7 +17,6 @@ namespace Core.Audio
         public static AudioClipReference INGAME_PEGS_ADVANCE = Clip("INGAME_PEGS_ADVANCE");
         public static AudioClipReference INGAME_YOULOSE = Clip("INGAME_YOULOSE");
         public static AudioClipReference INGAME_YOUWIN = Clip("INGAME_YOUWIN");
-        public static AudioClipReference L = Clip("L");
         public static AudioClipReference MENU_BACK = Clip("MENU_BACK");
         public static AudioClipReference MENU_SELECT = Clip("MENU_SELECT");
         public static AudioClipReference MENU_START = Clip("MENU_START");

@@ -8,18 +8,15 @@ namespace Core.Utils
     {
         public static event Action<string> RecievedCountryCodeNetwork;
 
-        public string CountryCodeNetwork { get; private set; }
-
         /// <summary>The system language as a two-letter code, for example "en".</summary>
         public string GetLanguageCode()
         {
             return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
         }
 
-        /// <summary>Keeps the country code that the network reported and tells the listeners.</summary>
+        /// <summary>Tells the listeners the country code that the network reported.</summary>
         public void SetCountryCodeNetwork(string code)
         {
-            CountryCodeNetwork = code;
             if (RecievedCountryCodeNetwork != null)
             {
                 RecievedCountryCodeNetwork(code);
