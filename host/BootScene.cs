@@ -11,14 +11,6 @@ namespace Host
 {
     public static class BootScene
     {
-        /// <summary>A child of parent carrying T (built as part of a prefab).</summary>
-        private static T Child<T>(Component parent, string name) where T : Component
-        {
-            T child = Scene.Prefab<T>(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
         /// <summary>Registers every screen and popup prefab that the game loads by path or links to.</summary>
         public static void RegisterPrefabs()
         {
@@ -31,20 +23,22 @@ namespace Host
             Scene.Register<LoadingScreen>("Prefabs/Screens/LoadingScreen");
             Scene.Register<HomeMenu>("Prefabs/Screens/HomeMenu", home =>
             {
-                SettingsPopUp settings = Child<SettingsPopUp>(home, "Settings");
+                SettingsPopUp settings = Scene.Child(home.transform, "Settings").AddComponent<SettingsPopUp>();
                 // The toggle shows its state through the animator it finds beside it.
-                Child<UIAnimator>(settings, "AudioToggle").gameObject.AddComponent<AudioToggle>();
+                GameObject toggle = Scene.Child(settings.transform, "AudioToggle");
+                toggle.AddComponent<UIAnimator>();
+                toggle.AddComponent<AudioToggle>();
                 Scene.Complete(settings.gameObject);
-                Scene.Complete(settings.transform.Find("AudioToggle").gameObject);
+                Scene.Complete(toggle);
                 settings.gameObject.SetActive(false);
                 Scene.Set(home, "m_Settings", settings.gameObject);
                 Scene.Set(home, "m_crossPromoAmbientModel", crossPromotion);
                 Scene.Set(home, "m_crossPromoFeatureModel", crossPromotion);
-                RatingWidget rating = Child<RatingWidget>(home, "RatingPopUp");
+                RatingWidget rating = Scene.Child(home.transform, "RatingPopUp").AddComponent<RatingWidget>();
                 Scene.Complete(rating.gameObject);
                 rating.gameObject.SetActive(false);
                 Scene.Set(home, "m_ratingPopUp", rating.gameObject);
-                CustomiseButton customise = Child<CustomiseButton>(home, "CustomiseButton");
+                CustomiseButton customise = Scene.Child(home.transform, "CustomiseButton").AddComponent<CustomiseButton>();
                 Scene.Set(customise, "m_ftue", customiseFtue);
                 Scene.Set(customise, "m_customiseScreenName", PlinkoScreenManager.ScreenNames[(int)PlinkoScreenManager.Screen.CUSTOMIZATION_SCREEN]);
                 Scene.Complete(customise.gameObject);

@@ -5,7 +5,6 @@
 using Core.Audio;
 using UI;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -46,13 +45,17 @@ namespace Host
                 Level = BuildLevel();
                 PauseMenu = BuildPauseMenu();
                 LevelFinished = BuildLevelFinished();
-                GameOverOpportunityMenu = Screen<GameOverVideoOpportunityMenu>("GameOverVideoOpportunityMenu", "ContinueWithVideo", "OnContinueWithVideoPressed", "NoThanks", "OnWantsGameOverPressed");
+                GameOverOpportunityMenu = Scene.Prefab<GameOverVideoOpportunityMenu>("GameOverVideoOpportunityMenu", menu =>
+                {
+                    Scene.Button(menu, "OnContinueWithVideoPressed", "ContinueWithVideo");
+                    Scene.Button(menu, "OnWantsGameOverPressed", "NoThanks");
+                }).gameObject;
                 Tutorial = new GameObject("Tutorial");
                 Tutorial.AddComponent<Tutorial>();
 
                 // The game screen's round panel plays its own "NewLevel" state, whose event sets the number.
                 GameObject gameScreen = Resources.Load<GameObject>("Prefabs/Screens/GameScreen");
-                GameObject panel = Child(gameScreen.transform, "LevelNumberPanel");
+                GameObject panel = Scene.Child(gameScreen.transform, "LevelNumberPanel");
                 panel.AddComponent<Animator>();
                 LevelNumberPanel levelNumber = panel.AddComponent<LevelNumberPanel>();
                 Scene.Set(levelNumber, "m_animator", panel.AddComponent<UIAnimator>());
@@ -80,15 +83,15 @@ namespace Host
             Engine.BuildingPrefab = true;
             try
             {
-                Scene.Set(manager, "m_levelsRoot", Child(manager.transform, "Levels").transform);
-                Scene.Set(manager, "m_ballCont", Child(manager.transform, "Balls").transform);
+                Scene.Set(manager, "m_levelsRoot", Scene.Child(manager.transform, "Levels").transform);
+                Scene.Set(manager, "m_ballCont", Scene.Child(manager.transform, "Balls").transform);
 
-                GameObject camera = Child(manager.transform, "Main Camera");
+                GameObject camera = Scene.Child(manager.transform, "Main Camera");
                 camera.AddComponent<Camera>();
                 Scene.Set(manager, "m_playerCamera", camera.AddComponent<PlayerCamera>());
 
-                PegSpawner spawner = Child(manager.transform, "PegSpawner").AddComponent<PegSpawner>();
-                Scene.Set(spawner, "m_pegContainer", Child(spawner.transform, "Pegs").transform);
+                PegSpawner spawner = Scene.Child(manager.transform, "PegSpawner").AddComponent<PegSpawner>();
+                Scene.Set(spawner, "m_pegContainer", Scene.Child(spawner.transform, "Pegs").transform);
                 Scene.Set(spawner, "m_startPegRows", 3);
                 Scene.Set(spawner, "m_prefabSpinningPeg", s_pegSpinning);
                 Scene.Set(spawner, "m_prefabSlowPeg", s_pegSlow);
@@ -108,7 +111,7 @@ namespace Host
             GameObject level = new GameObject("Level");
             Level component = level.AddComponent<Level>();
 
-            GameObject cannons = Child(level.transform, "Cannons", new Vector3(0f, 8f));
+            GameObject cannons = Scene.Child(level.transform, "Cannons", new Vector3(0f, 8f));
             GameObject ball = Ball<Ball>("Ball", global::Ball.TAG);
             GameObject explosiveBall = Ball<ExplosiveBall>("ExplosiveBall", global::ExplosiveBall.TAG);
             explosiveBall.AddComponent<Animator>();
@@ -128,11 +131,11 @@ namespace Host
                 Cannon(cannons.transform, "LaserCannon", laser, 0f),
             });
 
-            GameObject baskets = Child(level.transform, "Baskets", new Vector3(0f, -8.5f));
+            GameObject baskets = Scene.Child(level.transform, "Baskets", new Vector3(0f, -8.5f));
             baskets.AddComponent<Animator>();
             baskets.AddComponent<UIAnimator>();
             BasketController controller = baskets.AddComponent<BasketController>();
-            Scene.Set(controller, "m_basketContainer", Child(baskets.transform, "BasketContainer").transform);
+            Scene.Set(controller, "m_basketContainer", Scene.Child(baskets.transform, "BasketContainer").transform);
             Scene.Set(controller, "m_prefabBasketNormal", Basket<NormalBasket>("Basket", 1f));
             Scene.Set(controller, "m_prefabBasketBonus", Basket<BonusBasket>("BonusBasket", 1f));
             GameObject bumper = Basket<BumperBasket>("BumperBasket", 1f);
@@ -146,16 +149,16 @@ namespace Host
 
             Scene.Set(component, "m_cannonController", cannons.GetComponent<CannonController>());
             Scene.Set(component, "m_basketController", controller);
-            Scene.Set(component, "m_HUDMarker", Child(level.transform, "HUDMarker", new Vector3(0f, 8f)).transform);
+            Scene.Set(component, "m_HUDMarker", Scene.Child(level.transform, "HUDMarker", new Vector3(0f, 8f)).transform);
             return level;
         }
 
         private static Cannon Cannon(Transform parent, string name, GameObject projectile, float spreadAngle)
         {
-            GameObject go = Child(parent, name);
+            GameObject go = Scene.Child(parent, name);
             Cannon cannon = go.AddComponent<Cannon>();
             Scene.Set(cannon, "m_prefabBall", projectile);
-            Scene.Set(cannon, "m_firePoint", Child(go.transform, "FirePoint", new Vector3(0f, -0.5f)).transform);
+            Scene.Set(cannon, "m_firePoint", Scene.Child(go.transform, "FirePoint", new Vector3(0f, -0.5f)).transform);
             Scene.Set(cannon, "m_spreadAngle", spreadAngle);
             return cannon;
         }
@@ -178,7 +181,7 @@ namespace Host
             peg.AddComponent<Animator>();
             peg.AddComponent<UIAnimator>();
             T component = peg.AddComponent<T>();
-            Scene.Set(component, "m_text", Child(peg.transform, "Text").AddComponent<TMPro.TextMeshPro>());
+            Scene.Set(component, "m_text", Scene.Child(peg.transform, "Text").AddComponent<TMPro.TextMeshPro>());
             foreach (string vfx in new[] { "m_VFX", "m_VFXRed", "m_VFXGreen", "m_VFXYellow", "m_VFXBlue" })
                 Scene.Set(component, vfx, s_vfx);
             Scene.Set(component, "m_moveSpeed", 4f);
@@ -200,58 +203,51 @@ namespace Host
 
         private static GameObject BuildPauseMenu()
         {
-            GameObject menu = Screen<PauseMenu>("PauseMenu", "Resume", "OnPauseClosedPressed", "Retry", "OnRetryPressed", "Quit", "OnQuitPressed", "Sound", "OnSoundPress");
-            PauseMenu component = menu.GetComponent<PauseMenu>();
-            Scene.Set(component, "m_audioOnObject", Child(menu.transform, "AudioOn"));
-            Scene.Set(component, "m_audioOffObject", Child(menu.transform, "AudioOff"));
-            Scene.Set(component, "m_prefabAreYouSure", Screen<AreYouSureMenu>("AreYouSureMenu", "Confirm", "OnConfirmPressed", "Cancel", "OnCancelPressed"));
-            return menu;
+            return Scene.Prefab<PauseMenu>("PauseMenu", menu =>
+            {
+                Scene.Button(menu, "OnPauseClosedPressed", "Resume");
+                Scene.Button(menu, "OnRetryPressed", "Retry");
+                Scene.Button(menu, "OnQuitPressed", "Quit");
+                Scene.Button(menu, "OnSoundPress", "Sound");
+                Scene.Set(menu, "m_audioOnObject", Scene.Child(menu.transform, "AudioOn"));
+                Scene.Set(menu, "m_audioOffObject", Scene.Child(menu.transform, "AudioOff"));
+                Scene.Set(menu, "m_prefabAreYouSure", Scene.Prefab<AreYouSureMenu>("AreYouSureMenu", sure =>
+                {
+                    Scene.Button(sure, "OnConfirmPressed", "Confirm");
+                    Scene.Button(sure, "OnCancelPressed", "Cancel");
+                }).gameObject);
+            }).gameObject;
         }
 
         private static GameObject BuildLevelFinished()
         {
-            GameObject screen = Screen<LevelFinished>("LevelFinished", "ResultsRetry", "OnRetryLevelPressed", "ResultsHome", "OnQuitPressed", "ResultsCustomise", "OnCustomisePressed");
-            LevelFinished component = screen.GetComponent<LevelFinished>();
-            GameObject newHighScore = Child(screen.transform, "NewHighScore");
-            newHighScore.SetActive(false);
-            Scene.Set(component, "m_newHighScoreObject", newHighScore);
-            Scene.Set(component, "m_crossPromoAmbientContainer", Child(screen.transform, "CrossPromo"));
-            Scene.Set(component, "m_crossPromoAmbientModel", Resources.Load<GameObject>("Prefabs/CrossPromotion/CrossPromotionAmbient"));
-            return screen;
-        }
-
-        /// <summary>A screen with buttons, given as pairs of button name and the screen's method it calls.</summary>
-        private static GameObject Screen<T>(string name, params string[] buttons) where T : Component
-        {
-            GameObject screen = new GameObject(name);
-            T component = screen.AddComponent<T>();
-            for (int i = 0; i < buttons.Length; i += 2)
-                Child(screen.transform, buttons[i]).AddComponent<Button>().onClick.AddPersistentCall(component, buttons[i + 1]);
-            return screen;
+            return Scene.Prefab<LevelFinished>("LevelFinished", screen =>
+            {
+                Scene.Button(screen, "OnRetryLevelPressed", "ResultsRetry");
+                Scene.Button(screen, "OnQuitPressed", "ResultsHome");
+                Scene.Button(screen, "OnCustomisePressed", "ResultsCustomise");
+                GameObject newHighScore = Scene.Child(screen.transform, "NewHighScore");
+                newHighScore.SetActive(false);
+                Scene.Set(screen, "m_newHighScoreObject", newHighScore);
+                Scene.Set(screen, "m_crossPromoAmbientContainer", Scene.Child(screen.transform, "CrossPromo"));
+                Scene.Set(screen, "m_crossPromoAmbientModel", Resources.Load<GameObject>("Prefabs/CrossPromotion/CrossPromotionAmbient"));
+            }).gameObject;
         }
 
         private static GameObject Solid(Transform parent, string name, Vector3 position, Vector2 size)
         {
-            GameObject go = Child(parent, name, position);
+            GameObject go = Scene.Child(parent, name, position);
             go.AddComponent<BoxCollider2D>().size = size;
             return go;
         }
 
         private static GameObject Trigger(Transform parent, string name, string tag, Vector2 size)
         {
-            GameObject go = Child(parent, name);
+            GameObject go = Scene.Child(parent, name);
             go.tag = tag;
             BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
             collider.size = size;
             collider.isTrigger = true;
-            return go;
-        }
-
-        private static GameObject Child(Transform parent, string name, Vector3 position = default)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.transform.localPosition = position;
             return go;
         }
     }

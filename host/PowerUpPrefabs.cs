@@ -32,38 +32,38 @@ namespace Host
         {
             int pegTypes = (int)PegSpawner.TypeOfPegs.NUM_TYPES, powerUpTypes = Enum.GetValues(typeof(GameManager.PowerUpType)).Length;
             FTUEManager manager = Scene.Prefab<FTUEManager>("FTUEManager");
-            Scene.Set(manager, "m_pegFTUEGO", Popup<PegFTUE>("PegFTUE", p => Scene.Set(p, "m_pegSprites", Sprites(p.transform, pegTypes))));
-            Scene.Set(manager, "m_bucketFTUEGO", Popup<BasketFTUE>("BasketFTUE"));
-            Scene.Set(manager, "m_challengeFTUEGO", Popup<ChallengeFTUE>("ChallengeFTUE"));
-            Scene.Set(manager, "m_powerUpFTUEGO", Popup<PowerUpFTUE>("PowerUpFTUE"));
-            Scene.Set(manager, "m_powerUpHandFTUEGO", Popup<FTUEPowerUpHand>("FTUEPowerUpHand", h => Scene.Set(h, "m_killInXSeconds", 3f)));
-            Scene.Set(manager, "m_powerUpTypeFTUEGO", Popup<PowerUpDescriptionFTUE>("PowerUpDescriptionFTUE", p => Scene.Set(p, "m_powerUpSprites", Sprites(p.transform, powerUpTypes))));
+            Scene.Set(manager, "m_pegFTUEGO", Scene.Complete(Scene.Prefab<PegFTUE>("PegFTUE", p => Scene.Set(p, "m_pegSprites", Sprites(p.transform, pegTypes))).gameObject));
+            Scene.Set(manager, "m_bucketFTUEGO", Scene.Complete(Scene.Prefab<BasketFTUE>("BasketFTUE").gameObject));
+            Scene.Set(manager, "m_challengeFTUEGO", Scene.Complete(Scene.Prefab<ChallengeFTUE>("ChallengeFTUE").gameObject));
+            Scene.Set(manager, "m_powerUpFTUEGO", Scene.Complete(Scene.Prefab<PowerUpFTUE>("PowerUpFTUE").gameObject));
+            Scene.Set(manager, "m_powerUpHandFTUEGO", Scene.Complete(Scene.Prefab<FTUEPowerUpHand>("FTUEPowerUpHand", h => Scene.Set(h, "m_killInXSeconds", 3f)).gameObject));
+            Scene.Set(manager, "m_powerUpTypeFTUEGO", Scene.Complete(Scene.Prefab<PowerUpDescriptionFTUE>("PowerUpDescriptionFTUE", p => Scene.Set(p, "m_powerUpSprites", Sprites(p.transform, powerUpTypes))).gameObject));
             return manager.gameObject;
         }
 
         private static GameObject BuildPowerUpAvailable()
         {
-            GameObject confirm = Popup<WatchVideoForPowerUp>("WatchVideoForPowerUp");
-            GameObject spinner = Popup<PowerUpSelectionSpinner>("PowerUpSelectionSpinner", s =>
+            GameObject confirm = Scene.Complete(Scene.Prefab<WatchVideoForPowerUp>("WatchVideoForPowerUp").gameObject);
+            GameObject spinner = Scene.Prefab<PowerUpSelectionSpinner>("PowerUpSelectionSpinner", s =>
             {
-                Transform wheel = Child(s.transform, "Wheel").transform;
+                Transform wheel = Scene.Child(s.transform, "Wheel").transform;
                 Scene.Set(s, "m_wheel", wheel);
                 Scene.Set(s, "m_segments", Items(wheel, false));
                 Scene.Set(s, "m_spinAgainButton", SelectionButtons(s));
-            }, false);
-            GameObject randomiser = Popup<PowerUpSelectionRandomiser>("PowerUpSelectionRandomiser", r =>
+            }).gameObject;
+            GameObject randomiser = Scene.Prefab<PowerUpSelectionRandomiser>("PowerUpSelectionRandomiser", r =>
             {
                 Scene.Set(r, "m_buttons", Items(r.transform, true).ConvertAll(item => item.gameObject));
                 Scene.Set(r, "m_spinAgainButton", SelectionButtons(r));
-            }, false);
-            return Popup<PowerUpAvailable>("PowerUpAvailable", offer =>
+            }).gameObject;
+            return Scene.Prefab<PowerUpAvailable>("PowerUpAvailable", offer =>
             {
                 offer.gameObject.AddComponent<Animator>();
-                Scene.Set(offer, "m_powerUpButton", Button(offer.transform, "OnUsePowerUpPressed", offer));
+                Scene.Set(offer, "m_powerUpButton", Scene.Button(offer, "OnUsePowerUpPressed"));
                 Scene.Set(offer, "m_prefabVideoConfirm", confirm);
                 Scene.Set(offer, "m_prefabPowerUpSelectionSpinner", spinner);
                 Scene.Set(offer, "m_prefabPowerUpSelectionRandomiser", randomiser);
-            }, false);
+            }).gameObject;
         }
 
         /// <summary>One item per power-up type, in the enum's order (the order of the settings' probabilities).</summary>
@@ -72,7 +72,7 @@ namespace Host
             var items = new List<PowerUpMenuItem>();
             foreach (GameManager.PowerUpType type in Enum.GetValues(typeof(GameManager.PowerUpType)))
             {
-                GameObject item = Child(parent, type.ToString());
+                GameObject item = Scene.Child(parent, type.ToString());
                 if (animated)
                 {
                     item.AddComponent<Animator>();
@@ -89,11 +89,11 @@ namespace Host
         /// <summary>The use and spin-again buttons, shown together when a power-up has been drawn; returns the spin-again one.</summary>
         private static GameObject SelectionButtons(PowerUpSelection selection)
         {
-            GameObject buttons = Child(selection.transform, "ConfirmOrSpinAgain");
+            GameObject buttons = Scene.Child(selection.transform, "ConfirmOrSpinAgain");
             buttons.SetActive(false);
             Scene.Set(selection, "m_confirmOrSpinAgainButtons", buttons);
-            Button(buttons.transform, "OnUsePowerupPressed", selection);
-            return Button(buttons.transform, "OnSpinAgainPressed", selection).gameObject;
+            Scene.Button(selection, "OnUsePowerupPressed", parent: buttons.transform);
+            return Scene.Button(selection, "OnSpinAgainPressed", parent: buttons.transform).gameObject;
         }
 
         private static GameObject[] Sprites(Transform parent, int count)
@@ -101,43 +101,10 @@ namespace Host
             var sprites = new GameObject[count];
             for (int i = 0; i < count; i++)
             {
-                sprites[i] = Child(parent, "Sprite" + i);
+                sprites[i] = Scene.Child(parent, "Sprite" + i);
                 sprites[i].SetActive(false);
             }
             return sprites;
-        }
-
-        /// <summary>
-        /// A prefab reached by a prefab field (not by a path), completed with buttons for its handlers
-        /// unless its set-up placed them itself (nested under the objects that show and hide them).
-        /// </summary>
-        private static GameObject Popup<T>(string name, Action<T> setUp = null, bool complete = true) where T : Component
-        {
-            T component = Scene.Prefab<T>(name);
-            Engine.BuildingPrefab = true;
-            try
-            {
-                setUp?.Invoke(component);
-            }
-            finally
-            {
-                Engine.BuildingPrefab = false;
-            }
-            return complete ? Scene.Complete(component.gameObject) : component.gameObject;
-        }
-
-        private static Button Button(Transform parent, string method, Component target)
-        {
-            Button button = Child(parent, method).AddComponent<Button>();
-            button.onClick.AddPersistentCall(target, method);
-            return button;
-        }
-
-        private static GameObject Child(Transform parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent, false);
-            return child;
         }
     }
 }
