@@ -11,7 +11,9 @@ namespace Host
 {
     public static class BootScene
     {
-        /// <summary>Registers every screen and popup prefab that the game loads by path or links to.</summary>
+        /// <summary>
+        /// Registers every screen and popup prefab that the game loads by path or links to.
+        /// </summary>
         public static void RegisterPrefabs()
         {
             GameObject levelCell = Scene.Register<LevelSelectCell>("Prefabs/Cells/LevelSelectCell", cell => cell.gameObject.AddComponent<Animator>()).gameObject;
@@ -57,7 +59,9 @@ namespace Host
             Scene.Register<Evrario.Market.SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
         }
 
-        /// <summary>Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.</summary>
+        /// <summary>
+        /// Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.
+        /// </summary>
         public static void Build()
         {
             RegisterPrefabs();

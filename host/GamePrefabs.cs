@@ -172,7 +172,9 @@ namespace Host
             return ball;
         }
 
-        /// <summary>A peg: its value text, the animations its states play, burst effects and hit sounds.</summary>
+        /// <summary>
+        /// A peg: its value text, the animations its states play, burst effects and hit sounds.
+        /// </summary>
         private static GameObject Peg<T>(string name, bool round) where T : Peg
         {
             GameObject peg = new GameObject(name) { tag = "PEG" };
@@ -189,7 +191,9 @@ namespace Host
             return peg;
         }
 
-        /// <summary>A basket swinging under the pegs, with the WINNER trigger that catches balls.</summary>
+        /// <summary>
+        /// A basket swinging under the pegs, with the WINNER trigger that catches balls.
+        /// </summary>
         private static GameObject Basket<T>(string name, float width) where T : Basket
         {
             GameObject basket = new GameObject(name);

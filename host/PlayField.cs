@@ -13,7 +13,9 @@ namespace Host
 {
     public static class PlayField
     {
-        /// <summary>The live, active objects that a contact word names.</summary>
+        /// <summary>
+        /// The live, active objects that a contact word names.
+        /// </summary>
         public static List<GameObject> Find(string word)
         {
             bool all = word.EndsWith("*");
@@ -25,7 +27,9 @@ namespace Host
             return index < named.Count ? new List<GameObject> { named[index] } : new List<GameObject>();
         }
 
-        /// <summary>Prints the run in play, if there is one.</summary>
+        /// <summary>
+        /// Prints the run in play, if there is one.
+        /// </summary>
         public static void Print(TextWriter output)
         {
             GameManager manager = MonoSingleton<GameManager>.Instance;

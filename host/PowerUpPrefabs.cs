@@ -27,7 +27,9 @@ namespace Host
             Scene.Set(won, "m_homeButton", won.transform.Find("OnChallengeMenuButtonPressed").GetComponent<Button>());
         }
 
-        /// <summary>The boot scene's FTUE manager with its popup prefabs (not live: the scene load makes it live).</summary>
+        /// <summary>
+        /// The boot scene's FTUE manager with its popup prefabs (not live: the scene load makes it live).
+        /// </summary>
         public static GameObject FTUEManager()
         {
             int pegTypes = (int)PegSpawner.TypeOfPegs.NUM_TYPES, powerUpTypes = Enum.GetValues(typeof(GameManager.PowerUpType)).Length;
@@ -66,7 +68,9 @@ namespace Host
             }).gameObject;
         }
 
-        /// <summary>One item per power-up type, in the enum's order (the order of the settings' probabilities).</summary>
+        /// <summary>
+        /// One item per power-up type, in the enum's order (the order of the settings' probabilities).
+        /// </summary>
         private static List<PowerUpMenuItem> Items(Transform parent, bool animated)
         {
             var items = new List<PowerUpMenuItem>();
@@ -86,7 +90,9 @@ namespace Host
             return items;
         }
 
-        /// <summary>The use and spin-again buttons, shown together when a power-up has been drawn; returns the spin-again one.</summary>
+        /// <summary>
+        /// The use and spin-again buttons, shown together when a power-up has been drawn; returns the spin-again one.
+        /// </summary>
         private static GameObject SelectionButtons(PowerUpSelection selection)
         {
             GameObject buttons = Scene.Child(selection.transform, "ConfirmOrSpinAgain");

@@ -39,14 +39,18 @@ namespace Host
 
     public class GameHost
     {
-        /// <summary>Builds the boot scene: the objects the scene would hold.</summary>
+        /// <summary>
+        /// Builds the boot scene: the objects the scene would hold.
+        /// </summary>
         public void BuildScene()
         {
             BootScene.Build();
             Engine.Frame(Engine.FrameTime);
         }
 
-        /// <summary>Reads commands until "quit" or the end of the input; the frame loop runs between them.</summary>
+        /// <summary>
+        /// Reads commands until "quit" or the end of the input; the frame loop runs between them.
+        /// </summary>
         public void Run(TextReader input, TextWriter output)
         {
             string line;
@@ -70,7 +74,9 @@ namespace Host
             PlayField.Print(output);
         }
 
-        /// <summary>Runs one command; returns false on "quit".</summary>
+        /// <summary>
+        /// Runs one command; returns false on "quit".
+        /// </summary>
         public bool Execute(string[] words, TextWriter output)
         {
             switch (words[0])

@@ -47,7 +47,9 @@ public abstract class BucketBase {
     return gotKey ? m_data[key] : defaultValue;
   }
 
-  /// <summary>A double from decoded JSON (legacy or server data) is kept as the int or float the getters expect.</summary>
+  /// <summary>
+  /// A double from decoded JSON (legacy or server data) is kept as the int or float the getters expect.
+  /// </summary>
   public void SetValue(string key, object value)
   {
     m_data[key] = Normalise(value);
@@ -113,7 +115,9 @@ public abstract class BucketBase {
     return found;
   }
 
-  /// <summary>Drops stored values whose key another bucket now owns (they were moved there).</summary>
+  /// <summary>
+  /// Drops stored values whose key another bucket now owns (they were moved there).
+  /// </summary>
   public void RemoveAnyOldKeys()
   {
     List<string> oldKeys = new List<string>();
@@ -153,7 +157,9 @@ public abstract class BucketBase {
     }
   }
 
-  /// <summary>Takes the values of the old single server blob whose keys this bucket owns.</summary>
+  /// <summary>
+  /// Takes the values of the old single server blob whose keys this bucket owns.
+  /// </summary>
   public virtual void HandleLegacyServerData(Hashtable data)
   {
     foreach (DictionaryEntry entry in data) {
@@ -164,7 +170,9 @@ public abstract class BucketBase {
     }
   }
 
-  /// <summary>Keeps the local value of key + subKey when it was greater than the server's.</summary>
+  /// <summary>
+  /// Keeps the local value of key + subKey when it was greater than the server's.
+  /// </summary>
   protected void CompareKeysGreater(Hashtable data, string key, string subKey)
   {
     string combinedKey = key + subKey;
@@ -177,7 +185,9 @@ public abstract class BucketBase {
     }
   }
 
-  /// <summary>Longs are stored as text, so text is read as a number too.</summary>
+  /// <summary>
+  /// Longs are stored as text, so text is read as a number too.
+  /// </summary>
   private static double ToNumber(object value)
   {
     double number;

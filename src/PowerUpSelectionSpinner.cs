@@ -59,7 +59,9 @@ public class PowerUpSelectionSpinner : PowerUpSelection
         }
     }
 
-    /// <summary>A weighted draw over the segments whose weight is still above zero.</summary>
+    /// <summary>
+    /// A weighted draw over the segments whose weight is still above zero.
+    /// </summary>
     private void Land()
     {
         float total = 0f;

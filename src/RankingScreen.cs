@@ -3,7 +3,9 @@ using Core.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The ranking widget: the scores the game posts to Facebook, one line each.</summary>
+/// <summary>
+/// The ranking widget: the scores the game posts to Facebook, one line each.
+/// </summary>
 public class RankingScreen : MonoBehaviour
 {
 	[SerializeField] private Text m_scores;

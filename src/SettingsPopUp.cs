@@ -3,7 +3,9 @@ using Evrario.Market;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The settings panel of the home menu; its buttons call HomeMenu and AudioToggle and restore purchases. Init shows the version.</summary>
+/// <summary>
+/// The settings panel of the home menu; its buttons call HomeMenu and AudioToggle and restore purchases. Init shows the version.
+/// </summary>
 public class SettingsPopUp : MonoBehaviour
 {
 	[SerializeField] private Text m_versionText;

@@ -1,7 +1,9 @@
 using System;
 using UnityEngine;
 
-/// <summary>Asks whether to watch a video for a power-up; the opener removes it after either answer.</summary>
+/// <summary>
+/// Asks whether to watch a video for a power-up; the opener removes it after either answer.
+/// </summary>
 public class WatchVideoForPowerUp : MonoBehaviour
 {
 	private Action m_onConfirm;

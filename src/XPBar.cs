@@ -37,7 +37,9 @@ public class XPBar : MonoBehaviour
 		XPManager.XPChanged -= HandleXPChanged;
 	}
 
-	/// <summary>A level-up fills the bar to the end first, then on from empty.</summary>
+	/// <summary>
+	/// A level-up fills the bar to the end first, then on from empty.
+	/// </summary>
 	private void HandleXPChanged(int level, float progress)
 	{
 		if (level > m_level)

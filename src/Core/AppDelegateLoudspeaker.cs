@@ -28,13 +28,17 @@ namespace Core
             m_heldMessages.Clear();
         }
 
-        /// <summary>Called by the operating system's side when a remote notification arrives.</summary>
+        /// <summary>
+        /// Called by the operating system's side when a remote notification arrives.
+        /// </summary>
         public void OnRemoteNotification(string payload)
         {
             Deliver(() => ReceivedRemoteNotification?.Invoke(payload));
         }
 
-        /// <summary>Called by the operating system's side when a URL opens the app.</summary>
+        /// <summary>
+        /// Called by the operating system's side when a URL opens the app.
+        /// </summary>
         public void OnOpenURL(string url)
         {
             Deliver(() => OpenURL?.Invoke(url));

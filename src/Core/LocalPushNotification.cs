@@ -18,7 +18,9 @@ namespace Core
 
         private static readonly List<Scheduled> s_scheduled = new List<Scheduled>();
 
-        /// <summary>Schedules a notification timeInMilliSeconds from now.</summary>
+        /// <summary>
+        /// Schedules a notification timeInMilliSeconds from now.
+        /// </summary>
         public static void SendLocalPushNotification(long timeInMilliSeconds, string title, string message, string extra)
         {
             s_scheduled.Add(new Scheduled { timeInMilliSeconds = timeInMilliSeconds, title = title, message = message, extra = extra });

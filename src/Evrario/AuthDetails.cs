@@ -29,7 +29,9 @@ namespace Evrario
 			authGameId = PlayerPrefs.GetString(GAME_ID_KEY, null);
 		}
 
-		/// <summary>Takes the auth from the answer to a player creation and saves it.</summary>
+		/// <summary>
+		/// Takes the auth from the answer to a player creation and saves it.
+		/// </summary>
 		public void SaveAuth(ResponseObjectHandler response)
 		{
 			Hashtable auth = (Hashtable)response.Data["auth"];

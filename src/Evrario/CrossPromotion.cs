@@ -14,7 +14,9 @@ namespace Evrario
 	/// </summary>
 	public class CrossPromotion : MonoBehaviour
 	{
-		/// <summary>An object that is active exactly when the ad's showing is `visible`.</summary>
+		/// <summary>
+		/// An object that is active exactly when the ad's showing is `visible`.
+		/// </summary>
 		public class VisualDependency
 		{
 			private readonly bool m_visible;
@@ -44,7 +46,9 @@ namespace Evrario
 		private Action m_onFinished;
 		private Coroutine m_showing;
 
-		/// <summary>The location when the device is online and the location has ads to show; else null.</summary>
+		/// <summary>
+		/// The location when the device is online and the location has ads to show; else null.
+		/// </summary>
 		internal static CrossPromotionLocation GetShowableLocation(string location)
 		{
 			if (Application.internetReachability == NetworkReachability.NotReachable)
@@ -61,7 +65,9 @@ namespace Evrario
 			m_dependencies = dependencies ?? new List<VisualDependency>();
 		}
 
-		/// <summary>onFinished runs when a showing that does not loop ends, at once when there is no ad to show.</summary>
+		/// <summary>
+		/// onFinished runs when a showing that does not loop ends, at once when there is no ad to show.
+		/// </summary>
 		public void PlayAd(Action onStarted, Action onFinished, bool loop)
 		{
 			Hide();
@@ -109,7 +115,9 @@ namespace Evrario
 			Finish();
 		}
 
-		/// <summary>Hides the ad and gives the objects that depend on it their state without it.</summary>
+		/// <summary>
+		/// Hides the ad and gives the objects that depend on it their state without it.
+		/// </summary>
 		public void Hide()
 		{
 			if (m_showing != null)
@@ -123,7 +131,9 @@ namespace Evrario
 			m_content.SetActive(false);
 		}
 
-		/// <summary>Opens the shown ad's page.</summary>
+		/// <summary>
+		/// Opens the shown ad's page.
+		/// </summary>
 		public void PressedAdd()
 		{
 			if (m_ad != null && !string.IsNullOrEmpty(m_ad.actionUrl))

@@ -29,7 +29,9 @@ namespace Evrario
 			return location != null && location.CanShow_AdsBetween();
 		}
 
-		/// <summary>finishCallback runs when the banner has had its time, failCallback when it cannot show.</summary>
+		/// <summary>
+		/// finishCallback runs when the banner has had its time, failCallback when it cannot show.
+		/// </summary>
 		private static void Show(Action finishCallback, Action failCallback)
 		{
 			GameObject prefab = Resources.Load<GameObject>(PREFAB_NAME);

@@ -15,7 +15,9 @@ namespace Evrario
 
 		private static string s_interstitialLocation;
 		private static string s_bootLocation;
-		/// <summary>The boot location's settings of the boot that showed it: each boot has its own.</summary>
+		/// <summary>
+		/// The boot location's settings of the boot that showed it: each boot has its own.
+		/// </summary>
 		private static CrossPromotionLocation s_bootShownAt;
 		private static long s_lastShownTime;
 
@@ -26,7 +28,9 @@ namespace Evrario
 			MonoSingleton<AdsManager>.Instance.SetCrossPromotionInterstialDelegates(Show, CanShow, OtherAdShown, IsCoolingDown);
 		}
 
-		/// <summary>Shows the boot location's ad at most once a boot, when its rules allow.</summary>
+		/// <summary>
+		/// Shows the boot location's ad at most once a boot, when its rules allow.
+		/// </summary>
 		public static void TryShowBootPromotionInterstitial()
 		{
 			CrossPromotionLocation location = CrossPromotion.GetShowableLocation(s_bootLocation);
@@ -52,7 +56,9 @@ namespace Evrario
 			}
 		}
 
-		/// <summary>The location's coolDown (milliseconds) has not passed since the last cross-promotion popup.</summary>
+		/// <summary>
+		/// The location's coolDown (milliseconds) has not passed since the last cross-promotion popup.
+		/// </summary>
 		private static bool IsCoolingDown()
 		{
 			CrossPromotionLocation location = CrossPromotionManager.Instance.GetLocationSettings(s_interstitialLocation);

@@ -6,7 +6,9 @@ namespace Evrario
 {
 	public static class CrossPromotionLocationExtension
 	{
-		/// <summary>The location's extra parameter as an int, or defaultValue when it is not set.</summary>
+		/// <summary>
+		/// The location's extra parameter as an int, or defaultValue when it is not set.
+		/// </summary>
 		public static int GetIntParam(this CrossPromotionLocationInfo info, string param, int defaultValue)
 		{
 			if (info.extraParams == null || info.extraParams[param] == null)

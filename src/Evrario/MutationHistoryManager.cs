@@ -17,7 +17,9 @@ namespace Evrario
 	public class MutationHistoryManager : MonoSingleton<MutationHistoryManager>
 	{
 		private const string PREFS_KEY = "mutation_history";
-		/// <summary>The server's answer when a change would take a balance below 0.</summary>
+		/// <summary>
+		/// The server's answer when a change would take a balance below 0.
+		/// </summary>
 		private const int ERROR_CODE_REFUSED = 409;
 		private const string BANK = "bank";
 		private const string INVENTORY = "inventory";
@@ -70,7 +72,9 @@ namespace Evrario
 			return Sum(INVENTORY, itemCode);
 		}
 
-		/// <summary>How many of the item the unapplied changes alone give.</summary>
+		/// <summary>
+		/// How many of the item the unapplied changes alone give.
+		/// </summary>
 		public int GetInventoryItemBalance(string itemCode)
 		{
 			return Sum(INVENTORY, itemCode);

@@ -12,7 +12,9 @@ namespace Evrario
 		private readonly List<ServerObjectBase> m_hits;
 		private readonly List<ServerObjectBase> m_helpers;
 
-		/// <summary>The decoded answer, for the parts that are not objects (the auth of a new player).</summary>
+		/// <summary>
+		/// The decoded answer, for the parts that are not objects (the auth of a new player).
+		/// </summary>
 		internal Hashtable Data { get; }
 
 		internal ResponseObjectHandler(Hashtable data, List<ServerObjectBase> hits, List<ServerObjectBase> helpers)
@@ -27,7 +29,9 @@ namespace Evrario
 			return m_hits.Count;
 		}
 
-		/// <summary>The object ids of the hits, in the server's order.</summary>
+		/// <summary>
+		/// The object ids of the hits, in the server's order.
+		/// </summary>
 		public string[] GetOrder()
 		{
 			return m_hits.ConvertAll(hit => hit.objectID).ToArray();
@@ -38,7 +42,9 @@ namespace Evrario
 			return Find<T>(m_hits, key);
 		}
 
-		/// <summary>Null when there is no hit at the index or it is not a T.</summary>
+		/// <summary>
+		/// Null when there is no hit at the index or it is not a T.
+		/// </summary>
 		public T GetHitFromIndex<T>(int index) where T : ServerObjectBase
 		{
 			return index >= 0 && index < m_hits.Count ? m_hits[index] as T : null;
@@ -67,7 +73,9 @@ namespace Evrario
 			return found;
 		}
 
-		/// <summary>The first T, with the given object id unless the key is null.</summary>
+		/// <summary>
+		/// The first T, with the given object id unless the key is null.
+		/// </summary>
 		private static T Find<T>(List<ServerObjectBase> objects, string key) where T : ServerObjectBase
 		{
 			foreach (ServerObjectBase obj in objects)

@@ -43,7 +43,9 @@ namespace Evrario
 		private readonly Dictionary<string, List<QueuedRequest>> m_groups = new Dictionary<string, List<QueuedRequest>>();
 		private readonly Dictionary<string, CacheEntry> m_cache = new Dictionary<string, CacheEntry>();
 		private readonly Dictionary<string, ServerObjectBase> m_objects = new Dictionary<string, ServerObjectBase>();
-		/// <summary>Answers from the cache, handed out on the next frame as server answers are.</summary>
+		/// <summary>
+		/// Answers from the cache, handed out on the next frame as server answers are.
+		/// </summary>
 		private readonly List<Action> m_cacheAnswers = new List<Action>();
 
 		public AuthDetails AuthDetails { get; private set; }
@@ -57,12 +59,16 @@ namespace Evrario
 			LoadCache();
 		}
 
-		/// <summary>Registers the server object types with ServerObjectFactory.</summary>
+		/// <summary>
+		/// Registers the server object types with ServerObjectFactory.
+		/// </summary>
 		public virtual void RegisterServerObjects()
 		{
 		}
 
-		/// <summary>A new player got its auth: the cached answers were for the one before.</summary>
+		/// <summary>
+		/// A new player got its auth: the cached answers were for the one before.
+		/// </summary>
 		protected virtual void NewAuthPlayer()
 		{
 			Debugger.Log("New auth player " + AuthDetails.authPlayerId, Debugger.Channel.Evrario);
@@ -71,7 +77,9 @@ namespace Evrario
 			WriteOutCache();
 		}
 
-		/// <summary>True when the server is not on this machine.</summary>
+		/// <summary>
+		/// True when the server is not on this machine.
+		/// </summary>
 		public bool IsCurrentEnvironmentLive()
 		{
 			return !new Uri(WWW.ServerUrl).IsLoopback;
@@ -111,7 +119,9 @@ namespace Evrario
 			m_groups[group].Add(queued);
 		}
 
-		/// <summary>Sends every queued request now, without waiting for the ones before it in its group.</summary>
+		/// <summary>
+		/// Sends every queued request now, without waiting for the ones before it in its group.
+		/// </summary>
 		public void FlushQueue()
 		{
 			foreach (List<QueuedRequest> group in m_groups.Values)
@@ -126,7 +136,9 @@ namespace Evrario
 			}
 		}
 
-		/// <summary>Writes the cached answers of the requests marked cacheToDisk to the device.</summary>
+		/// <summary>
+		/// Writes the cached answers of the requests marked cacheToDisk to the device.
+		/// </summary>
 		public void WriteOutCache()
 		{
 			Hashtable file = new Hashtable();
@@ -207,7 +219,9 @@ namespace Evrario
 			}
 		}
 
-		/// <summary>The args as a query string, sorted; a list goes as its items joined by commas.</summary>
+		/// <summary>
+		/// The args as a query string, sorted; a list goes as its items joined by commas.
+		/// </summary>
 		private static string Query(Hashtable args)
 		{
 			List<string> pairs = new List<string>();

@@ -17,7 +17,9 @@ namespace Evrario
 	public class ServerObjectBase
 	{
 		public string objectID;
-		/// <summary>When the server last changed the object, in milliseconds since the epoch.</summary>
+		/// <summary>
+		/// When the server last changed the object, in milliseconds since the epoch.
+		/// </summary>
 		public long updated;
 
 		private Dictionary<string, FieldInfo> m_mappings;
@@ -28,13 +30,17 @@ namespace Evrario
 			AddMapping("updated", () => updated);
 		}
 
-		/// <summary>Maps a JSON key onto the field the expression names (for example () => score).</summary>
+		/// <summary>
+		/// Maps a JSON key onto the field the expression names (for example () => score).
+		/// </summary>
 		protected void AddMapping<T>(string key, Expression<Func<T>> field)
 		{
 			m_mappings[key] = (FieldInfo)((MemberExpression)field.Body).Member;
 		}
 
-		/// <summary>True when this object should replace the given one, which may be null.</summary>
+		/// <summary>
+		/// True when this object should replace the given one, which may be null.
+		/// </summary>
 		public virtual bool IsNewer(ServerObjectBase serverObjectBase)
 		{
 			return serverObjectBase == null || updated >= serverObjectBase.updated;
@@ -58,7 +64,9 @@ namespace Evrario
 			}
 		}
 
-		/// <summary>Takes every field of another object of the same class.</summary>
+		/// <summary>
+		/// Takes every field of another object of the same class.
+		/// </summary>
 		internal void CopyFrom(ServerObjectBase other)
 		{
 			for (Type type = GetType(); type != typeof(object); type = type.BaseType)

@@ -17,7 +17,9 @@ namespace Evrario
 			s_types[typeKey] = typeof(T);
 		}
 
-		/// <summary>A ServerObjectDocument when the type key is missing or unknown.</summary>
+		/// <summary>
+		/// A ServerObjectDocument when the type key is missing or unknown.
+		/// </summary>
 		public static ServerObjectBase Create(Hashtable data)
 		{
 			Type type;

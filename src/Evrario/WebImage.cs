@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace Evrario
 {
-	/// <summary>An image downloaded from the web, on an object of its own that goes once it has answered.</summary>
+	/// <summary>
+	/// An image downloaded from the web, on an object of its own that goes once it has answered.
+	/// </summary>
 	public class WebImage : MonoBehaviour
 	{
 		public Texture2D texture;

@@ -4,7 +4,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>The player's currency balances on the server, by currency code.</summary>
+	/// <summary>
+	/// The player's currency balances on the server, by currency code.
+	/// </summary>
 	[Serializable]
 	public class Bank : ServerObjectDocument
 	{

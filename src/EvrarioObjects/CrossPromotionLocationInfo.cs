@@ -14,7 +14,9 @@ namespace EvrarioObjects
 		public string name;
 		public bool showAds;
 		public bool mute;
-		/// <summary>The rotation starts again from the first ad each day.</summary>
+		/// <summary>
+		/// The rotation starts again from the first ad each day.
+		/// </summary>
 		public bool dailyReset;
 		public Hashtable extraParams;
 

@@ -33,7 +33,9 @@ namespace EvrarioObjects
 		[Serializable]
 		public class XPSystemSettings : ServerObjectBase
 		{
-			/// <summary>On until the server says otherwise: switched off, the saved item choices are wiped.</summary>
+			/// <summary>
+			/// On until the server says otherwise: switched off, the saved item choices are wiped.
+			/// </summary>
 			public bool xpSystemOn = true;
 			public float xpModifier;
 			public int forceFTUEAfterXLevels;
@@ -48,7 +50,9 @@ namespace EvrarioObjects
 			}
 		}
 
-		/// <summary>One tab of the customise screen: an inventory category and its title's text key.</summary>
+		/// <summary>
+		/// One tab of the customise screen: an inventory category and its title's text key.
+		/// </summary>
 		[Serializable]
 		public class CustomiseSetting : ServerObjectBase
 		{
@@ -62,7 +66,9 @@ namespace EvrarioObjects
 			}
 		}
 
-		/// <summary>Times in milliseconds.</summary>
+		/// <summary>
+		/// Times in milliseconds.
+		/// </summary>
 		[Serializable]
 		public class CrossPromotionSettings : ServerObjectBase
 		{
@@ -76,7 +82,9 @@ namespace EvrarioObjects
 			}
 		}
 
-		/// <summary>A device is slow when its frame rate over slowDeviceFrameCountTest frames stays under the threshold.</summary>
+		/// <summary>
+		/// A device is slow when its frame rate over slowDeviceFrameCountTest frames stays under the threshold.
+		/// </summary>
 		[Serializable]
 		public class SlowDeviceCheckSettings : ServerObjectBase
 		{

@@ -4,7 +4,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>One saved-game document of the player: the values of one storage key.</summary>
+	/// <summary>
+	/// One saved-game document of the player: the values of one storage key.
+	/// </summary>
 	[Serializable]
 	public class GameStorage : ServerObjectDocument
 	{

@@ -3,7 +3,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>One player's score on a leaderboard.</summary>
+	/// <summary>
+	/// One player's score on a leaderboard.
+	/// </summary>
 	[Serializable]
 	public class HighScoreObject : ServerObjectDocument
 	{

@@ -4,7 +4,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>The player's inventory on the server: how many of each item, by item code.</summary>
+	/// <summary>
+	/// The player's inventory on the server: how many of each item, by item code.
+	/// </summary>
 	[Serializable]
 	public class Inventory : ServerObjectDocument
 	{
@@ -16,7 +18,9 @@ namespace EvrarioObjects
 			AddMapping("balances", () => balances);
 		}
 
-		/// <summary>0 for an item the player has never had.</summary>
+		/// <summary>
+		/// 0 for an item the player has never had.
+		/// </summary>
 		public int GetInventoryItemBalance(string itemCode)
 		{
 			int balance;

@@ -3,7 +3,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>A category of items (ball, cannon, background...); items name it by its objectID.</summary>
+	/// <summary>
+	/// A category of items (ball, cannon, background...); items name it by its objectID.
+	/// </summary>
 	[Serializable]
 	public class InventoryCategory : ServerObjectDocument
 	{

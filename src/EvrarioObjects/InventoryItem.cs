@@ -3,7 +3,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>An item of the catalogue; clientID names the game's local data for it.</summary>
+	/// <summary>
+	/// An item of the catalogue; clientID names the game's local data for it.
+	/// </summary>
 	[Serializable]
 	public class InventoryItem : ServerObjectDocument
 	{

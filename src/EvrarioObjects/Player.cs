@@ -6,10 +6,14 @@ namespace EvrarioObjects
 	[Serializable]
 	public class Player : ServerObjectDocument
 	{
-		/// <summary>The country the server holds for the player.</summary>
+		/// <summary>
+		/// The country the server holds for the player.
+		/// </summary>
 		public string countryCode;
 
-		/// <summary>Where the player came from (the ad campaign that brought the install).</summary>
+		/// <summary>
+		/// Where the player came from (the ad campaign that brought the install).
+		/// </summary>
 		[Serializable]
 		public class Acquisition
 		{

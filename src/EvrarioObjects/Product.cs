@@ -20,7 +20,9 @@ namespace EvrarioObjects
 		public Cost[] costs;
 		public SideEffect[] sideEffects;
 
-		/// <summary>The store's price, set from the store's products (not sent by the server).</summary>
+		/// <summary>
+		/// The store's price, set from the store's products (not sent by the server).
+		/// </summary>
 		public decimal price;
 		public string localizedPrice;
 		public string currencyCode;
@@ -28,7 +30,9 @@ namespace EvrarioObjects
 		[Serializable]
 		public class Cost : ServerObjectBase
 		{
-			/// <summary>"currency" for a price in a currency of the bank.</summary>
+			/// <summary>
+			/// "currency" for a price in a currency of the bank.
+			/// </summary>
 			public string relatedObjectType;
 			public string relatedCode;
 			public int value;
@@ -67,7 +71,9 @@ namespace EvrarioObjects
 			AddMapping("side_effects", () => sideEffects);
 		}
 
-		/// <summary>The codes of the inventory items the product grants.</summary>
+		/// <summary>
+		/// The codes of the inventory items the product grants.
+		/// </summary>
 		public List<string> GetInventoryItemCodes()
 		{
 			List<string> codes = new List<string>();
@@ -78,14 +84,18 @@ namespace EvrarioObjects
 			return codes;
 		}
 
-		/// <summary>The price in currency: the first currency cost, or 0 when there is none.</summary>
+		/// <summary>
+		/// The price in currency: the first currency cost, or 0 when there is none.
+		/// </summary>
 		public int GetCost()
 		{
 			Cost cost = GetCurrencyCost();
 			return cost != null ? cost.value : 0;
 		}
 
-		/// <summary>The currency of GetCost, or an empty string when there is none.</summary>
+		/// <summary>
+		/// The currency of GetCost, or an empty string when there is none.
+		/// </summary>
 		public string GetCostCurrency()
 		{
 			Cost cost = GetCurrencyCost();

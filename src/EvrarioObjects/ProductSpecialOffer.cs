@@ -11,9 +11,13 @@ namespace EvrarioObjects
 	public class ProductSpecialOffer : ServerObjectDocument
 	{
 		public string productCode;
-		/// <summary>A product that, when bought, also makes the offer void.</summary>
+		/// <summary>
+		/// A product that, when bought, also makes the offer void.
+		/// </summary>
 		public string oldProductCode;
-		/// <summary>Relative to the offer image host.</summary>
+		/// <summary>
+		/// Relative to the offer image host.
+		/// </summary>
 		public string imageURL;
 		public string[] locations;
 		public int repeatCount;
@@ -22,7 +26,9 @@ namespace EvrarioObjects
 		public int cooldownSessions;
 		public Trigger[] triggers = new Trigger[0];
 
-		/// <summary>A condition (boot_count, session_count, time_since_...) that must reach value.</summary>
+		/// <summary>
+		/// A condition (boot_count, session_count, time_since_...) that must reach value.
+		/// </summary>
 		[Serializable]
 		public class Trigger : ServerObjectBase
 		{

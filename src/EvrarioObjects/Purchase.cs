@@ -3,7 +3,9 @@ using Evrario;
 
 namespace EvrarioObjects
 {
-	/// <summary>A store purchase the server has confirmed.</summary>
+	/// <summary>
+	/// A store purchase the server has confirmed.
+	/// </summary>
 	[Serializable]
 	public class Purchase : ServerObjectDocument
 	{

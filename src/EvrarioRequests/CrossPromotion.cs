@@ -10,7 +10,9 @@ namespace EvrarioRequests
 	/// </summary>
 	public static class CrossPromotion
 	{
-		/// <summary>A cached answer goes to cacheCallback at once while the server is asked again.</summary>
+		/// <summary>
+		/// A cached answer goes to cacheCallback at once while the server is asked again.
+		/// </summary>
 		public static void RequestCrossPromotion(BaseOptions options, Action<Hashtable> errorCallback, Action<ResponseObjectHandler> successCallback, Action<ResponseObjectHandler> cacheCallback)
 		{
 			Request request = new Request { endpoint = "cross-promotion", cacheToDisk = true };

@@ -4,10 +4,14 @@ using Evrario;
 
 namespace EvrarioRequests
 {
-	/// <summary>Changes to the player's bank and inventory; the answers hold the changed Bank and Inventory.</summary>
+	/// <summary>
+	/// Changes to the player's bank and inventory; the answers hold the changed Bank and Inventory.
+	/// </summary>
 	public static class Economy
 	{
-		/// <summary>A store purchase for the server to check with the store and apply.</summary>
+		/// <summary>
+		/// A store purchase for the server to check with the store and apply.
+		/// </summary>
 		public class AppStorePurchaseOptions : BaseOptions
 		{
 			private readonly Hashtable m_args;
@@ -31,7 +35,9 @@ namespace EvrarioRequests
 			}
 		}
 
-		/// <summary>Local changes to send: each a table of id, kind ("bank" or "inventory"), code and amount.</summary>
+		/// <summary>
+		/// Local changes to send: each a table of id, kind ("bank" or "inventory"), code and amount.
+		/// </summary>
 		public class MutationsOptions : BaseOptions
 		{
 			private readonly ArrayList m_mutations;
@@ -52,7 +58,9 @@ namespace EvrarioRequests
 			options.Queue("POST", "economy/appstore-purchases", errorCallback, successCallback);
 		}
 
-		/// <summary>The server applies each mutation once, and none of them if a balance would fall below 0.</summary>
+		/// <summary>
+		/// The server applies each mutation once, and none of them if a balance would fall below 0.
+		/// </summary>
 		public static void RequestMutations(MutationsOptions options, Action<Hashtable> errorCallback, Action<ResponseObjectHandler> successCallback)
 		{
 			options.Queue("POST", "economy/mutations", errorCallback, successCallback);

@@ -4,7 +4,9 @@ using Evrario;
 
 namespace EvrarioRequests
 {
-	/// <summary>Sends analytics events to the game server.</summary>
+	/// <summary>
+	/// Sends analytics events to the game server.
+	/// </summary>
 	public static class EvrarioAnalytics
 	{
 		public class AnalyticsOptions : BaseOptions

@@ -58,7 +58,9 @@ namespace EvrarioRequests
 			options.Queue("GET", "storage/legacy", errorCallback, successCallback);
 		}
 
-		/// <summary>Marks the legacy blob as cleared (its data then holds only LECACY_DATA_CLEARED).</summary>
+		/// <summary>
+		/// Marks the legacy blob as cleared (its data then holds only LECACY_DATA_CLEARED).
+		/// </summary>
 		public static void ClearLegacyPlayerGameStorage(Action<Hashtable> errorCallback, Action<ResponseObjectHandler> successCallback)
 		{
 			new BaseOptions().Queue("POST", "storage/legacy/clear", errorCallback, successCallback);

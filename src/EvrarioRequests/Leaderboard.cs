@@ -29,7 +29,9 @@ namespace EvrarioRequests
 			}
 		}
 
-		/// <summary>A score for each code's board.</summary>
+		/// <summary>
+		/// A score for each code's board.
+		/// </summary>
 		public class PostLeaderboard : BaseOptions
 		{
 			private readonly int m_score;

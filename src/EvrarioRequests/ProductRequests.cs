@@ -4,7 +4,9 @@ using Evrario;
 
 namespace EvrarioRequests
 {
-	/// <summary>The product catalogue: the answer's hits are the products, its helpers the special offers.</summary>
+	/// <summary>
+	/// The product catalogue: the answer's hits are the products, its helpers the special offers.
+	/// </summary>
 	public static class ProductRequests
 	{
 		public class GetProductsOptions : BaseOptions

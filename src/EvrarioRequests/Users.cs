@@ -5,7 +5,9 @@ using EvrarioObjects;
 
 namespace EvrarioRequests
 {
-	/// <summary>Requests about players: create one, get some, update the current one.</summary>
+	/// <summary>
+	/// Requests about players: create one, get some, update the current one.
+	/// </summary>
 	public static class Users
 	{
 		public class UsersOptions : BaseOptions
@@ -23,7 +25,9 @@ namespace EvrarioRequests
 			}
 		}
 
-		/// <summary>The fields to change on the current player; null leaves a field as it is.</summary>
+		/// <summary>
+		/// The fields to change on the current player; null leaves a field as it is.
+		/// </summary>
 		public class UpdateOptions : BaseOptions
 		{
 			private readonly Hashtable m_fields = new Hashtable();
@@ -73,7 +77,9 @@ namespace EvrarioRequests
 			}
 		}
 
-		/// <summary>Creates a player; the answer's hit is the player and it carries the player's auth.</summary>
+		/// <summary>
+		/// Creates a player; the answer's hit is the player and it carries the player's auth.
+		/// </summary>
 		public static void CreateUser(string countryCode, Action<Hashtable> errorCallback, Action<ResponseObjectHandler> successCallback, Action<ResponseObjectHandler> cacheCallback)
 		{
 			// Sent before there is a player, in a group of its own so that no waiting request holds it up.

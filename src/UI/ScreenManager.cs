@@ -11,7 +11,9 @@ namespace UI
     /// </summary>
     public class ScreenManager : MonoSingleton<ScreenManager>
     {
-        /// <summary>The size the canvas is laid out for; the screen is scaled to it.</summary>
+        /// <summary>
+        /// The size the canvas is laid out for; the screen is scaled to it.
+        /// </summary>
         private static readonly Vector2 CANVAS_RESOLUTION = new Vector2(750, 1334);
 
         private readonly List<Screen> m_screens = new List<Screen>();
@@ -36,7 +38,9 @@ namespace UI
             return CANVAS_RESOLUTION;
         }
 
-        /// <summary>The screens from the bottom of the stack to the top.</summary>
+        /// <summary>
+        /// The screens from the bottom of the stack to the top.
+        /// </summary>
         public List<Screen> GetScreens()
         {
             m_screens.RemoveAll(screen => screen == null);

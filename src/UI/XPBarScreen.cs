@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace UI
 {
-    /// <summary>A screen with the XP bar on it. ShowXPBarOnTop lifts the bar over the popups on the canvas.</summary>
+    /// <summary>
+    /// A screen with the XP bar on it. ShowXPBarOnTop lifts the bar over the popups on the canvas.
+    /// </summary>
     public class XPBarScreen : Screen
     {
         [SerializeField]
@@ -16,7 +18,9 @@ namespace UI
             HideXPBar(false);
         }
 
-        /// <summary>A bar lifted onto the canvas goes with the screen.</summary>
+        /// <summary>
+        /// A bar lifted onto the canvas goes with the screen.
+        /// </summary>
         protected override void OnDestroy()
         {
             base.OnDestroy();

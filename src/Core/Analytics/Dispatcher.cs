@@ -2,7 +2,9 @@ using System.Collections;
 
 namespace Core.Analytics
 {
-    /// <summary>Where the game sends its analytics events; they go on to the Handler.</summary>
+    /// <summary>
+    /// Where the game sends its analytics events; they go on to the Handler.
+    /// </summary>
     public static class Dispatcher
     {
         public class Param
@@ -29,7 +31,9 @@ namespace Core.Analytics
             SendEvent(eventName, new Param(paramName, paramValue));
         }
 
-        /// <summary>A later parameter of the same name replaces an earlier one.</summary>
+        /// <summary>
+        /// A later parameter of the same name replaces an earlier one.
+        /// </summary>
         public static void SendEvent(string eventName, params Param[] parameters)
         {
             Hashtable table = new Hashtable();

@@ -2,7 +2,9 @@ using System.Collections;
 
 namespace Core.Analytics
 {
-    /// <summary>An analytics service that the Handler hands every session and event to.</summary>
+    /// <summary>
+    /// An analytics service that the Handler hands every session and event to.
+    /// </summary>
     public abstract class Provider
     {
         public abstract void StartSession();

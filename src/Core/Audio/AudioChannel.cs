@@ -11,7 +11,9 @@ namespace Core.Audio
     /// </summary>
     public class AudioChannel : MonoBehaviour
     {
-        /// <summary>Play's delay is counted in samples at this rate.</summary>
+        /// <summary>
+        /// Play's delay is counted in samples at this rate.
+        /// </summary>
         private const float SAMPLE_RATE = 44100f;
 
         private AudioSource m_source;
@@ -66,7 +68,9 @@ namespace Core.Audio
             }
         }
 
-        /// <summary>Only the object that started the clip (or anyone, when none did) changes its looping.</summary>
+        /// <summary>
+        /// Only the object that started the clip (or anyone, when none did) changes its looping.
+        /// </summary>
         public void SetLooping(bool looping, GameObject instigator)
         {
             if (m_instigator == null || m_instigator == instigator)

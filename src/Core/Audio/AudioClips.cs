@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Core.Audio
 {
-    /// <summary>The clips the game plays by name. Each clip is loaded from Resources/Audio/&lt;name&gt;.</summary>
+    /// <summary>
+    /// The clips the game plays by name. Each clip is loaded from Resources/Audio/&lt;name&gt;.
+    /// </summary>
     public static class AudioClips
     {
         public static AudioClipReference BALL_BLAST_MENU_BG = Clip("BALL_BLAST_MENU_BG");
@@ -43,7 +45,9 @@ namespace Core.Audio
         }
     }
 
-    /// <summary>The mixer's channels by index, in the order of the groups in the mixer.</summary>
+    /// <summary>
+    /// The mixer's channels by index, in the order of the groups in the mixer.
+    /// </summary>
     public enum CHANNELS
     {
         MUSIC = 1,

@@ -69,7 +69,9 @@ namespace Core.Debugging
             }
         }
 
-        /// <summary>Logs a decoded JSON table as "name { key: value, ... }", nested tables and lists included.</summary>
+        /// <summary>
+        /// Logs a decoded JSON table as "name { key: value, ... }", nested tables and lists included.
+        /// </summary>
         public static void PrintHashTableAsServerObject(Hashtable table, string name, int channel)
         {
             StringBuilder text = new StringBuilder(name).Append(' ');

@@ -4,7 +4,9 @@ using Facebook.Unity;
 
 namespace Core.Facebook
 {
-    /// <summary>The game's calls to Facebook: sign-in, and the player's score on the app's leaderboard.</summary>
+    /// <summary>
+    /// The game's calls to Facebook: sign-in, and the player's score on the app's leaderboard.
+    /// </summary>
     public static class FacebookHelper
     {
         private const string SCORES_QUERY = "me/scores";
@@ -29,7 +31,9 @@ namespace Core.Facebook
             FB.LogInWithPublishPermissions(new List<string> { "publish_actions" }, result => Answer(result, onFail, onSuccess));
         }
 
-        /// <summary>Gives the raw JSON of the player's scores, or calls onNoScore when there is none.</summary>
+        /// <summary>
+        /// Gives the raw JSON of the player's scores, or calls onNoScore when there is none.
+        /// </summary>
         public static void GetMyLeaderboardScore(Action<string> onSuccess, Action onNoScore)
         {
             FB.API(SCORES_QUERY, HttpMethod.GET, result =>
@@ -71,7 +75,9 @@ namespace Core.Facebook
         }
     }
 
-    /// <summary>The scores answer of the leaderboard: {"data":[{"score":n}]}.</summary>
+    /// <summary>
+    /// The scores answer of the leaderboard: {"data":[{"score":n}]}.
+    /// </summary>
     [Serializable]
     public class FBLeaderboardData
     {

@@ -14,7 +14,9 @@ namespace Core.Market
         public interface IDelegate
         {
             void OnFetchedAppStoreProducts(ProductCollection appStoreProducts);
-            /// <summary>A paid purchase, or a restored one, with its receipt.</summary>
+            /// <summary>
+            /// A paid purchase, or a restored one, with its receipt.
+            /// </summary>
             void OnAppStorePurchasedComplete(Product product);
             void OnAppStorePurchasedFailed();
         }
@@ -28,7 +30,9 @@ namespace Core.Market
             m_delegate = appStoreDelegate;
         }
 
-        /// <summary>Connects to the store with these products; the store answers with their prices.</summary>
+        /// <summary>
+        /// Connects to the store with these products; the store answers with their prices.
+        /// </summary>
         public void FetchProducts(List<string> nonConsumable, List<string> consumable)
         {
             ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
@@ -54,7 +58,9 @@ namespace Core.Market
             m_storeController.InitiatePurchase(productId);
         }
 
-        /// <summary>The store sends each product the account owns to ProcessPurchase again.</summary>
+        /// <summary>
+        /// The store sends each product the account owns to ProcessPurchase again.
+        /// </summary>
         public void RestorePurchases()
         {
             if (m_storeExtensions != null)

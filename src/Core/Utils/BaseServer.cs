@@ -13,7 +13,9 @@ namespace Core.Utils
             m_requestBehaviour = requestBehaviour;
         }
 
-        /// <summary>The request group of the behaviour, or null for the default group.</summary>
+        /// <summary>
+        /// The request group of the behaviour, or null for the default group.
+        /// </summary>
         protected string GetRequestGroup()
         {
             return m_requestBehaviour == null ? null : m_requestBehaviour.GetType().Name + m_requestBehaviour.GetInstanceID();

@@ -2,7 +2,9 @@ using System;
 
 namespace Core.Utils
 {
-    /// <summary>Time since the Unix epoch, from the device clock.</summary>
+    /// <summary>
+    /// Time since the Unix epoch, from the device clock.
+    /// </summary>
     public static class Date
     {
         public static long GetEpochTime()

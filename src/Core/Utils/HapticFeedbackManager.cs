@@ -26,7 +26,9 @@ namespace Core.Utils
             m_type = type;
         }
 
-        /// <summary>Plays the feedback; force plays it even when the device setting turns haptics off.</summary>
+        /// <summary>
+        /// Plays the feedback; force plays it even when the device setting turns haptics off.
+        /// </summary>
         public void Trigger(bool force)
         {
             Debugging.Debugger.Log("Haptic " + m_type, (int)SharedSystems.Systems.CORE);

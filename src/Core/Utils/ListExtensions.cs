@@ -4,7 +4,9 @@ namespace Core.Utils
 {
     public static class ListExtensions
     {
-        /// <summary>A random element; default for an empty list.</summary>
+        /// <summary>
+        /// A random element; default for an empty list.
+        /// </summary>
         public static T GetRandom<T>(List<T> list)
         {
             if (list == null || list.Count == 0)
@@ -14,7 +16,9 @@ namespace Core.Utils
             return list[UnityEngine.Random.Range(0, list.Count)];
         }
 
-        /// <summary>Fisher-Yates shuffle in place.</summary>
+        /// <summary>
+        /// Fisher-Yates shuffle in place.
+        /// </summary>
         public static void Shuffle<T>(this List<T> list)
         {
             for (int i = list.Count - 1; i > 0; i--)

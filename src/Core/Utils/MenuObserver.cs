@@ -16,7 +16,9 @@ namespace Core.Utils
         {
         }
 
-        /// <summary>value is the challenge level completed, or the times the high score was beaten.</summary>
+        /// <summary>
+        /// value is the challenge level completed, or the times the high score was beaten.
+        /// </summary>
         public void FireTrigger(Triggers trigger, int value)
         {
             PlinkoServerObject.GameSettings.RatingsSettings settings = MonoSingleton<Core.RateAppManager>.Instance.Settings;

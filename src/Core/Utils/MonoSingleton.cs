@@ -38,7 +38,9 @@ namespace Core.Utils
             return (U)Instance;
         }
 
-        /// <summary>Makes sure the instance exists.</summary>
+        /// <summary>
+        /// Makes sure the instance exists.
+        /// </summary>
         public void Touch() {}
 
         private static Type MostDerivedType()

@@ -56,7 +56,9 @@ namespace Core.Utils
             }
         }
 
-        /// <summary>Without a player the game has no server data, so a failed creation is tried again.</summary>
+        /// <summary>
+        /// Without a player the game has no server data, so a failed creation is tried again.
+        /// </summary>
         public void Error()
         {
             if (!HasAuthPlayer())

@@ -38,7 +38,9 @@ namespace Core.Utils
             s_popups.Remove(this);
         }
 
-        /// <summary>Closes the popup; buttonIndex tells the opener which button closed it.</summary>
+        /// <summary>
+        /// Closes the popup; buttonIndex tells the opener which button closed it.
+        /// </summary>
         public void Close(int buttonIndex)
         {
             s_popups.Remove(this);

@@ -5,7 +5,9 @@ namespace Core.Utils
 {
     public static class StringExtensions
     {
-        /// <summary>The MD5 digest of the UTF-8 text, as lower-case hex.</summary>
+        /// <summary>
+        /// The MD5 digest of the UTF-8 text, as lower-case hex.
+        /// </summary>
         public static string CalculateMD5Hash(this string input)
         {
             byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(input));

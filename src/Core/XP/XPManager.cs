@@ -12,7 +12,9 @@ namespace Core.XP
     {
         public const int XP_PER_LEVEL = 100;
 
-        /// <summary>Raised with the new level and the progress through it (0 to 1) when XP is given.</summary>
+        /// <summary>
+        /// Raised with the new level and the progress through it (0 to 1) when XP is given.
+        /// </summary>
         public static event Action<int, float> XPChanged;
 
         protected override void Init()
@@ -34,7 +36,9 @@ namespace Core.XP
             return XP_PER_LEVEL * level;
         }
 
-        /// <summary>How far the player is through the current level, from 0 to 1.</summary>
+        /// <summary>
+        /// How far the player is through the current level, from 0 to 1.
+        /// </summary>
         public float GetLevelProgress()
         {
             return (float)GetXP() / GetXPForNextLevel(GetLevel());
@@ -57,7 +61,9 @@ namespace Core.XP
             }
         }
 
-        /// <summary>An item is unlocked once the player owns it; a category's default item always is.</summary>
+        /// <summary>
+        /// An item is unlocked once the player owns it; a category's default item always is.
+        /// </summary>
         public bool HasUnlockedThisItem(InventoryItem item)
         {
             if (MonoSingleton<Evrario.Market.InventoryItemManager>.Instance.GetPlayerInventoryQuantityOfInventoryItem(item) > 0)

@@ -7,13 +7,21 @@ namespace Evrario.Utils
 	{
 		public static event Action GameSettingsUpdated;
 		public static event Action ServerRecievedCountryCode;
-		/// <summary>A player was created on the server for this device (its first start).</summary>
+		/// <summary>
+		/// A player was created on the server for this device (its first start).
+		/// </summary>
 		public static event Action<Player> NewPlayer;
-		/// <summary>The device's player became another account (a sign-in to an existing player).</summary>
+		/// <summary>
+		/// The device's player became another account (a sign-in to an existing player).
+		/// </summary>
 		public static event Action<Player> PlayerSwappedAccount;
-		/// <summary>The player's bank arrived from the server.</summary>
+		/// <summary>
+		/// The player's bank arrived from the server.
+		/// </summary>
 		public static event Action BankFetched;
-		/// <summary>The item catalogue arrived from the server.</summary>
+		/// <summary>
+		/// The item catalogue arrived from the server.
+		/// </summary>
 		public static event Action InventoryItemsFetched;
 
 		public static void SendGameSettingsUpdatedEvent()
