@@ -4,56 +4,56 @@ using Core.Utils;
 
 namespace Core
 {
-    /// <summary>
-    /// Passes on what the operating system tells the app (a remote notification, a URL that opened
-    /// the app). Messages that arrive before the game is ready are held until SetReadyForMessages.
-    /// </summary>
-    public class AppDelegateLoudspeaker : MonoSingleton<AppDelegateLoudspeaker>
-    {
-        public static event Action<string> OpenURL;
-        public static event Action<string> ReceivedRemoteNotification;
+	/// <summary>
+	/// Passes on what the operating system tells the app (a remote notification, a URL that opened
+	/// the app). Messages that arrive before the game is ready are held until SetReadyForMessages.
+	/// </summary>
+	public class AppDelegateLoudspeaker : MonoSingleton<AppDelegateLoudspeaker>
+	{
+		public static event Action<string> OpenURL;
+		public static event Action<string> ReceivedRemoteNotification;
 
-        private readonly List<Action> m_heldMessages = new List<Action>();
-        private bool m_ready;
+		private readonly List<Action> m_heldMessages = new List<Action>();
+		private bool m_ready;
 
-        protected override void Init() {}
+		protected override void Init() {}
 
-        public void SetReadyForMessages()
-        {
-            m_ready = true;
-            foreach (Action message in m_heldMessages)
-            {
-                message();
-            }
-            m_heldMessages.Clear();
-        }
+		public void SetReadyForMessages()
+		{
+			m_ready = true;
+			foreach (Action message in m_heldMessages)
+			{
+				message();
+			}
+			m_heldMessages.Clear();
+		}
 
-        /// <summary>
-        /// Called by the operating system's side when a remote notification arrives.
-        /// </summary>
-        public void OnRemoteNotification(string payload)
-        {
-            Deliver(() => ReceivedRemoteNotification?.Invoke(payload));
-        }
+		/// <summary>
+		/// Called by the operating system's side when a remote notification arrives.
+		/// </summary>
+		public void OnRemoteNotification(string payload)
+		{
+			Deliver(() => ReceivedRemoteNotification?.Invoke(payload));
+		}
 
-        /// <summary>
-        /// Called by the operating system's side when a URL opens the app.
-        /// </summary>
-        public void OnOpenURL(string url)
-        {
-            Deliver(() => OpenURL?.Invoke(url));
-        }
+		/// <summary>
+		/// Called by the operating system's side when a URL opens the app.
+		/// </summary>
+		public void OnOpenURL(string url)
+		{
+			Deliver(() => OpenURL?.Invoke(url));
+		}
 
-        private void Deliver(Action message)
-        {
-            if (m_ready)
-            {
-                message();
-            }
-            else
-            {
-                m_heldMessages.Add(message);
-            }
-        }
-    }
+		private void Deliver(Action message)
+		{
+			if (m_ready)
+			{
+				message();
+			}
+			else
+			{
+				m_heldMessages.Add(message);
+			}
+		}
+	}
 }
