@@ -33,7 +33,13 @@ namespace Core
 		/// </summary>
 		public void OnRemoteNotification(string payload)
 		{
-			Deliver(() => ReceivedRemoteNotification?.Invoke(payload));
+			Deliver(() =>
+			{
+				if (ReceivedRemoteNotification != null)
+				{
+					ReceivedRemoteNotification(payload);
+				}
+			});
 		}
 
 		/// <summary>
@@ -41,7 +47,13 @@ namespace Core
 		/// </summary>
 		public void OnOpenURL(string url)
 		{
-			Deliver(() => OpenURL?.Invoke(url));
+			Deliver(() =>
+			{
+				if (OpenURL != null)
+				{
+					OpenURL(url);
+				}
+			});
 		}
 
 		private void Deliver(Action message)
