@@ -65,7 +65,8 @@ namespace Evrario
 			List<T> found = new List<T>();
 			foreach (ServerObjectBase helper in m_helpers)
 			{
-				if (helper is T typed)
+				T typed = helper as T;
+				if (typed != null)
 				{
 					found.Add(typed);
 				}
@@ -80,7 +81,8 @@ namespace Evrario
 		{
 			foreach (ServerObjectBase obj in objects)
 			{
-				if (obj is T typed && (key == null || obj.objectID == key))
+				T typed = obj as T;
+				if (typed != null && (key == null || obj.objectID == key))
 				{
 					return typed;
 				}

@@ -227,7 +227,8 @@ namespace Evrario
 			List<string> pairs = new List<string>();
 			foreach (DictionaryEntry arg in args)
 			{
-				string value = arg.Value is IEnumerable list && !(arg.Value is string)
+				IEnumerable list = arg.Value as IEnumerable;
+				string value = list != null && !(arg.Value is string)
 					? string.Join(",", list.Cast<object>())
 					: Convert.ToString(arg.Value, CultureInfo.InvariantCulture);
 				pairs.Add(Uri.EscapeDataString((string)arg.Key) + "=" + Uri.EscapeDataString(value));
@@ -246,9 +247,9 @@ namespace Evrario
 				// when the server was not reached.
 				int status;
 				Hashtable error = new Hashtable();
-				error["code"] = data != null && data["code"] is double code ? (int)code
+				error["code"] = data != null && data["code"] is double ? (int)(double)data["code"]
 					: wwwError != null && int.TryParse(wwwError.Split(' ')[0], out status) ? status : 0;
-				error["status"] = data != null && data["status"] is string text ? text : wwwError ?? "unreadable answer";
+				error["status"] = data != null && data["status"] is string ? (string)data["status"] : wwwError ?? "unreadable answer";
 				Debugger.Warning(queued.request.method + " " + queued.request.endpoint + " failed: " + error["code"] + " " + error["status"], Debugger.Channel.Evrario);
 				if (queued.errorCallback != null)
 				{

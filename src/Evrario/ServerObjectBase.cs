@@ -89,13 +89,15 @@ namespace Evrario
 			{
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 			}
-			if (typeof(ServerObjectBase).IsAssignableFrom(type) && value is Hashtable table)
+			Hashtable table = value as Hashtable;
+			if (typeof(ServerObjectBase).IsAssignableFrom(type) && table != null)
 			{
 				ServerObjectBase obj = current as ServerObjectBase ?? (ServerObjectBase)Activator.CreateInstance(type);
 				obj.Fill(table);
 				return obj;
 			}
-			if (type.IsArray && value is ArrayList list)
+			ArrayList list = value as ArrayList;
+			if (type.IsArray && list != null)
 			{
 				Array array = Array.CreateInstance(type.GetElementType(), list.Count);
 				for (int i = 0; i < list.Count; i++)

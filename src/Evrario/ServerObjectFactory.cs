@@ -23,7 +23,8 @@ namespace Evrario
 		public static ServerObjectBase Create(Hashtable data)
 		{
 			Type type;
-			if (!(data["type"] is string key) || !s_types.TryGetValue(key, out type))
+			string key = data["type"] as string;
+			if (key == null || !s_types.TryGetValue(key, out type))
 			{
 				type = typeof(ServerObjectDocument);
 			}

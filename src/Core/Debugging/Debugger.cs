@@ -81,7 +81,9 @@ namespace Core.Debugging
 
         private static void Append(StringBuilder text, object value)
         {
-            if (value is Hashtable table)
+            Hashtable table = value as Hashtable;
+            ArrayList list = value as ArrayList;
+            if (table != null)
             {
                 text.Append("{ ");
                 foreach (DictionaryEntry entry in table)
@@ -92,7 +94,7 @@ namespace Core.Debugging
                 }
                 text.Append('}');
             }
-            else if (value is ArrayList list)
+            else if (list != null)
             {
                 text.Append("[ ");
                 foreach (object item in list)
