@@ -73,9 +73,7 @@ namespace Host
             Engine.BuildingPrefab = true;
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             GameManager gameManager = new GameObject("GameManager").AddComponent<GameManager>();
-            Engine.BuildingPrefab = false;
             GamePrefabs.SetUp(gameManager);
-            Engine.BuildingPrefab = true;
             Scene.Set(gameManager, "m_canvas", canvas);
             Scene.Set(gameManager, "m_prefabHomeMenu", Resources.Load<GameObject>("Prefabs/Screens/HomeMenu"));
             Scene.Set(gameManager, "m_prefabChallenge", Resources.Load<GameObject>("Prefabs/Screens/ChallengeMenu"));

@@ -25,8 +25,7 @@ namespace Host
         /// </summary>
         public static void Register()
         {
-            Engine.BuildingPrefab = true;
-            try
+            Scene.Building(() =>
             {
                 s_vfx = new GameObject("VFX");
                 s_vfx.AddComponent<AutoDestroy>().lifetime = 1f;
@@ -60,11 +59,7 @@ namespace Host
                 LevelNumberPanel levelNumber = panel.AddComponent<LevelNumberPanel>();
                 Scene.Set(levelNumber, "m_animator", panel.AddComponent<UIAnimator>());
                 Scene.Set(gameScreen.GetComponent<GameplayScreen>(), "m_levelNumberPanel", levelNumber);
-            }
-            finally
-            {
-                Engine.BuildingPrefab = false;
-            }
+            });
         }
 
         /// <summary>
@@ -80,8 +75,7 @@ namespace Host
             Scene.Set(manager, "m_prefabGameOverOpportunityMenu", GameOverOpportunityMenu);
             Scene.Set(manager, "m_prefabTutorial", Tutorial);
 
-            Engine.BuildingPrefab = true;
-            try
+            Scene.Building(() =>
             {
                 Scene.Set(manager, "m_levelsRoot", Scene.Child(manager.transform, "Levels").transform);
                 Scene.Set(manager, "m_ballCont", Scene.Child(manager.transform, "Balls").transform);
@@ -99,11 +93,7 @@ namespace Host
                 Scene.Set(spawner, "m_prefabShrinkPeg", s_pegShrink);
                 Scene.Set(spawner, "m_prefabForcefield", s_forcefield);
                 Scene.Set(manager, "m_pegSpawner", spawner);
-            }
-            finally
-            {
-                Engine.BuildingPrefab = false;
-            }
+            });
         }
 
         private static GameObject BuildLevel()
