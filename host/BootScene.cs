@@ -11,15 +11,9 @@ namespace Host
 {
     public static class BootScene
     {
-        /// <summary>A child of parent carrying T (built as part of a prefab).</summary>
-        private static T Child<T>(Component parent, string name) where T : Component
-        {
-            T child = Scene.Prefab<T>(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
-        /// <summary>Registers every screen and popup prefab that the game loads by path or links to.</summary>
+        /// <summary>
+        /// Registers every screen and popup prefab that the game loads by path or links to.
+        /// </summary>
         public static void RegisterPrefabs()
         {
             GameObject levelCell = Scene.Register<LevelSelectCell>("Prefabs/Cells/LevelSelectCell", cell => cell.gameObject.AddComponent<Animator>()).gameObject;
@@ -31,20 +25,22 @@ namespace Host
             Scene.Register<LoadingScreen>("Prefabs/Screens/LoadingScreen");
             Scene.Register<HomeMenu>("Prefabs/Screens/HomeMenu", home =>
             {
-                SettingsPopUp settings = Child<SettingsPopUp>(home, "Settings");
+                SettingsPopUp settings = Scene.Child(home.transform, "Settings").AddComponent<SettingsPopUp>();
                 // The toggle shows its state through the animator it finds beside it.
-                Child<UIAnimator>(settings, "AudioToggle").gameObject.AddComponent<AudioToggle>();
+                GameObject toggle = Scene.Child(settings.transform, "AudioToggle");
+                toggle.AddComponent<UIAnimator>();
+                toggle.AddComponent<AudioToggle>();
                 Scene.Complete(settings.gameObject);
-                Scene.Complete(settings.transform.Find("AudioToggle").gameObject);
+                Scene.Complete(toggle);
                 settings.gameObject.SetActive(false);
                 Scene.Set(home, "m_Settings", settings.gameObject);
                 Scene.Set(home, "m_crossPromoAmbientModel", crossPromotion);
                 Scene.Set(home, "m_crossPromoFeatureModel", crossPromotion);
-                RatingWidget rating = Child<RatingWidget>(home, "RatingPopUp");
+                RatingWidget rating = Scene.Child(home.transform, "RatingPopUp").AddComponent<RatingWidget>();
                 Scene.Complete(rating.gameObject);
                 rating.gameObject.SetActive(false);
                 Scene.Set(home, "m_ratingPopUp", rating.gameObject);
-                CustomiseButton customise = Child<CustomiseButton>(home, "CustomiseButton");
+                CustomiseButton customise = Scene.Child(home.transform, "CustomiseButton").AddComponent<CustomiseButton>();
                 Scene.Set(customise, "m_ftue", customiseFtue);
                 Scene.Set(customise, "m_customiseScreenName", PlinkoScreenManager.ScreenNames[(int)PlinkoScreenManager.Screen.CUSTOMIZATION_SCREEN]);
                 Scene.Complete(customise.gameObject);
@@ -63,7 +59,9 @@ namespace Host
             Scene.Register<Evrario.Market.SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");
         }
 
-        /// <summary>Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.</summary>
+        /// <summary>
+        /// Builds the boot scene (canvas, camera, audio, Bootstrap and GameManager with their links) and loads it.
+        /// </summary>
         public static void Build()
         {
             RegisterPrefabs();
@@ -75,9 +73,7 @@ namespace Host
             Engine.BuildingPrefab = true;
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             GameManager gameManager = new GameObject("GameManager").AddComponent<GameManager>();
-            Engine.BuildingPrefab = false;
             GamePrefabs.SetUp(gameManager);
-            Engine.BuildingPrefab = true;
             Scene.Set(gameManager, "m_canvas", canvas);
             Scene.Set(gameManager, "m_prefabHomeMenu", Resources.Load<GameObject>("Prefabs/Screens/HomeMenu"));
             Scene.Set(gameManager, "m_prefabChallenge", Resources.Load<GameObject>("Prefabs/Screens/ChallengeMenu"));

@@ -17,11 +17,14 @@ namespace Evrario
 			s_types[typeKey] = typeof(T);
 		}
 
-		/// <summary>A ServerObjectDocument when the type key is missing or unknown.</summary>
+		/// <summary>
+		/// A ServerObjectDocument when the type key is missing or unknown.
+		/// </summary>
 		public static ServerObjectBase Create(Hashtable data)
 		{
 			Type type;
-			if (!(data["type"] is string key) || !s_types.TryGetValue(key, out type))
+			string key = data["type"] as string;
+			if (key == null || !s_types.TryGetValue(key, out type))
 			{
 				type = typeof(ServerObjectDocument);
 			}

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Core.Audio
 {
-    /// <summary>The clips the game plays by name. Each clip is loaded from Resources/Audio/&lt;name&gt;.</summary>
+    /// <summary>
+    /// The clips the game plays by name. Each clip is loaded from Resources/Audio/&lt;name&gt;.
+    /// </summary>
     public static class AudioClips
     {
         public static AudioClipReference BALL_BLAST_MENU_BG = Clip("BALL_BLAST_MENU_BG");
@@ -17,7 +19,6 @@ namespace Core.Audio
         public static AudioClipReference INGAME_PEGS_ADVANCE = Clip("INGAME_PEGS_ADVANCE");
         public static AudioClipReference INGAME_YOULOSE = Clip("INGAME_YOULOSE");
         public static AudioClipReference INGAME_YOUWIN = Clip("INGAME_YOUWIN");
-        public static AudioClipReference L = Clip("L");
         public static AudioClipReference MENU_BACK = Clip("MENU_BACK");
         public static AudioClipReference MENU_SELECT = Clip("MENU_SELECT");
         public static AudioClipReference MENU_START = Clip("MENU_START");
@@ -44,7 +45,9 @@ namespace Core.Audio
         }
     }
 
-    /// <summary>The mixer's channels by index, in the order of the groups in the mixer.</summary>
+    /// <summary>
+    /// The mixer's channels by index, in the order of the groups in the mixer.
+    /// </summary>
     public enum CHANNELS
     {
         MUSIC = 1,

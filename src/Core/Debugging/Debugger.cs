@@ -69,7 +69,9 @@ namespace Core.Debugging
             }
         }
 
-        /// <summary>Logs a decoded JSON table as "name { key: value, ... }", nested tables and lists included.</summary>
+        /// <summary>
+        /// Logs a decoded JSON table as "name { key: value, ... }", nested tables and lists included.
+        /// </summary>
         public static void PrintHashTableAsServerObject(Hashtable table, string name, int channel)
         {
             StringBuilder text = new StringBuilder(name).Append(' ');
@@ -79,7 +81,9 @@ namespace Core.Debugging
 
         private static void Append(StringBuilder text, object value)
         {
-            if (value is Hashtable table)
+            Hashtable table = value as Hashtable;
+            ArrayList list = value as ArrayList;
+            if (table != null)
             {
                 text.Append("{ ");
                 foreach (DictionaryEntry entry in table)
@@ -90,7 +94,7 @@ namespace Core.Debugging
                 }
                 text.Append('}');
             }
-            else if (value is ArrayList list)
+            else if (list != null)
             {
                 text.Append("[ ");
                 foreach (object item in list)
