@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Core.Utils;
 using Core.XP;
 using UnityEngine;
@@ -29,10 +30,14 @@ namespace Plinko.Tests
         private void Relaunch()
         {
             Run("quit");
+            // As the host does on quit: the save sent to the server lands first.
+            WWW.WaitForRequestsInFlight();
             Engine.Reset();
             ClearStaticEvents();
             Boot();
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+            // The saved game the start asks the server for is in before play, else it replaces the new run's save.
+            var buckets = (List<BucketBase>)typeof(SaveDataManager).GetField("m_buckets", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MonoSingleton<SaveDataManager>.Instance);
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)" && buckets.All(bucket => bucket.GetRecievedServerDataFlag()));
         }
 
         /// <summary>A player past the tutorial and the basket hint presses play on the home menu.</summary>

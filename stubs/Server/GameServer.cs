@@ -394,13 +394,23 @@ namespace GameServerStandIn
             if (File.Exists(m_file)) m_collections = JObject.Parse(File.ReadAllText(m_file)).ToObject<Dictionary<string, Dictionary<string, JObject>>>();
         }
 
-        public JObject Get(string collection, string id) =>
-            m_collections.TryGetValue(collection, out var docs) && docs.TryGetValue(id, out JObject doc) ? (JObject)doc.DeepClone() : null;
+        // The listener answers on several threads while a test reads, so each call holds the store.
+        public JObject Get(string collection, string id)
+        {
+            lock (m_collections) return m_collections.TryGetValue(collection, out var docs) && docs.TryGetValue(id, out JObject doc) ? (JObject)doc.DeepClone() : null;
+        }
 
-        public List<JObject> All(string collection) =>
-            m_collections.TryGetValue(collection, out var docs) ? docs.Values.Select(d => (JObject)d.DeepClone()).ToList() : new List<JObject>();
+        public List<JObject> All(string collection)
+        {
+            lock (m_collections) return m_collections.TryGetValue(collection, out var docs) ? docs.Values.Select(d => (JObject)d.DeepClone()).ToList() : new List<JObject>();
+        }
 
         public void Put(string collection, string id, JObject doc)
+        {
+            lock (m_collections) PutLocked(collection, id, doc);
+        }
+
+        private void PutLocked(string collection, string id, JObject doc)
         {
             if (!m_collections.TryGetValue(collection, out var docs)) m_collections[collection] = docs = new Dictionary<string, JObject>();
             docs[id] = (JObject)doc.DeepClone();
