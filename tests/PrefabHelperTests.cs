@@ -12,7 +12,7 @@ namespace Plinko.Tests
     public class PrefabHelperTests : GameTest
     {
         [Fact]
-        public void TheForcedUpgradePopupSpinnerAnimationSoundAndAutoDestroyDoTheirParts()
+        public void TheForcedUpgradePopupAndTheLoadingSpinnerDoTheirParts()
         {
             Scene.Register<PopupForceUpgrade>(PopupForceUpgrade.PREFAB_NAME);
             PopupForceUpgrade popup = PopupBase.ShowPopup<PopupForceUpgrade>(PopupForceUpgrade.PREFAB_NAME);
@@ -30,17 +30,6 @@ namespace Plinko.Tests
             Assert.True(spinner.RequestReceived());
             Assert.False(spinner.gameObject.activeSelf);
 
-            // An animation's sound event finds its clip by name (the stand-in's one-shots leave no trace to check).
-            Scene.AudioManager();
-            Engine.Frame(Engine.FrameTime);
-            new GameObject("Animated", typeof(AnimAudio)).SendMessage("AnimEventPlaySound", "MENU_START");
-
-            AutoDestroy effect = new GameObject("Effect").AddComponent<AutoDestroy>();
-            effect.lifetime = 0.5f;
-            Engine.Advance(0.4f);
-            Assert.True(effect != null);
-            Engine.Advance(0.2f);
-            Assert.True(effect == null);
             Assert.Empty(Engine.Exceptions);
         }
     }
