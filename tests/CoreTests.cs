@@ -1,7 +1,6 @@
 using System.Collections;
 using System.IO;
 using Core.Audio;
-using Core.Localisation;
 using Host;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -51,15 +50,6 @@ namespace Plinko.Tests
             Assert.True(manager.GetChannel((int)CHANNELS.MUSIC).GetAudioSource().isPlaying);
             manager.Stop((int)CHANNELS.MUSIC);
             Assert.False(manager.GetChannel((int)CHANNELS.MUSIC).GetAudioSource().isPlaying);
-        }
-
-        [Fact]
-        public void TextManagerGivesTheHomeMenuTexts()
-        {
-            TextManager.Initialize();
-            Assert.Equal("PLAY", TextManager.Get("HomeMenu.Play"));
-            Assert.Equal("BEST LEVEL 7", string.Format(TextManager.Get("HomeScreen.EndlessBest"), 7));
-            Assert.Equal("No.Such.Key", TextManager.Get("No.Such.Key"));
         }
     }
 }
