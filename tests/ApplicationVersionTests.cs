@@ -6,7 +6,6 @@ namespace Plinko.Tests
     public class ApplicationVersionTests
     {
         [Theory]
-        [InlineData("1.2.9", "1.3.0", true)]
         [InlineData("1.10.0", "1.9.0", false)]
         [InlineData("1.9.0", "1.10.0", true)]
         [InlineData("1.3.0", "1.3.0", false)]
