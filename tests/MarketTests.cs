@@ -75,39 +75,19 @@ namespace Plinko.Tests
         }
 
         [Fact]
-        public void AnItemBoughtWithCoinsIsEquippedAndKeptAcrossARestart()
-        {
-            StartGame();
-            InventoryItem blue = InventoryItemManager.Instance.GetInventoryItem("ball_blue");
-            Assert.False(XPManager.Instance.HasUnlockedThisItem(blue));
-            InventoryItemCellBase cell = UnityEngine.Object.Instantiate(Host.Scene.Register<InventoryItemCellBase>("Cell"));
-            cell.Config(blue);
-            cell.OnPressed();
-
-            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
-            Assert.True(XPManager.Instance.HasUnlockedThisItem(blue));
-            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
-            RunUntil(() => Evrario.MutationHistoryManager.Instance.GetBankMutation("coins") == 0);
-            string player = PlinkoServer.Instance.AuthDetails.authPlayerId;
-            Assert.Equal(1, (int)m_server.Store.Get("inventory", player)["balances"]["ball_blue"]);
-            Assert.Equal(200, (int)m_server.Store.Get("bank", player)["balances"]["coins"]);
-
-            Restart();
-            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
-            Assert.True(XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("ball_blue")));
-            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
-        }
-
-        [Fact]
-        public void TheHostsCustomiseScreenListsBuysAndEquipsItems()
+        public void AnItemBoughtOnTheCustomiseScreenIsEquippedAndKeptAcrossARestart()
         {
             var host = new Host.GameHost();
+            void Relaunch()
+            {
+                Engine.Quit();
+                Engine.Reset();
+                host.BuildScene();
+            }
             host.BuildScene();
             RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
             SaveHelpers.Instance.SetTutorialComplete();
-            Engine.Quit();
-            Engine.Reset();
-            host.BuildScene();
+            Relaunch();
             RunUntil(() => UI.ScreenManager.Instance.GetScreens().Exists(screen => screen.name == "HomeMenu(Clone)") && InventoryItemManager.Instance.GetInventoryItems() != null);
             host.Execute(new[] { "click", "OnCustomisePressed" }, System.IO.TextWriter.Null);
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<InventoryItemCell>().Length);
@@ -117,6 +97,15 @@ namespace Plinko.Tests
             RunUntil(() => BankManager.Instance.GetCurrencyBalance("coins") == 300);
             blue.OnPressed();
             Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
+            RunUntil(() => Evrario.MutationHistoryManager.Instance.GetBankMutation("coins") == 0);
+            string player = PlinkoServer.Instance.AuthDetails.authPlayerId;
+            Assert.Equal(1, (int)m_server.Store.Get("inventory", player)["balances"]["ball_blue"]);
+            Assert.Equal(200, (int)m_server.Store.Get("bank", player)["balances"]["coins"]);
+
+            Relaunch();
+            RunUntil(() => InventoryItemManager.Instance.GetInventoryItems() != null && BankManager.Instance.GetCurrencyBalance("coins") == 200
+                && XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("ball_blue")));
             Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
         }
 
