@@ -28,6 +28,18 @@ namespace Plinko.Tests
 
         protected static string TopScreen() => MonoSingleton<ScreenManager>.Instance.GetScreens().LastOrDefault()?.name;
 
+        /// <summary>
+        /// The app starts again on the same device and reaches the home menu.
+        /// </summary>
+        protected void Relaunch()
+        {
+            Run("quit");
+            Engine.Reset();
+            ClearStaticEvents();
+            Boot();
+            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+        }
+
         /// <summary>A player past the first-play tutorial, at the home menu with the settings and the levels fetched.</summary>
         protected void BootReturningPlayer()
         {

@@ -25,16 +25,6 @@ namespace Plinko.Tests
 
         private string Run(params string[] commands) => string.Concat(commands.Select(Run));
 
-        /// <summary>The app starts again on the same device and reaches the home menu.</summary>
-        private void Relaunch()
-        {
-            Run("quit");
-            Engine.Reset();
-            ClearStaticEvents();
-            Boot();
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
-        }
-
         /// <summary>A player past the tutorial and the basket hint presses play on the home menu.</summary>
         private void StartRun()
         {

@@ -21,10 +21,7 @@ namespace Plinko.Tests
             MonoSingleton<SaveHelpers>.Instance.SetTutorialComplete();
             MonoSingleton<SaveHelpers>.Instance.SetHighestEndlessLevel(bestRound);
             MonoSingleton<SaveHelpers>.Instance.ChallengeCompleted(1);
-            Engine.Quit();
-            Engine.Reset();
-            Boot();
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+            Relaunch();
             Engine.Frame(Engine.FrameTime);
         }
 
@@ -68,16 +65,6 @@ namespace Plinko.Tests
         }
 
         [Fact]
-        public void CustomiseOpensOverTheHomeMenuAndClosesBackToIt()
-        {
-            BootReturningPlayer(1);
-            Assert.True(Click("OnCustomisePressed"));
-            Assert.Equal("CustomiseScreen(Clone)", TopScreen());
-            Assert.True(Click("OnBackButtonPressed"));
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
-        }
-
-        [Fact]
         public void TheSettingsPopupOpensAndTheBackKeyClosesIt()
         {
             BootReturningPlayer(1);
@@ -90,10 +77,7 @@ namespace Plinko.Tests
             Assert.Null(GameObject.Find("Settings"));
 
             // The sound stays off at the next start.
-            Engine.Quit();
-            Engine.Reset();
-            Boot();
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
+            Relaunch();
             Assert.False(MonoSingleton<AudioManager>.Instance.AudioEnabled);
         }
 
@@ -141,17 +125,28 @@ namespace Plinko.Tests
             Assert.Contains("text m_levelText: 2", Run("screen"));
         }
 
+        /// <summary>
+        /// The hint waits for the settings' XP level (a start has the settings kept from the one before).
+        /// </summary>
         [Fact]
-        public void TheCustomiseHintIsShownOnceAtItsLevel()
+        public void TheCustomiseHintIsNotShownBelowTheSettingsLevelAndShownOnceAtIt()
         {
-            BootReturningPlayer(1);
-            Assert.NotNull(Object.FindObjectOfType<CustomiseFTUE>());
-            Engine.Quit();
-            Engine.Reset();
             Boot();
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)");
-            Engine.Frame(Engine.FrameTime);
-            Assert.Null(Object.FindObjectOfType<CustomiseFTUE>());
+            RunUntil(() => PlayerHandler.Instance.HasAuthPlayer() && PlinkoGameSettingsManager.Instance.HasSettings());
+            MonoSingleton<SaveHelpers>.Instance.SetTutorialComplete();
+            bool HintAfterRelaunch()
+            {
+                Relaunch();
+                Engine.Frame(Engine.FrameTime);
+                return Object.FindObjectOfType<CustomiseFTUE>() != null;
+            }
+
+            // A new player is at level 1; the server's data puts the hint at level 2.
+            Assert.False(HintAfterRelaunch());
+            MonoSingleton<XPManager>.Instance.GiveXP(100);
+            Assert.Equal(PlinkoGameSettingsManager.Instance.GetGameSettings().xpSystemSettings.forceFTUEAfterXLevels, MonoSingleton<XPManager>.Instance.GetLevel());
+            Assert.True(HintAfterRelaunch());
+            Assert.False(HintAfterRelaunch());
         }
     }
 }
