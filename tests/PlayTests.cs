@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Core.Utils;
 using Core.XP;
 using UnityEngine;
@@ -39,8 +40,15 @@ namespace Plinko.Tests
             Play();
         }
 
+        /// <summary>
+        /// Presses play once the saved data that the start fetches from the server has come: a player
+        /// takes the seconds that the rounds here (frames without real time) do not, and a later answer
+        /// would put the server's older copy over the run's save.
+        /// </summary>
         private void Play()
         {
+            var buckets = (List<BucketBase>)typeof(SaveDataManager).GetField("m_buckets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MonoSingleton<SaveDataManager>.Instance);
+            RunUntil(() => buckets.TrueForAll(bucket => bucket.GetRecievedServerDataFlag()));
             Assert.Equal("clicked OnPlayPressed\n", Run("click OnPlayPressed"));
             RunUntil(() => Game.GetLevel() != null);
         }
