@@ -12,13 +12,15 @@ namespace Plinko.Tests
     {
         private static List<int> Heights() => Pegs().Select(peg => peg.GetPosY()).OrderBy(y => y).ToList();
 
-        [Fact]
-        public void AnOfferUnlockedByAVideoGivesThePickedNoBudgeWhichJamsThePegsForItsRound()
+        /// <summary>
+        /// A returning player's run: its first power-up offer, unlocked by a video, spins the wheel on
+        /// these weights of the power-ups (the server's, for any number of uses) until it stops.
+        /// </summary>
+        private void SpinTheWheel(float[] weights)
         {
             BootReturningPlayer();
-            // The server's weights, all on the last power-up: the wheel lands on NO_BUDGE.
             foreach (PlinkoServerObject.PlinkoGameSettings.PowerUpProbabilities row in PlinkoGameSettingsManager.Instance.GetGameSettings().powerUpSettings.probabilities)
-                row.turnProbabilities = new float[] { 0, 0, 0, 0, 0, 0, 1 };
+                row.turnProbabilities = weights;
             Assert.True(Click("OnPlayPressed"));
 
             GameEvents.SendPowerUpWonEvent();
@@ -26,6 +28,13 @@ namespace Plinko.Tests
             Assert.True(Click("OnUsePowerUpPressed"));
             Assert.True(Click("OnConfirmPressed"));
             Run("wait 4");
+        }
+
+        [Fact]
+        public void AnOfferUnlockedByAVideoGivesThePickedNoBudgeWhichJamsThePegsForItsRound()
+        {
+            // All on the last power-up: the wheel lands on NO_BUDGE.
+            SpinTheWheel(new float[] { 0, 0, 0, 0, 0, 0, 1 });
             Assert.True(Click("OnUsePowerupPressed"));
             Assert.Null(Object.FindObjectOfType<PowerUpAvailable>());
             Assert.Equal("No Budge", GameObject.Find("m_title").GetComponent<Text>().text);
@@ -44,6 +53,24 @@ namespace Plinko.Tests
             Assert.Null(Object.FindObjectOfType<PowerUpFTUE>());
             Assert.True(Click("OnUsePowerUpPressed"));
             Assert.NotNull(Object.FindObjectOfType<PowerUpSelectionSpinner>());
+        }
+
+        [Fact]
+        public void SpinAgainPlaysAVideoAndSpinsWithoutThePowerUpTheWheelLandedOn()
+        {
+            // Two power-ups weigh: after one spin again only the other is left.
+            SpinTheWheel(new float[] { 0, 0, 0, 0, 0, 1, 1 });
+            int videos = 0;
+            Core.Events.AdEvents.RewardAdShown += () => videos++;
+            Transform wheel = GameObject.Find("Wheel").transform;
+            float landed = wheel.localEulerAngles.z;
+
+            Assert.True(Click("OnSpinAgainPressed"));
+            Run("wait 4");
+            Assert.Equal(1, videos);
+            Assert.NotEqual(landed, wheel.localEulerAngles.z);
+            Assert.False(Click("OnSpinAgainPressed"));
+            Assert.True(Click("OnUsePowerupPressed"));
         }
 
         [Fact]
