@@ -7,12 +7,16 @@ using Object = UnityEngine.Object;
 
 namespace Plinko.Tests
 {
-    /// <summary>Challenge levels through the host: built from the server's documents, won, lost and played again.</summary>
+    /// <summary>
+    /// Challenge levels through the host: built from the server's documents, won, lost and played again.
+    /// </summary>
     public class ChallengeTests : HostPlayTest
     {
         private static LevelManager Levels => MonoSingleton<LevelManager>.Instance;
 
-        /// <summary>Opens the challenge menu and presses the level's cell.</summary>
+        /// <summary>
+        /// Opens the challenge menu and presses the level's cell.
+        /// </summary>
         private void PlayLevel(int index)
         {
             Assert.True(Click("OnChallengeModePressed") || (Click("OnPausePressed") && Click("Quit")));
@@ -20,14 +24,18 @@ namespace Plinko.Tests
             Run("wait 0.5");
         }
 
-        /// <summary>The level's cells as the pegs they make: type (a turning cell spins), column, row and value.</summary>
+        /// <summary>
+        /// The level's cells as the pegs they make: type (a turning cell spins), column, row and value.
+        /// </summary>
         private static string[] Cells(int index) => Levels.GetLevelFromIndex(index).cells
             .Select(c => (c.rotationalDirection != 0 ? PegSpawner.TypeOfPegs.SPINNING : (PegSpawner.TypeOfPegs)c.cellType) + " " + c.positionX + "," + c.positionY + " " + c.value)
             .OrderBy(s => s).ToArray();
 
         private static string[] Board() => Pegs().Select(p => p.GetPegType() + " " + p.GetPosX() + "," + p.GetPosY() + " " + p.GetValue()).OrderBy(s => s).ToArray();
 
-        /// <summary>A ball hits each killable peg as often as its value.</summary>
+        /// <summary>
+        /// A ball hits each killable peg as often as its value.
+        /// </summary>
         private void BreakAllBlocks()
         {
             Fire();

@@ -8,7 +8,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Cross-promotion of other games (J37): the list from the server stand-in, shown by the screens' ambient promotion.</summary>
+    /// <summary>
+    /// Cross-promotion of other games (J37): the list from the server stand-in, shown by the screens' ambient promotion.
+    /// </summary>
     public class CrossPromotionTests : ServerTest
     {
         public override void Dispose()
@@ -17,7 +19,9 @@ namespace Plinko.Tests
             base.Dispose();
         }
 
-        /// <summary>A boot of what the promotion needs (as Bootstrap starts it), until the list has come; the app before it quits.</summary>
+        /// <summary>
+        /// A boot of what the promotion needs (as Bootstrap starts it), until the list has come; the app before it quits.
+        /// </summary>
         private static void Boot()
         {
             Engine.Quit();
@@ -27,7 +31,9 @@ namespace Plinko.Tests
             RunUntil(() => CrossPromotionManager.Instance.GetLocationSettings(CrossPromotionLocations.AMBIENT) != null);
         }
 
-        /// <summary>The ambient promotion as the home screen places it, left to start.</summary>
+        /// <summary>
+        /// The ambient promotion as the home screen places it, left to start.
+        /// </summary>
         private static CrossPromotionAmbient PlaceAmbient()
         {
             CrossPromotion prefab = Scene.Prefab<CrossPromotion>("CrossPromotionAmbient");
@@ -41,7 +47,9 @@ namespace Plinko.Tests
 
         private static bool Shown(CrossPromotionAmbient ambient) => ambient.transform.Find("m_content").gameObject.activeSelf;
 
-        /// <summary>Hides and shows the promotion again, as leaving and coming back to its screen does.</summary>
+        /// <summary>
+        /// Hides and shows the promotion again, as leaving and coming back to its screen does.
+        /// </summary>
         private static void ShowAgain(CrossPromotionAmbient ambient)
         {
             ambient.gameObject.SetActive(false);

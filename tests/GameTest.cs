@@ -8,7 +8,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Each test starts on an empty scene with its own device folder, as a new process of the app would.</summary>
+    /// <summary>
+    /// Each test starts on an empty scene with its own device folder, as a new process of the app would.
+    /// </summary>
     public abstract class GameTest : IDisposable
     {
         protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "plinko-test-" + Guid.NewGuid().ToString("N"));

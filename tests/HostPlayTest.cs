@@ -9,7 +9,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Play through the host: a returning player's boot, taps on the game field and the balls' fall.</summary>
+    /// <summary>
+    /// Play through the host: a returning player's boot, taps on the game field and the balls' fall.
+    /// </summary>
     public abstract class HostPlayTest : ServerTest
     {
         private readonly GameHost m_host = new GameHost();
@@ -40,7 +42,9 @@ namespace Plinko.Tests
             RunUntil(() => TopScreen() == "HomeMenu(Clone)");
         }
 
-        /// <summary>A player past the first-play tutorial, at the home menu with the settings and the levels fetched.</summary>
+        /// <summary>
+        /// A player past the first-play tutorial, at the home menu with the settings and the levels fetched.
+        /// </summary>
         protected void BootReturningPlayer()
         {
             Boot();
@@ -53,7 +57,9 @@ namespace Plinko.Tests
             RunUntil(() => PlinkoGameSettingsManager.Instance.HasSettings() && MonoSingleton<LevelManager>.Instance.GetLevels()?.Count == 3);
         }
 
-        /// <summary>A drag down and to the left, released: the cannon fires all its balls.</summary>
+        /// <summary>
+        /// A drag down and to the left, released: the cannon fires all its balls.
+        /// </summary>
         protected void Fire()
         {
             Run("touch down 500 1000");
@@ -64,7 +70,9 @@ namespace Plinko.Tests
 
         protected static List<GameObject> Balls() => GameObject.Find("Balls").transform.Cast<Transform>().Select(t => t.gameObject).ToList();
 
-        /// <summary>A round played out: the cannon fires and every ball falls to the floor.</summary>
+        /// <summary>
+        /// A round played out: the cannon fires and every ball falls to the floor.
+        /// </summary>
         protected void PlayRound()
         {
             Fire();

@@ -12,7 +12,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Products, bank, inventory, buying and equipping, "No Ads", offers and ads, against the stand-ins.</summary>
+    /// <summary>
+    /// Products, bank, inventory, buying and equipping, "No Ads", offers and ads, against the stand-ins.
+    /// </summary>
     public class MarketTests : ServerTest
     {
         private bool m_inventoryFetched;
@@ -32,7 +34,9 @@ namespace Plinko.Tests
 
         private void OnInventoryFetched() => m_inventoryFetched = true;
 
-        /// <summary>What Bootstrap and the loading screen start: server, player, settings, then the market and ads.</summary>
+        /// <summary>
+        /// What Bootstrap and the loading screen start: server, player, settings, then the market and ads.
+        /// </summary>
         private void StartGame()
         {
             m_inventoryFetched = false;
@@ -47,7 +51,9 @@ namespace Plinko.Tests
                 && BankManager.Instance.GetCurrencyBalance("coins") > 0 && ProductManager.Instance.GetNoAdsProduct()?.localizedPrice != null);
         }
 
-        /// <summary>Quits the app and starts it again on the same device.</summary>
+        /// <summary>
+        /// Quits the app and starts it again on the same device.
+        /// </summary>
         private void Restart()
         {
             Engine.Quit();
@@ -235,7 +241,9 @@ namespace Plinko.Tests
             }
         }
 
-        /// <summary>The offer of the data ("offer-noads") shows at "location_endless_game_over" from the second boot on.</summary>
+        /// <summary>
+        /// The offer of the data ("offer-noads") shows at "location_endless_game_over" from the second boot on.
+        /// </summary>
         private void SecondBoot()
         {
             Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");

@@ -6,12 +6,16 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>In-game notification badges (J40): raised at a location, cleared by reading it.</summary>
+    /// <summary>
+    /// In-game notification badges (J40): raised at a location, cleared by reading it.
+    /// </summary>
     public class NotificationTests : GameTest
     {
         private const string LOCATION = "customise";
 
-        /// <summary>A badge as a screen carries it: a holder for the location, whose widget clears as soon as it is read.</summary>
+        /// <summary>
+        /// A badge as a screen carries it: a holder for the location, whose widget clears as soon as it is read.
+        /// </summary>
         private static NotificationWidget PlaceBadge()
         {
             NotificationWidget widget = Scene.Prefab<NotificationWidget>("NotificationWidget");
@@ -28,7 +32,9 @@ namespace Plinko.Tests
         private static string Shown(NotificationWidget badge) =>
             badge.transform.Find("m_notification").gameObject.activeSelf ? badge.transform.Find("m_num").GetComponent<Text>().text : "none";
 
-        /// <summary>The screen that shows the location's items marks them read when it opens.</summary>
+        /// <summary>
+        /// The screen that shows the location's items marks them read when it opens.
+        /// </summary>
         private static void Read()
         {
             SetNotificationRead read = Scene.Prefab<SetNotificationRead>("SetNotificationRead");

@@ -11,7 +11,9 @@ using Screen = UnityEngine.Screen;
 
 namespace Plinko.Tests
 {
-    /// <summary>Endless runs played through the host: touches aim and fire, contacts stand in for the physics.</summary>
+    /// <summary>
+    /// Endless runs played through the host: touches aim and fire, contacts stand in for the physics.
+    /// </summary>
     public class PlayTests : HostPlayTest
     {
         private static GameManager Game => MonoSingleton<GameManager>.Instance;
@@ -26,7 +28,9 @@ namespace Plinko.Tests
 
         private string Run(params string[] commands) => string.Concat(commands.Select(Run));
 
-        /// <summary>A player past the tutorial and the basket hint presses play on the home menu.</summary>
+        /// <summary>
+        /// A player past the tutorial and the basket hint presses play on the home menu.
+        /// </summary>
         private void StartRun()
         {
             Boot();

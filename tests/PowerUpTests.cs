@@ -7,7 +7,9 @@ using Object = UnityEngine.Object;
 
 namespace Plinko.Tests
 {
-    /// <summary>Endless-mode power-ups through the host: the offer, its video and pick, and their effects.</summary>
+    /// <summary>
+    /// Endless-mode power-ups through the host: the offer, its video and pick, and their effects.
+    /// </summary>
     public class PowerUpTests : HostPlayTest
     {
         private static List<int> Heights() => Pegs().Select(peg => peg.GetPosY()).OrderBy(y => y).ToList();

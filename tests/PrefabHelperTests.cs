@@ -8,7 +8,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>The small helpers that prefabs carry (J54).</summary>
+    /// <summary>
+    /// The small helpers that prefabs carry (J54).
+    /// </summary>
     public class PrefabHelperTests : GameTest
     {
         [Fact]

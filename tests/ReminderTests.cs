@@ -7,10 +7,14 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Local push reminders (J41), scheduled when the app goes to the background, from the server's settings.</summary>
+    /// <summary>
+    /// Local push reminders (J41), scheduled when the app goes to the background, from the server's settings.
+    /// </summary>
     public class ReminderTests : ServerTest
     {
-        /// <summary>The game's settings from the stand-in, and the reminder scheduler as Bootstrap starts it.</summary>
+        /// <summary>
+        /// The game's settings from the stand-in, and the reminder scheduler as Bootstrap starts it.
+        /// </summary>
         private static void StartWithSettings()
         {
             TextManager.Initialize();

@@ -11,7 +11,9 @@ namespace Plinko.Tests
 {
     public class SaveDataTests : ServerTest
     {
-        /// <summary>A new start of the app on the same device: objects gone, PlayerPrefs read again from the file.</summary>
+        /// <summary>
+        /// A new start of the app on the same device: objects gone, PlayerPrefs read again from the file.
+        /// </summary>
         private static void Relaunch()
         {
             Engine.Quit();

@@ -10,10 +10,14 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>The game as the host starts it: the boot scene, its screens and popups, driven by clicks.</summary>
+    /// <summary>
+    /// The game as the host starts it: the boot scene, its screens and popups, driven by clicks.
+    /// </summary>
     public class ScreenTests : HostPlayTest
     {
-        /// <summary>A player who has played before: the tutorial is done, the best endless round and one challenge level.</summary>
+        /// <summary>
+        /// A player who has played before: the tutorial is done, the best endless round and one challenge level.
+        /// </summary>
         private void BootReturningPlayer(int bestRound)
         {
             Boot();

@@ -17,7 +17,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>The game's server client against the server stand-in, started for each test.</summary>
+    /// <summary>
+    /// The game's server client against the server stand-in, started for each test.
+    /// </summary>
     public class ServerClientTests : ServerTest
     {
         private sealed class Levels : LevelServer.IDelegate

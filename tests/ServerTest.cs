@@ -9,7 +9,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>A test with the server stand-in started on a free port and the game pointed at it.</summary>
+    /// <summary>
+    /// A test with the server stand-in started on a free port and the game pointed at it.
+    /// </summary>
     public abstract class ServerTest : GameTest
     {
         protected readonly GameServer m_server = new GameServer(GameServer.FreePort());
@@ -26,7 +28,9 @@ namespace Plinko.Tests
             Environment.SetEnvironmentVariable("PLINKO_SERVER_URL", null);
         }
 
-        /// <summary>Runs frames, letting the HTTP calls finish, until the condition holds (at most 10 s).</summary>
+        /// <summary>
+        /// Runs frames, letting the HTTP calls finish, until the condition holds (at most 10 s).
+        /// </summary>
         protected static void RunUntil(Func<bool> condition)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -39,7 +43,9 @@ namespace Plinko.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        /// <summary>What Bootstrap starts of the server side: the server, the settings and the player.</summary>
+        /// <summary>
+        /// What Bootstrap starts of the server side: the server, the settings and the player.
+        /// </summary>
         protected static void Start()
         {
             PlinkoServer.Instance.Touch();
