@@ -12,7 +12,9 @@ using Xunit;
 
 namespace Plinko.Tests
 {
-    /// <summary>Products, bank, inventory, buying and equipping, "No Ads", offers and ads, against the stand-ins.</summary>
+    /// <summary>
+    /// Products, bank, inventory, buying and equipping, "No Ads", offers and ads, against the stand-ins.
+    /// </summary>
     public class MarketTests : ServerTest
     {
         private bool m_inventoryFetched;
@@ -32,7 +34,9 @@ namespace Plinko.Tests
 
         private void OnInventoryFetched() => m_inventoryFetched = true;
 
-        /// <summary>What Bootstrap and the loading screen start: server, player, settings, then the market and ads.</summary>
+        /// <summary>
+        /// What Bootstrap and the loading screen start: server, player, settings, then the market and ads.
+        /// </summary>
         private void StartGame()
         {
             m_inventoryFetched = false;
@@ -47,7 +51,9 @@ namespace Plinko.Tests
                 && BankManager.Instance.GetCurrencyBalance("coins") > 0 && ProductManager.Instance.GetNoAdsProduct()?.localizedPrice != null);
         }
 
-        /// <summary>Quits the app and starts it again on the same device.</summary>
+        /// <summary>
+        /// Quits the app and starts it again on the same device.
+        /// </summary>
         private void Restart()
         {
             Engine.Quit();
@@ -75,39 +81,19 @@ namespace Plinko.Tests
         }
 
         [Fact]
-        public void AnItemBoughtWithCoinsIsEquippedAndKeptAcrossARestart()
-        {
-            StartGame();
-            InventoryItem blue = InventoryItemManager.Instance.GetInventoryItem("ball_blue");
-            Assert.False(XPManager.Instance.HasUnlockedThisItem(blue));
-            InventoryItemCellBase cell = UnityEngine.Object.Instantiate(Host.Scene.Register<InventoryItemCellBase>("Cell"));
-            cell.Config(blue);
-            cell.OnPressed();
-
-            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
-            Assert.True(XPManager.Instance.HasUnlockedThisItem(blue));
-            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
-            RunUntil(() => Evrario.MutationHistoryManager.Instance.GetBankMutation("coins") == 0);
-            string player = PlinkoServer.Instance.AuthDetails.authPlayerId;
-            Assert.Equal(1, (int)m_server.Store.Get("inventory", player)["balances"]["ball_blue"]);
-            Assert.Equal(200, (int)m_server.Store.Get("bank", player)["balances"]["coins"]);
-
-            Restart();
-            Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
-            Assert.True(XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("ball_blue")));
-            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
-        }
-
-        [Fact]
-        public void TheHostsCustomiseScreenListsBuysAndEquipsItems()
+        public void AnItemBoughtOnTheCustomiseScreenIsEquippedAndKeptAcrossARestart()
         {
             var host = new Host.GameHost();
+            void Relaunch()
+            {
+                Engine.Quit();
+                Engine.Reset();
+                host.BuildScene();
+            }
             host.BuildScene();
             RunUntil(() => PlayerHandler.Instance.HasAuthPlayer());
             SaveHelpers.Instance.SetTutorialComplete();
-            Engine.Quit();
-            Engine.Reset();
-            host.BuildScene();
+            Relaunch();
             RunUntil(() => UI.ScreenManager.Instance.GetScreens().Exists(screen => screen.name == "HomeMenu(Clone)") && InventoryItemManager.Instance.GetInventoryItems() != null);
             host.Execute(new[] { "click", "OnCustomisePressed" }, System.IO.TextWriter.Null);
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<InventoryItemCell>().Length);
@@ -117,6 +103,15 @@ namespace Plinko.Tests
             RunUntil(() => BankManager.Instance.GetCurrencyBalance("coins") == 300);
             blue.OnPressed();
             Assert.Equal(200, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
+            RunUntil(() => Evrario.MutationHistoryManager.Instance.GetBankMutation("coins") == 0);
+            string player = PlinkoServer.Instance.AuthDetails.authPlayerId;
+            Assert.Equal(1, (int)m_server.Store.Get("inventory", player)["balances"]["ball_blue"]);
+            Assert.Equal(200, (int)m_server.Store.Get("bank", player)["balances"]["coins"]);
+
+            Relaunch();
+            RunUntil(() => InventoryItemManager.Instance.GetInventoryItems() != null && BankManager.Instance.GetCurrencyBalance("coins") == 200
+                && XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("ball_blue")));
             Assert.Equal("ball_blue", InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory("ball").clientID);
         }
 
@@ -246,7 +241,9 @@ namespace Plinko.Tests
             }
         }
 
-        /// <summary>The offer of the data ("offer-noads") shows at "location_endless_game_over" from the second boot on.</summary>
+        /// <summary>
+        /// The offer of the data ("offer-noads") shows at "location_endless_game_over" from the second boot on.
+        /// </summary>
         private void SecondBoot()
         {
             Host.Scene.Register<SpecialOfferPopup>("Prefabs/Popups/SpecialOfferPopup");

@@ -11,7 +11,9 @@ using Screen = UnityEngine.Screen;
 
 namespace Plinko.Tests
 {
-    /// <summary>Endless runs played through the host: touches aim and fire, contacts stand in for the physics.</summary>
+    /// <summary>
+    /// Endless runs played through the host: touches aim and fire, contacts stand in for the physics.
+    /// </summary>
     public class PlayTests : HostPlayTest
     {
         private static GameManager Game => MonoSingleton<GameManager>.Instance;
@@ -26,21 +28,9 @@ namespace Plinko.Tests
 
         private string Run(params string[] commands) => string.Concat(commands.Select(Run));
 
-        /// <summary>The app starts again on the same device and reaches the home menu.</summary>
-        private void Relaunch()
-        {
-            Run("quit");
-            // As the host does on quit: the save sent to the server lands first.
-            WWW.WaitForRequestsInFlight();
-            Engine.Reset();
-            ClearStaticEvents();
-            Boot();
-            // The saved game the start asks the server for is in before play, else it replaces the new run's save.
-            var buckets = (List<BucketBase>)typeof(SaveDataManager).GetField("m_buckets", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MonoSingleton<SaveDataManager>.Instance);
-            RunUntil(() => TopScreen() == "HomeMenu(Clone)" && buckets.All(bucket => bucket.GetRecievedServerDataFlag()));
-        }
-
-        /// <summary>A player past the tutorial and the basket hint presses play on the home menu.</summary>
+        /// <summary>
+        /// A player past the tutorial and the basket hint presses play on the home menu.
+        /// </summary>
         private void StartRun()
         {
             Boot();
@@ -54,8 +44,15 @@ namespace Plinko.Tests
             Play();
         }
 
+        /// <summary>
+        /// Presses play once the saved data that the start fetches from the server has come: a player
+        /// takes the seconds that the rounds here (frames without real time) do not, and a later answer
+        /// would put the server's older copy over the run's save.
+        /// </summary>
         private void Play()
         {
+            var buckets = (List<BucketBase>)typeof(SaveDataManager).GetField("m_buckets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MonoSingleton<SaveDataManager>.Instance);
+            RunUntil(() => buckets.TrueForAll(bucket => bucket.GetRecievedServerDataFlag()));
             Assert.Equal("clicked OnPlayPressed\n", Run("click OnPlayPressed"));
             RunUntil(() => Game.GetLevel() != null);
         }
