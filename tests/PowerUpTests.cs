@@ -65,12 +65,12 @@ namespace Plinko.Tests
             int videos = 0;
             Core.Events.AdEvents.RewardAdShown += () => videos++;
             Transform wheel = GameObject.Find("Wheel").transform;
-            float landed = wheel.localEulerAngles.z;
+            Quaternion landed = wheel.localRotation;
 
             Assert.True(Click("OnSpinAgainPressed"));
             Run("wait 4");
             Assert.Equal(1, videos);
-            Assert.NotEqual(landed, wheel.localEulerAngles.z);
+            Assert.NotEqual(landed, wheel.localRotation);
             Assert.False(Click("OnSpinAgainPressed"));
             Assert.True(Click("OnUsePowerupPressed"));
         }
