@@ -1,6 +1,6 @@
 // Stand-in for the IronSource mediation SDK (ads; a service that cannot be had here). It fills as a
 // live ad network would: an interstitial is ready once loaded, a rewarded video is available and
-// watched to its end, a banner loads, unless a test's own call takes the fill away. A shown ad then
+// watched to its end (unless a test's own call takes that fill away), a banner loads. A shown ad then
 // raises the events the SDK raises, in the SDK's order, on the next frames (as the SDK calls back on
 // the main thread).
 using System;
@@ -51,7 +51,7 @@ public class IronSource : IronSourceIAgent
 {
     private const int NO_FILL = 509;
     private static IronSource s_agent;
-    private bool m_interstitialFill = true, m_interstitialReady, m_videoReady = true, m_videoCompletes = true, m_bannerFill = true;
+    private bool m_interstitialReady, m_videoReady = true, m_videoCompletes = true;
 
     public static IronSourceIAgent Agent => s_agent ??= new IronSource();
 
@@ -59,11 +59,6 @@ public class IronSource : IronSourceIAgent
     /// The stand-in agent, for a test's own calls.
     /// </summary>
     public static IronSource TestAgent => (IronSource)Agent;
-
-    /// <summary>
-    /// For a test's own call: whether an interstitial (and banner) fill is available from now on.
-    /// </summary>
-    public void SetInterstitialFillForTest(bool fill) { m_interstitialFill = fill; m_bannerFill = fill; }
 
     /// <summary>
     /// For a test's own call: whether a rewarded video is ready; completes says whether the player
@@ -86,12 +81,8 @@ public class IronSource : IronSourceIAgent
 
     public void loadInterstitial()
     {
-        if (m_interstitialFill)
-        {
-            m_interstitialReady = true;
-            IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdReadyEvent != null) IronSourceEvents.onInterstitialAdReadyEvent(); });
-        }
-        else IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdLoadFailedEvent != null) IronSourceEvents.onInterstitialAdLoadFailedEvent(new IronSourceError(NO_FILL, "No Fill")); });
+        m_interstitialReady = true;
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onInterstitialAdReadyEvent != null) IronSourceEvents.onInterstitialAdReadyEvent(); });
     }
 
     public bool isInterstitialReady() => m_interstitialReady;
@@ -135,8 +126,7 @@ public class IronSource : IronSourceIAgent
 
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
     {
-        if (m_bannerFill) IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadedEvent != null) IronSourceEvents.onBannerAdLoadedEvent(); });
-        else IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadFailedEvent != null) IronSourceEvents.onBannerAdLoadFailedEvent(new IronSourceError(NO_FILL, "No Fill")); });
+        IronSourceEvents.Raise(() => { if (IronSourceEvents.onBannerAdLoadedEvent != null) IronSourceEvents.onBannerAdLoadedEvent(); });
     }
 
     public void destroyBanner() { }
