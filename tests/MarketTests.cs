@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Core.Ads;
 using Core.Events;
 using Core.Utils;
@@ -124,6 +125,24 @@ namespace Plinko.Tests
             Assert.Equal(ProductManager.PurchaseResult.CANNOT_AFFORD, result);
             Assert.Equal(300, BankManager.Instance.GetCurrencyBalance("coins"));
             Assert.False(XPManager.Instance.HasUnlockedThisItem(InventoryItemManager.Instance.GetInventoryItem("background_space")));
+        }
+
+        [Fact]
+        public void AProductOfTwoItemsGrantsBothAndReportsItsCostOnce()
+        {
+            StartGame();
+            EvrarioObjects.Product bundle = ProductManager.Instance.GetProduct("cannon_gold");
+            bundle.sideEffects = new[] { bundle.sideEffects[0], new EvrarioObjects.Product.SideEffect { relatedCode = "background_space", quantity = 1 } };
+            ProductManager.PurchaseResult? result = null;
+            ProductManager.Instance.BuyProduct(bundle, (product, r) => result = r);
+            Assert.Equal(ProductManager.PurchaseResult.SUCCESS, result);
+            Assert.Equal(150, BankManager.Instance.GetCurrencyBalance("coins"));
+            Assert.Equal(1, InventoryItemManager.Instance.GetPlayerInventoryQuantityOfInventoryItem(InventoryItemManager.Instance.GetInventoryItem("background_space")));
+
+            Core.Analytics.Handler.FlushSession();
+            RunUntil(() => m_server.Store.All("analytics").Count > 0);
+            Assert.Single(m_server.Store.All("analytics").SelectMany(batch => batch["events"]),
+                e => (string)e["event"] == "evrario_purchase_spend" && (string)e["params"]["product_code"] == "cannon_gold");
         }
 
         [Fact]

@@ -150,6 +150,11 @@ namespace Evrario.Market
         {
             string code = string.Empty;
 
+            if (m_inventoryCategories == null)
+            {
+                return code;
+            }
+
             // The scan does not stop at a match, so if two categories share an ID, the last one
             // wins. An empty string means no match.
             foreach (KeyValuePair<string, InventoryCategory> kvp in m_inventoryCategories)
@@ -237,9 +242,8 @@ namespace Evrario.Market
         {
 			if (product.sideEffects != null)
 			{
-				// Each non-null side effect is recorded as a local inventory mutation and sends
-				// its own spend event. A product with two side effects therefore reports its costs
-				// twice.
+				// Each non-null side effect is recorded as a local inventory mutation; the costs
+				// are reported once for the whole purchase.
 				for (int i = 0; i < product.sideEffects.Length; i++)
 				{
 					var sideEffect = product.sideEffects[i];
@@ -249,9 +253,9 @@ namespace Evrario.Market
 						// for now can't determine inventory item type, so assuming it is an inventory item
 						// only option at the moment
 						MutationHistoryManager.Instance.DoInventoryTransaction(sideEffect.relatedCode, sideEffect.quantity);
-						SendPurchaseAnalyticEvent(product);
 					}
 				}
+				SendPurchaseAnalyticEvent(product);
 			}
 		}
 
