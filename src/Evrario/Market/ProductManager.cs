@@ -290,12 +290,10 @@ namespace Evrario.Market
 			{
                 Debugger.Log("BuyProduct " + product.code, Debugger.Channel.Evrario);
 
-                // The callback is replaced even when a purchase is already in progress, so the
-                // running purchase reports to the newest caller.
-                m_finishedCallback = finishedCallback;
-
                 if (m_purchaseInProgress == null)
                 {
+                    m_finishedCallback = finishedCallback;
+
                     // see if product requires apple validation
 					if (product.requiresStoreReceipt)
 					{
