@@ -75,8 +75,6 @@ namespace Evrario
 			string key = "CrossPromotionLocIndex" + m_name;
 			m_index = SaveDataManager.GetInt(key, 0);
 			CheckIndexInLimits();
-			// Runs after the index is clamped and saved, so a reset here only takes effect in
-			// saved data; m_index keeps its loaded value until the next Init.
 			CheckExpiracy();
 			// Throws if the location has no ads, since the index is clamped to zero but the list
 			// is empty.
@@ -156,15 +154,19 @@ namespace Evrario
 		}
 		
 		/// <summary>
-		/// Resets the saved index when the serialized ad list's MD5 differs from the last stored
-		/// hash, or on a new day when dailyReset is set.
+		/// Resets the index, and its saved value, when the MD5 of the serialized ads differs from
+		/// the last stored hash, or on a new day when dailyReset is set.
 		/// </summary>
 		public void CheckExpiracy()
 		{
 			string key = "CrossPromotionLocIndex" + m_name;
 			string hashKey = "CrossPromotionLocHash" + m_name;
 			string previousHash = SaveDataManager.GetString(hashKey, null);
-			string json = JsonUtility.ToJson(m_ads);
+			string json = string.Empty;
+			foreach (CrossPromotionAd ad in m_ads)
+			{
+				json += JsonUtility.ToJson(ad);
+			}
 			string adHash = StringExtensions.CalculateMD5Hash(json);
 			// IsNewDay is only evaluated when the hash matches and dailyReset is on, so the saved
 			// day is not updated otherwise.
@@ -173,6 +175,7 @@ namespace Evrario
 				// Ads are new, reset index
 				SaveDataManager.SetString(hashKey, adHash);
 				//Reset index
+				m_index = 0;
 				SaveDataManager.SetInt(key, 0);
 			}
 		}
