@@ -36,6 +36,9 @@ namespace Plinko.Tests
             Assert.Equal(42, SaveDataManager.GetInt(BucketXP.EXPERIENCE));
             Assert.Equal(5000000000L, SaveDataManager.GetLong(BucketBank.BANK_CURRENCY_AMMOUNT, "0"));
             Assert.Equal("kept", SaveDataManager.GetString("key_no_bucket_claims", null));
+            // A long not stored yet reads as the default asked for.
+            Assert.Equal(7L, SaveDataManager.GetLong("install_time", 7));
+            Assert.Equal(7L, SaveDataManager.GetLong(BucketBank.BANK_CURRENCY_AMMOUNT, "1", 7));
         }
 
         [Fact]
@@ -54,9 +57,13 @@ namespace Plinko.Tests
         [Fact]
         public void TheLegacyBlobIsMovedIntoTheBucketsAndRemoved()
         {
-            PlayerPrefs.SetString("saveDataDisk", "{\"experience\": 7, \"level\": 3}");
+            PlayerPrefs.SetString("saveDataDisk", "{\"experience\": 7, \"level\": 3, \"bank_currency_ammount0\": 250}");
+            PlayerPrefs.SetString("install_time", "1234");
             Assert.Equal(7, SaveDataManager.GetInt(BucketXP.EXPERIENCE));
             Assert.Equal(3, SaveDataManager.GetInt(BucketXP.LEVEL));
+            // Older installs kept a long as a number, or in PlayerPrefs.
+            Assert.Equal(250L, SaveDataManager.GetLong(BucketBank.BANK_CURRENCY_AMMOUNT, "0"));
+            Assert.Equal(1234L, SaveDataManager.GetLong("install_time"));
             Assert.False(PlayerPrefs.HasKey("saveDataDisk"));
         }
 

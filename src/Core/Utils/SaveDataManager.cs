@@ -339,6 +339,13 @@ namespace Core.Utils
         string valueString = (string)valueObj;
         long.TryParse(valueString, out value);
 
+      } else {
+        value = Convert.ToInt64(valueObj);
+      }
+
+      //if we got nothing, check the player prefs, important for old installs to not lose any data
+      if (!gotKey && PlayerPrefs.HasKey (key) ) {
+        long.TryParse(PlayerPrefs.GetString (key, defaultValue.ToString()), out value);
       }
       
       return value;
@@ -358,6 +365,13 @@ namespace Core.Utils
         string valueString = (string)valueObj;
         long.TryParse(valueString, out value);
         
+      } else {
+        value = Convert.ToInt64(valueObj);
+      }
+      
+      //if we got nothing, check the player prefs, important for old installs to not lose any data
+      if (!gotKey && PlayerPrefs.HasKey (combinedKey) ) {
+        long.TryParse(PlayerPrefs.GetString (combinedKey, defaultValue.ToString()), out value);
       }
       
       return value;
@@ -399,7 +413,7 @@ namespace Core.Utils
       //if saved as an int, will not save after a certain size, caused issues with money for a little bit during dev
       string valueString = value.ToString();
       // Stored as decimal text so the whole long range round-trips, e.g. 5000000000 is kept as
-      // "5000000000". GetLongInternal parses only strings, so this must stay a string.
+      // "5000000000"; a JSON number beyond the int range would come back as a float.
       SetValue (key, valueString);
     }
     
