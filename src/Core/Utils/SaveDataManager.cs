@@ -257,8 +257,8 @@ namespace Core.Utils
       float value = Convert.ToSingle (bucket.GetValue (combinedKey, defaultValue, ref gotKey));
       
       //if we got nothing, check the player prefs, important for old installs to not lose any data
-      if (!gotKey && PlayerPrefs.HasKey (key) ) {
-        value = PlayerPrefs.GetFloat (key, defaultValue);
+      if (!gotKey && PlayerPrefs.HasKey (combinedKey) ) {
+        value = PlayerPrefs.GetFloat (combinedKey, defaultValue);
       }
       
       return value;
@@ -286,8 +286,8 @@ namespace Core.Utils
       string value = (string) bucket.GetValue (combinedKey, defaultValue, ref gotKey);
       
       //if we got nothing, check the player prefs, important for old installs to not lose any data
-      if (!gotKey && PlayerPrefs.HasKey (key) ) {
-        value = PlayerPrefs.GetString (key, defaultValue);
+      if (!gotKey && PlayerPrefs.HasKey (combinedKey) ) {
+        value = PlayerPrefs.GetString (combinedKey, defaultValue);
       }
       
       return value;
@@ -317,8 +317,8 @@ namespace Core.Utils
       int value = (int) bucket.GetValue (combinedKey, defaultValue, ref gotKey);
       
       //if we got nothing, check the player prefs, important for old installs to not lose any data
-      if (!gotKey && PlayerPrefs.HasKey (key) ) {
-        value = PlayerPrefs.GetInt (key, defaultValue);
+      if (!gotKey && PlayerPrefs.HasKey (combinedKey) ) {
+        value = PlayerPrefs.GetInt (combinedKey, defaultValue);
       }
       
       return value;
