@@ -122,6 +122,24 @@ namespace Plinko.Tests
             // The first hit started the frame-rate check; at 60 frames a second the device is not slow.
             Engine.Advance(2f);
             Assert.False(Core.Utils.SlowDeviceCheck.IsSlowDevice());
+
+            // Measured afresh at 25 frames a second, the player pausing just after the hit, it is slow.
+            FieldInfo Field(string field) => typeof(SlowDeviceCheck).GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
+            Field("s_deviceType").SetValue(null, -1);
+            Field("s_deltaTime").SetValue(null, 0f);
+            Field("s_avgFPS").SetValue(null, 0f);
+            Engine.FrameTime = 0.04f;
+            try
+            {
+                Run("contact Ball(Clone) " + LivePegs[0].name + "#0");
+                Run("click OnPausePressed");
+                Engine.Advance(5f);
+            }
+            finally
+            {
+                Engine.FrameTime = 1f / 60f;
+            }
+            Assert.True(SlowDeviceCheck.IsSlowDevice());
         }
 
         [Fact]

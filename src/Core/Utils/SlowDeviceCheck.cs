@@ -81,11 +81,14 @@ namespace Core.Utils
       int frameCountTest = settings.slowDeviceCheckSettings.slowDeviceFrameCountTest;
 
       int counter = 0;
+      // Unscaled, so a paused game (timeScale 0) still gives real frame times; the smoothing starts
+      // from this frame's delta, not from zero or an earlier check's value.
+      s_deltaTime = Time.unscaledDeltaTime;
       while(counter < frameCountTest) {
         counter++;
         // Smooths frame time by moving 10% toward each new delta. The yield below takes one sample
         // per frame for frameCountTest frames.
-        s_deltaTime += (Time.deltaTime - s_deltaTime) * 0.1f;
+        s_deltaTime += (Time.unscaledDeltaTime - s_deltaTime) * 0.1f;
         float fps = 1.0f / s_deltaTime;
         s_avgFPS = (s_avgFPS * counter + fps) / (counter + 1);
         yield return null;
