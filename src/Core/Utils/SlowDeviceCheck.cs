@@ -90,7 +90,7 @@ namespace Core.Utils
         // per frame for frameCountTest frames.
         s_deltaTime += (Time.unscaledDeltaTime - s_deltaTime) * 0.1f;
         float fps = 1.0f / s_deltaTime;
-        s_avgFPS = (s_avgFPS * counter + fps) / (counter + 1);
+        s_avgFPS = (s_avgFPS * (counter - 1) + fps) / counter;
         yield return null;
       }
       
