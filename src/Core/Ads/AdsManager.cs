@@ -658,8 +658,9 @@ namespace Core.Ads
 			m_bannerLoaded = true;
 			// A successful load resets the banner retry backoff.
 			m_adReloadTime = AD_RELOAD_WAIT_TIME;
-			// Banners may have been disabled while this one was loading, so it is discarded.
-			if (!m_bannerAdsEnabled)
+			// Ads or banners may have been disabled, or free time given, while this one was loading,
+			// so it is discarded.
+			if (!m_adsEnabled || !m_bannerAdsEnabled || DoesUserHaveFreeAdTime())
 			{
 				IronSource.Agent.destroyBanner();
 				m_bannerLoaded = false;
