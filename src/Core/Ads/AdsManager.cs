@@ -59,6 +59,7 @@ namespace Core.Ads
 		/// banner loads.
 		/// </summary>
 		private float m_adReloadTime = AD_RELOAD_WAIT_TIME;
+		private Coroutine m_waitLoadBannerCoroutine;
 
 		public void SetCanShowIntersitialAtLocationDelegate(CanShowIntersitialAtLocation canShowIntersitialAtLocationDelegate)
 		{
@@ -491,8 +492,11 @@ namespace Core.Ads
 			m_bannerLoadingOrShowing = false;
 
 			Debugger.Log("Fail Load Banner", CoreChannel.ADS);
-			StopCoroutine(WaitLoadBanner());
-			StartCoroutine(WaitLoadBanner());
+			if (m_waitLoadBannerCoroutine != null)
+			{
+				StopCoroutine(m_waitLoadBannerCoroutine);
+			}
+			m_waitLoadBannerCoroutine = StartCoroutine(WaitLoadBanner());
 		}
 
 		private IEnumerator WaitLoadInterstitial()
