@@ -268,7 +268,7 @@ namespace Core.Audio
 				return;
 			}
 			
-			AudioSource.PlayClipAtPoint(clip.audioClip, Vector3.zero);
+			AudioSource.PlayClipAtPoint(clip.audioClip, position);
 		}
 		#endregion
 		
