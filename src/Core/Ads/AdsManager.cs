@@ -59,6 +59,7 @@ namespace Core.Ads
 		/// banner loads.
 		/// </summary>
 		private float m_adReloadTime = AD_RELOAD_WAIT_TIME;
+		private Coroutine m_waitLoadBannerCoroutine;
 
 		public void SetCanShowIntersitialAtLocationDelegate(CanShowIntersitialAtLocation canShowIntersitialAtLocationDelegate)
 		{
@@ -491,8 +492,11 @@ namespace Core.Ads
 			m_bannerLoadingOrShowing = false;
 
 			Debugger.Log("Fail Load Banner", CoreChannel.ADS);
-			StopCoroutine(WaitLoadBanner());
-			StartCoroutine(WaitLoadBanner());
+			if (m_waitLoadBannerCoroutine != null)
+			{
+				StopCoroutine(m_waitLoadBannerCoroutine);
+			}
+			m_waitLoadBannerCoroutine = StartCoroutine(WaitLoadBanner());
 		}
 
 		private IEnumerator WaitLoadInterstitial()
@@ -658,8 +662,9 @@ namespace Core.Ads
 			m_bannerLoaded = true;
 			// A successful load resets the banner retry backoff.
 			m_adReloadTime = AD_RELOAD_WAIT_TIME;
-			// Banners may have been disabled while this one was loading, so it is discarded.
-			if (!m_bannerAdsEnabled)
+			// Ads or banners may have been disabled, or free time given, while this one was loading,
+			// so it is discarded.
+			if (!m_adsEnabled || !m_bannerAdsEnabled || DoesUserHaveFreeAdTime())
 			{
 				IronSource.Agent.destroyBanner();
 				m_bannerLoaded = false;
