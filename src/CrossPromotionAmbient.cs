@@ -76,11 +76,13 @@ public class CrossPromotionAmbient : Core.Utils.BaseBehaviour
 
 		}
 		if (!wasShown) {
-			// Hide may run before any show, so the component is fetched here too.
-			if (m_crossPromotion == null) {
-				m_crossPromotion = GetComponent<CrossPromotion> ();
+			// Hide may run before any show, so the component is fetched here too, but only the
+			// first show keeps it, once it has initialized it.
+			CrossPromotion crossPromotion = m_crossPromotion;
+			if (crossPromotion == null) {
+				crossPromotion = GetComponent<CrossPromotion> ();
 			}
-			m_crossPromotion.Hide ();
+			crossPromotion.Hide ();
 		}
 	}
 }

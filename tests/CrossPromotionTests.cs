@@ -69,6 +69,13 @@ namespace Plinko.Tests
             Application.internetReachability = NetworkReachability.NotReachable;
             ShowAgain(ambient);
             Assert.False(Shown(ambient));
+
+            // One placed while offline shows once the device is back online.
+            CrossPromotionAmbient placedOffline = PlaceAmbient();
+            Assert.False(Shown(placedOffline));
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            ShowAgain(placedOffline);
+            Assert.True(Shown(placedOffline));
         }
 
         [Fact]
