@@ -48,6 +48,7 @@ public class LevelServer : BaseServer
 	public void GetLevelsFailedCallback( Hashtable error )
 	{
 		Debugger.Log("GetLevelsFailedCallback()");
+		m_delegate.GetLevelsFail(error);
 	}
 
 

@@ -25,8 +25,9 @@ namespace Plinko.Tests
         private sealed class Levels : LevelServer.IDelegate
         {
             public List<PlinkoServerObject.Level> received;
+            public Hashtable error;
             public void GetLevelsSuccess(ResponseObjectHandler objHandler) => received = objHandler.GetOrder().Select(id => objHandler.GetHit<PlinkoServerObject.Level>(id)).ToList();
-            public void GetLevelsFail(Hashtable error) { }
+            public void GetLevelsFail(Hashtable error) => this.error = error;
         }
 
         private sealed class Board : LeaderboardServer.IDelegate
@@ -133,9 +134,12 @@ namespace Plinko.Tests
             m_server.Dispose();
             Board board = new Board();
             new LeaderboardServer(board).GetLeaderboard("weekly");
-            RunUntil(() => board.error != null);
+            Levels levels = new Levels();
+            new LevelServer(levels).GetLevels();
+            RunUntil(() => board.error != null && levels.error != null);
             Assert.Equal(0, (int)board.error["code"]);
             Assert.Null(board.scores);
+            Assert.Null(levels.received);
         }
 
         [Fact]
