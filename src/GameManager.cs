@@ -627,7 +627,7 @@ public class GameManager : MonoSingleton<GameManager>
 
 		// show level finished screen after some time to show pegs tilting over after floor disappeared
 
-		StartCoroutine( GameOverAfterShowingPegsFall() );
+		m_gameOverTimerCoroutine = StartCoroutine( GameOverAfterShowingPegsFall() );
 	}
 
 	private IEnumerator GameOverAfterShowingPegsFall()
