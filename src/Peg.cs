@@ -81,9 +81,8 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 
 	public void Initialse(Peg.SaveState saveState, IDelegate myDelegate)
     {
-		// Loading from a save flips the stored spin direction (rotDir * -1), so a peg restored
-		// twice turns the same way it was saved; every other field is copied unchanged.
-		m_saveState = new Peg.SaveState(saveState.m_colorIndex, saveState.m_pegValue, saveState.m_pegHeight, saveState.m_pegX, saveState.m_rotSpeed, saveState.m_rotDir * -1, saveState.m_pegType);
+		// Every field is copied unchanged, so a restored peg turns the way it was saved.
+		m_saveState = new Peg.SaveState(saveState.m_colorIndex, saveState.m_pegValue, saveState.m_pegHeight, saveState.m_pegX, saveState.m_rotSpeed, saveState.m_rotDir, saveState.m_pegType);
 		InitialiseCommon(myDelegate);
 		// Restored pegs may already sit near the death line, so the warning is checked here, while
 		// fresh pegs are only checked after they move.
@@ -462,7 +461,8 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 			this.m_pegHeight = levelCell.positionY;
 			this.m_pegX = levelCell.positionX;
 			this.m_rotSpeed = levelCell.rotationalSpeed;
-			this.m_rotDir = levelCell.rotationalDirection;
+			// A level cell's spin direction is the opposite of the peg's.
+			this.m_rotDir = levelCell.rotationalDirection * -1;
 			// Any non-zero spin direction makes the peg spinning, whatever the cell type says.
 			if (m_rotDir != 0)
             {
