@@ -85,16 +85,19 @@ public class ChallengeMenu : XPBarScreen
 			// The cell gets its index and the highest saved level so it can decide on its own
 			// whether it is unlocked.
 			selectCellScript.Init(lvl, c, currentSaveLevel, LevelSelected);
-			// Height is summed per cell and divided by the column count below, so 20 cells of 100
-			// plus 10 spacing in 2 columns gives 2200 / 2 = 1100.
-			totalHeight += m_grid.cellSize.y + m_grid.spacing.y;
+			// Height is summed per row begun, so 3 cells of 100 plus 10 spacing in 2 columns give
+			// 2 rows, 220, and the last row's gap is taken off below.
+			if (c % m_grid.constraintCount == 0)
+			{
+				totalHeight += m_grid.cellSize.y + m_grid.spacing.y;
+			}
 			m_cells.Add(selectCellScript);
 		}
 
 		// Width is whole columns plus the gaps between them, so 3 columns of 100 with 10 spacing
 		// gives 320.
 		float width = m_grid.cellSize.x * m_grid.constraintCount + (m_grid.spacing.x * (m_grid.constraintCount - 1));
-		float height = (totalHeight / m_grid.constraintCount) + ((m_grid.spacing.y * m_grid.constraintCount) - 1);
+		float height = totalHeight - m_grid.spacing.y;
 		RectTransform rt = m_grid.GetComponent<RectTransform>();
 		rt.sizeDelta = new Vector2(width, height);
 
