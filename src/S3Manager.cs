@@ -62,9 +62,8 @@ public class S3Manager : MonoSingleton<S3Manager>
 
 		yield return www;
 
-		// Only empty text counts as failure. Any non-empty body, including an error page, is
-		// passed to subscribers as-is.
-		if (!string.IsNullOrEmpty(www.text))
+		// An error or an empty body counts as failure and is retried.
+		if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text))
 		{
 			SendReceivedChallengesEvent(www.text);
 		}
@@ -86,7 +85,7 @@ public class S3Manager : MonoSingleton<S3Manager>
 
 		yield return www;
 
-		if (!string.IsNullOrEmpty(www.text))
+		if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text))
 		{
 			SendReceivedGameSettingsEvent(www.text);
 		}
