@@ -90,8 +90,9 @@ public class CrossPromotionCache
             return;
 
         Debugger.Log("Download and cache video " + url, LogFilter.Addons);
-        string[] split = url.Split('.');
-        // The format is the text after the last dot, for example "clip.mp4" gives "mp4".
+        string[] split = Path.GetExtension(url.Split('?', '#')[0]).Split('.');
+        // The format is the extension of the URL's file name, for example "clip.mp4?v=2" gives
+        // "mp4"; a name without one gives none.
         string format = split[split.Length - 1];
         CPCacheData data = new CPCacheData();
         data.timeStamp = Date.GetEpochTime();
