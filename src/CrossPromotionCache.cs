@@ -90,10 +90,9 @@ public class CrossPromotionCache
             return;
 
         Debugger.Log("Download and cache video " + url, LogFilter.Addons);
-        string[] split = Path.GetExtension(url.Split('?', '#')[0]).Split('.');
         // The format is the extension of the URL's file name, for example "clip.mp4?v=2" gives
         // "mp4"; a name without one gives none.
-        string format = split[split.Length - 1];
+        string format = Path.GetExtension(url.Split('?', '#')[0]).TrimStart('.');
         CPCacheData data = new CPCacheData();
         data.timeStamp = Date.GetEpochTime();
         data.URL = url;
