@@ -15,7 +15,7 @@ namespace Evrario
 	/// </summary>
 	public class CrossPromotionManager : MonoSingleton<CrossPromotionManager>
 	{
-		private const int DEBUG_CATEGORY = 27;
+		private const int DEBUG_CATEGORY = (int)SharedSystems.Systems.CROSS_PROMOTION;
 
 		static long s_maxWaitTime;
 		Dictionary<string, CrossPromotionLocation> m_locationInfo = new Dictionary<string, CrossPromotionLocation>();

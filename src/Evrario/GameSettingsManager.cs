@@ -18,7 +18,7 @@ namespace Evrario
 		/// </summary>
 		private const int GAME_SETTINGS_REQUEST_CACHE_TIME 			= 9*60*1000; //9 minutes
 		private const int GAME_SETTINGS_REQUEST_DELAY 				= 10*60*1000; // 10 minutes
-		private const int DEBUG_CATEGORY = 28;
+		private const int DEBUG_CATEGORY = (int)SharedSystems.Systems.GAME_SETTINGS;
 
 		private long m_lastGameSettingsRequestTime = 0;
 		private bool m_requestSent = false;

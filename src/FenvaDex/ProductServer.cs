@@ -90,7 +90,7 @@ namespace FenvaDex {
         void GetProductsCacheSuccessCallback(Evrario.ResponseObjectHandler objHandler) {
             // A cached result and a later fresh result can each reach the delegate for the same
             // call.
-            Debugger.Log("GetProductsCacheSuccessCallback", Debugger.Severity.MESSAGE, 18);
+            Debugger.Log("GetProductsCacheSuccessCallback", Debugger.Severity.MESSAGE, (int)SharedSystems.Systems.MARKET);
             m_delegate.GetProductsCacheSuccess(objHandler);
         }
         
@@ -99,7 +99,7 @@ namespace FenvaDex {
         /// </summary>
         /// <param name="objHandler">Object handler.</param>
         void GetProductsSuccessCallback(Evrario.ResponseObjectHandler objHandler) {
-            Debugger.Log("GetProductsSuccessCallback", Debugger.Severity.MESSAGE, 18);
+            Debugger.Log("GetProductsSuccessCallback", Debugger.Severity.MESSAGE, (int)SharedSystems.Systems.MARKET);
             m_delegate.GetProductsSuccess(objHandler);
         }
         
@@ -108,7 +108,7 @@ namespace FenvaDex {
         /// </summary>
         /// <param name="errorTable">Error table.</param>
         void GetProductsFailCallback(Hashtable errorTable) {
-            Debugger.Log("GetProductsFailCallback", Debugger.Severity.MESSAGE, 18);
+            Debugger.Log("GetProductsFailCallback", Debugger.Severity.MESSAGE, (int)SharedSystems.Systems.MARKET);
             // The error table is only named in the log, not passed on, so the delegate gets no
             // failure details.
             m_delegate.GetProductsFail();  

@@ -8,7 +8,7 @@ namespace Evrario.Utils
 {
 	public class EvrarioSaveDataManager : SaveDataManager
 	{
-		private const int DEBUG_CATEGORY = 25;
+		private const int DEBUG_CATEGORY = (int)SharedSystems.Systems.SAVE_DATA;
 
 		private System.Action m_finishedLoadingDataCallback = null;
 		
