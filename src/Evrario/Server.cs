@@ -50,7 +50,7 @@ namespace Evrario
 
 		public AuthDetails AuthDetails { get; private set; }
 
-		private static string CachePath => Path.Combine(UnityEngine.Application.persistentDataPath, CACHE_FILE);
+		private static string CachePath => Path.Combine(Application.persistentDataPath, CACHE_FILE);
 
 		protected override void Init()
 		{

@@ -67,7 +67,7 @@ namespace FenvaDex {
         public void CreatePlayer() {
             
             // The value sent as the country code is the device language code.
-            string countryCode = Core.Utils.MonoSingleton<DeviceSettingsManager>.Instance.Settings.GetLanguageCode();
+            string countryCode = MonoSingleton<DeviceSettingsManager>.Instance.Settings.GetLanguageCode();
 
             // The last argument is passed as null; the error callback is listed before the success
             // callback, which is the order these request calls take.

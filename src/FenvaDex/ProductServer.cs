@@ -48,7 +48,7 @@ namespace FenvaDex {
         /// Initializes a new instance of the <see cref="FenvaDex.ProductServer"/> class.
         /// </summary>
         /// <param name="myDelegate">My delegate.</param>
-        public ProductServer(IDelegate myDelegate) : base( myDelegate as Core.Utils.RequestBaseBehaviour) {
+        public ProductServer(IDelegate myDelegate) : base( myDelegate as RequestBaseBehaviour) {
             // The base receives the delegate only if it is a RequestBaseBehaviour.
             m_delegate = myDelegate;
         }
