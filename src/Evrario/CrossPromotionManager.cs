@@ -18,7 +18,7 @@ namespace Evrario
 		private const int DEBUG_CATEGORY = (int)SharedSystems.Systems.CROSS_PROMOTION;
 
 		static long s_maxWaitTime;
-		Dictionary<string, CrossPromotionLocation> m_locationInfo = new Dictionary<string, CrossPromotionLocation>();
+		Dictionary<string, CrossPromotionLocation> m_locations = new Dictionary<string, CrossPromotionLocation>();
 		CrossPromotionCache    m_cache = new CrossPromotionCache();
 
 		public static long MaxWaitTime
@@ -63,9 +63,9 @@ namespace Evrario
 		//GETTERS
 		public CrossPromotionLocation GetLocationSettings(string location)
 		{
-			if(m_locationInfo.ContainsKey(location))
+			if(m_locations.ContainsKey(location))
 			{
-				return m_locationInfo[location];
+				return m_locations[location];
 			}
 			return null;
 		}
@@ -73,24 +73,24 @@ namespace Evrario
 		//LOCATION INFO FROM OBJECT
 		private void ClearLocationAds()
 		{
-			foreach(KeyValuePair<string, CrossPromotionLocation> locationInfo in m_locationInfo)
+			foreach(KeyValuePair<string, CrossPromotionLocation> location in m_locations)
 			{
-				locationInfo.Value.ClearAds();
+				location.Value.ClearAds();
 			}
 		}
 
 		private void AddLocation(string location, CrossPromotionLocationInfo info, CrossPromotionAd ad)
 		{
-			if(!m_locationInfo.ContainsKey(location))
+			if(!m_locations.ContainsKey(location))
 			{
 				List<CrossPromotionAd> ads = new List<CrossPromotionAd>();
 				ads.Add(ad);
-				CrossPromotionLocation locInfo = new CrossPromotionLocation(location, info, ads, m_cache);
-				m_locationInfo.Add(location, locInfo);
+				CrossPromotionLocation newLocation = new CrossPromotionLocation(location, info, ads, m_cache);
+				m_locations.Add(location, newLocation);
 			}
 			else
 			{
-				m_locationInfo[location].AddAd(ad);
+				m_locations[location].AddAd(ad);
 			}
 		}
 		//-------------------------------
@@ -133,7 +133,7 @@ namespace Evrario
 			for(int i = 0; i < locations.Count; i++)
 			{
 				string location = locations[i];
-				m_locationInfo[location].Init();
+				m_locations[location].Init();
 			}
 		}
 
