@@ -26,12 +26,12 @@ namespace Evrario
 		public const string EXTRAPARAM_COOLDOWN = "coolDown";
 		public const string EXTRAPARAM_MINIMUNADSBEFOREPERSESSION = "minimumAdsBeforePerSession";
 
-		public bool s_hasCounterIncreased;
-		public bool s_canShowCrossPromotionBootsBetween;
+		public bool m_hasCounterIncreased;
+		public bool m_canShowCrossPromotionBootsBetween;
 
 		//-------------------------------
 		//Number of crosspromo ads shown for this location in the current session
-		public int s_adsThisSession;
+		public int m_adsThisSession;
 
 		//-------------------------------
 		//CONSTRUCTOR
@@ -267,7 +267,7 @@ namespace Evrario
 			
 			// The boot counter is evaluated at most once per instance, so repeated calls in one
 			// session return the cached result instead of counting extra boots.
-			if(!s_hasCounterIncreased)
+			if(!m_hasCounterIncreased)
 			{
 				int counter = SaveDataManager.GetInt ("interstitial_boot_counter", loc, 0);
 				bool canHave = false;
@@ -289,7 +289,7 @@ namespace Evrario
 				
 				if (canHave)
 				{
-					s_canShowCrossPromotionBootsBetween = true;
+					m_canShowCrossPromotionBootsBetween = true;
 					// The counter restarts from zero after a permitted show and otherwise grows by
 					// one per boot.
 					counter = 0;
@@ -300,10 +300,10 @@ namespace Evrario
 				}
 				
 				SaveDataManager.SetInt ("interstitial_boot_counter", loc, counter);
-				s_hasCounterIncreased = true;
+				m_hasCounterIncreased = true;
 			}
 			
-			return s_canShowCrossPromotionBootsBetween;
+			return m_canShowCrossPromotionBootsBetween;
 		}
 
 		public void IncreaseAdsBetweenCounter()
@@ -356,12 +356,12 @@ namespace Evrario
 
 		void IncreaseAdsThisSession()
 		{
-			s_adsThisSession++;
+			m_adsThisSession++;
 		}
 		
 		int GetAdsThisSession()
 		{
-			return s_adsThisSession;
+			return m_adsThisSession;
 		}
 	}
 }
