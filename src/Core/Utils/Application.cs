@@ -43,18 +43,18 @@ namespace Core.Utils
         // Returns true if the a given versions precedes another of the same size.
         public static bool PrecedesVersion(string version, string versionToCompare)
         {
-            string[] versionTokens = versionToCompare.Split('.');
-            int numTokens = versionTokens.Length;
+            string[] versionToCompareTokens = versionToCompare.Split('.');
+            int numTokens = versionToCompareTokens.Length;
 
-            string[] versionToCompareTokens = version.Split('.');
+            string[] versionTokens = version.Split('.');
 
             // Tokens compare as numbers, so 10 follows 9. For example, ("1.2.9", "1.3.0") is true.
             // The token count comes from versionToCompare, so version needs at least as many
             // tokens. Equal versions give false.
             for (int i = 0; i < numTokens; i++)
             {
-                int versionToCompareToken = int.Parse(versionTokens[i]);
-                int versionToken = int.Parse(versionToCompareTokens[i]);
+                int versionToCompareToken = int.Parse(versionToCompareTokens[i]);
+                int versionToken = int.Parse(versionTokens[i]);
 
                 if (versionToCompareToken != versionToken)
                 {
