@@ -57,7 +57,6 @@ namespace Core.Audio
         /// </summary>
         private void Reset()
         {
-            var AudioClip = this;
             var clips = new List<AudioClipReference>();
             clips.Add(new AudioClipReference(SFX_POPUP_APPEARS, 0));
             clips.Add(new AudioClipReference(SFX_PRESSED_STAR, 1));
@@ -68,7 +67,7 @@ namespace Core.Audio
             clips.Add(new AudioClipReference(XP_AUDIO_BACK, 6));
             clips.Add(new AudioClipReference(XP_REROLL, 7));
             clips.Add(new AudioClipReference(XP_EQUIP_PRESSED, 8));
-            AudioClip.audioClips = clips;
+            audioClips = clips;
         }
     }
 
