@@ -38,11 +38,11 @@ namespace Core.Audio
         /// Exact, case-sensitive match; the first of duplicate names wins, and no match gives a
         /// blank reference rather than null.
         /// </summary>
-        public AudioClipReference GetClipFromName(string s)
+        public AudioClipReference GetClipFromName(string clipName)
         {
             for (var i = 0; i < audioClips.Count; i++)
             {
-                if (audioClips[i].name == s)
+                if (audioClips[i].name == clipName)
                 {
                     return audioClips[i];
                 }
@@ -78,10 +78,10 @@ namespace Core.Audio
         {
         }
 
-        public AudioClipReference(string s, int i)
+        public AudioClipReference(string clipName, int clipId)
         {
-            name = s;
-            id = i;
+            name = clipName;
+            id = clipId;
             isMain = true;
         }
 
