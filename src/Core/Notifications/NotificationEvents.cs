@@ -4,7 +4,7 @@ namespace Core.Notifications {
 
 	public class NotificationEvents {
 
-		public delegate void UnseenMessagesDelegate( string location, int num );
+		public delegate void UnseenMessagesDelegate( string location, int count );
 		public static event UnseenMessagesDelegate SendUnseenMessages;
 
 		public delegate void GotNotificationsDelegate();
@@ -19,10 +19,10 @@ namespace Core.Notifications {
 		public delegate void ClearNotificationsLocationDelegate( string location );
 		public static event ClearNotificationsLocationDelegate ClearNotificationsLocation;
 
-		public static void SendUnseenMessagesEvent( string location, int num ) {
+		public static void SendUnseenMessagesEvent( string location, int count ) {
 			if( SendUnseenMessages != null ) {
-				Debugger.Log( "Event Unseen Messages Sent " + location + ", " + num, Debugger.Severity.MESSAGE, (int) DebugLogSystemFilter.Notification );
-				SendUnseenMessages( location, num );
+				Debugger.Log( "Event Unseen Messages Sent " + location + ", " + count, Debugger.Severity.MESSAGE, (int) DebugLogSystemFilter.Notification );
+				SendUnseenMessages( location, count );
 			}
 		}
 
