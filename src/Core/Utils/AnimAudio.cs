@@ -9,7 +9,7 @@ namespace Core.Utils {
     public class AnimAudio : MonoBehaviour {
 
         void AnimEventPlaySound( string sound ) {
-            MonoSingleton<AudioManager>.Instance.PlayOneShot( sound, 0, 1f );
+            MonoSingleton<AudioManager>.Instance.PlayOneShot( sound, AudioManager.CHANNEL_MASTER, 1f );
         }
 
         void AnimEventHaptic( HapticFeedbackManager.Type type ) {
