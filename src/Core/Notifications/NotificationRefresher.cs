@@ -82,8 +82,8 @@ namespace Core.Notifications {
 		public void RefreshLocalNotifications() {
 			NotificationEvents.RefreshingNotificationsEvent();
             
-			Dictionary<string, Notification> m_localNotificationLocations_copy = new Dictionary<string, Notification>( m_localNotificationLocations );
-			Dictionary<string, Notification>.Enumerator enumerator = m_localNotificationLocations_copy.GetEnumerator();
+			Dictionary<string, Notification> localNotificationLocationsCopy = new Dictionary<string, Notification>( m_localNotificationLocations );
+			Dictionary<string, Notification>.Enumerator enumerator = localNotificationLocationsCopy.GetEnumerator();
 			m_localNotificationLocations.Clear();
 			while( enumerator.MoveNext() ) {
 				KeyValuePair<string, Notification> current = enumerator.Current;
