@@ -310,13 +310,13 @@ namespace Core.Audio
 			if(File.Exists(filepath))
 			{
 				string dataAsJson = File.ReadAllText(filepath);
-				System.Collections.Hashtable h = JSON.JsonDecode(dataAsJson) as System.Collections.Hashtable;
+				System.Collections.Hashtable settings = JSON.JsonDecode(dataAsJson) as System.Collections.Hashtable;
 
-				if(h.ContainsKey(MUSIC_KEY))
+				if(settings.ContainsKey(MUSIC_KEY))
 				{
-					m_musicEnabled = (bool)h[MUSIC_KEY];
-					m_sfxEnabled = (bool)h[SFX_KEY];
-					m_audioEnabled = (bool)h[AUDIO_KEY];
+					m_musicEnabled = (bool)settings[MUSIC_KEY];
+					m_sfxEnabled = (bool)settings[SFX_KEY];
+					m_audioEnabled = (bool)settings[AUDIO_KEY];
 
 					UpdateChannels();
 				}
@@ -337,13 +337,13 @@ namespace Core.Audio
 		{
 			string filepath = Path.Combine(UnityEngine.Application.persistentDataPath, SAVE_FILE);
 
-			System.Collections.Hashtable h = new System.Collections.Hashtable();
-			h.Add(MUSIC_KEY, m_musicEnabled);
-			h.Add(SFX_KEY, m_sfxEnabled);
-			h.Add(AUDIO_KEY, m_audioEnabled);
+			System.Collections.Hashtable settings = new System.Collections.Hashtable();
+			settings.Add(MUSIC_KEY, m_musicEnabled);
+			settings.Add(SFX_KEY, m_sfxEnabled);
+			settings.Add(AUDIO_KEY, m_audioEnabled);
 
 
-			string json = JSON.JsonEncode(h);
+			string json = JSON.JsonEncode(settings);
 
 			// The old file is deleted first because AppendText would otherwise add the JSON after
 			// the old contents.
