@@ -38,11 +38,11 @@ namespace Core.Audio
         /// Exact, case-sensitive match; the first of duplicate names wins, and no match gives a
         /// blank reference rather than null.
         /// </summary>
-        public AudioClipReference GetClipFromName(string s)
+        public AudioClipReference GetClipFromName(string clipName)
         {
             for (var i = 0; i < audioClips.Count; i++)
             {
-                if (audioClips[i].name == s)
+                if (audioClips[i].name == clipName)
                 {
                     return audioClips[i];
                 }
@@ -57,7 +57,6 @@ namespace Core.Audio
         /// </summary>
         private void Reset()
         {
-            var AudioClip = this;
             var clips = new List<AudioClipReference>();
             clips.Add(new AudioClipReference(SFX_POPUP_APPEARS, 0));
             clips.Add(new AudioClipReference(SFX_PRESSED_STAR, 1));
@@ -68,7 +67,7 @@ namespace Core.Audio
             clips.Add(new AudioClipReference(XP_AUDIO_BACK, 6));
             clips.Add(new AudioClipReference(XP_REROLL, 7));
             clips.Add(new AudioClipReference(XP_EQUIP_PRESSED, 8));
-            AudioClip.audioClips = clips;
+            audioClips = clips;
         }
     }
 
@@ -79,10 +78,10 @@ namespace Core.Audio
         {
         }
 
-        public AudioClipReference(string s, int i)
+        public AudioClipReference(string clipName, int clipId)
         {
-            name = s;
-            id = i;
+            name = clipName;
+            id = clipId;
             isMain = true;
         }
 
