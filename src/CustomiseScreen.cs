@@ -112,7 +112,7 @@ public class CustomiseScreen : XPBarScreen
     //Creates a catagory containing a number of inventory items
     private void SpawnCatagory(List<InventoryItem> items, string title)
     {
-        GameObject  newCatagoryRoot = Instantiate(m_catagoryGO, m_horzontalScrollTransform.transform) as GameObject;
+        GameObject  newCatagoryRoot = Instantiate(m_catagoryGO, m_horzontalScrollTransform.transform);
         Category    category        = newCatagoryRoot.GetComponent<Category>();
   
         category.Config(items, title, m_scrollview);

@@ -159,7 +159,7 @@ public class GameManager : MonoSingleton<GameManager>
 
 	private void HandleShowRateApp()
 	{
-		GameObject ratePopUp = Object.Instantiate(m_ratePopUpPrefab) as GameObject;
+		GameObject ratePopUp = Object.Instantiate(m_ratePopUpPrefab);
 		RatingWidget ratingWidget = ratePopUp.GetComponent<RatingWidget>();
 
 
@@ -313,7 +313,7 @@ public class GameManager : MonoSingleton<GameManager>
 			// that set it back to 1.
 			Time.timeScale = 0f;
 
-			GameObject pauseScreen = Object.Instantiate(m_prefabPauseMenu) as GameObject;
+			GameObject pauseScreen = Object.Instantiate(m_prefabPauseMenu);
 			pauseScreen.transform.SetParent(m_canvas.transform, false);
 			m_pauseMenu = pauseScreen.GetComponent<PauseMenu>();
 			m_pauseMenu.Init();
@@ -595,7 +595,7 @@ public class GameManager : MonoSingleton<GameManager>
 	void ShowWonChallenge()
 	{
 		// Could be in a particular level on a challenge
-		GameObject screen = Object.Instantiate(m_prefabChallengeWon) as GameObject;
+		GameObject screen = Object.Instantiate(m_prefabChallengeWon);
 		screen.transform.SetParent(m_canvas.transform, false);
 		m_wonChallengeMenu = screen.GetComponent<ChallengeWonMenu>();
 		// The gameplay screen's XP bar is handed to the menu, then raised above it so it stays
@@ -607,7 +607,7 @@ public class GameManager : MonoSingleton<GameManager>
 	void ShowGameOverChallenge()
 	{
 		// Could be in a particular level on a challenge
-		GameObject screen = Object.Instantiate(m_prefabGameOverChallenge) as GameObject;
+		GameObject screen = Object.Instantiate(m_prefabGameOverChallenge);
 		screen.transform.SetParent(m_canvas.transform, false);
 		m_gameOverChallenge = screen.GetComponent<GameOverChallenge>();
 		m_gameOverChallenge.Init(m_gameplayScreen.GetXPBar());
@@ -724,7 +724,7 @@ public class GameManager : MonoSingleton<GameManager>
 		// Resets time in case the run ended while paused or slowed.
 		Time.timeScale = 1f;
 		
-		GameObject screen = Object.Instantiate(m_prefabLevelFinished) as GameObject;
+		GameObject screen = Object.Instantiate(m_prefabLevelFinished);
 		screen.transform.SetParent(m_canvas.transform, false);
 		m_levelFinished = screen.GetComponent<LevelFinished>();
 		// m_previousHighScore was read when the run started, so the screen compares against the
@@ -776,7 +776,7 @@ public class GameManager : MonoSingleton<GameManager>
 		// also uses up the offer.
 		MonoSingleton<SaveHelpers>.Instance.SetContinueOfferedForLevel( m_CurrentLevel, true );
 
-		GameObject screen = Object.Instantiate(m_prefabGameOverOpportunityMenu) as GameObject;
+		GameObject screen = Object.Instantiate(m_prefabGameOverOpportunityMenu);
 		screen.transform.SetParent( m_canvas.transform, false);
 		m_gameOverVideoOpportunityMenu = screen.GetComponent<GameOverVideoOpportunityMenu>();
 	}
@@ -812,7 +812,7 @@ public class GameManager : MonoSingleton<GameManager>
 		if ( MonoSingleton<SaveHelpers>.Instance.GetTutorialComplete() == false )
 		{
 
-			GameObject screen = Object.Instantiate(m_prefabTutorial) as GameObject;
+			GameObject screen = Object.Instantiate(m_prefabTutorial);
 			screen.transform.SetParent(m_canvas.transform, false);
 			m_tutorial = screen.GetComponent<Tutorial>();
 		}
@@ -882,7 +882,7 @@ public class GameManager : MonoSingleton<GameManager>
 		if ( MonoSingleton<SaveHelpers>.Instance.GetTutorialComplete() == false )
 		{
 			
-			GameObject screen = Object.Instantiate(m_prefabTutorial) as GameObject;
+			GameObject screen = Object.Instantiate(m_prefabTutorial);
 			screen.transform.SetParent(m_canvas.transform, false);
 			m_tutorial = screen.GetComponent<Tutorial>();
 		}
@@ -901,7 +901,7 @@ public class GameManager : MonoSingleton<GameManager>
 
 	private void CreateLevel()
 	{
-		GameObject levelObj = Object.Instantiate(m_prefabLevel) as GameObject;
+		GameObject levelObj = Object.Instantiate(m_prefabLevel);
 		// Parented without worldPositionStays = false, so the prefab keeps its world position
 		// under m_levelsRoot.
 		levelObj.transform.SetParent(m_levelsRoot);
