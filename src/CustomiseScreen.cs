@@ -52,7 +52,7 @@ public class CustomiseScreen : XPBarScreen
         m_catagoryCells      = new List<Category>();
 
         //References & local variables
-        GameSettings.XPSystemSettings xpSystemSettings  = Core.Utils.MonoSingleton<GameSettingsManager>.Instance.GetGameSettings().xpSystemSettings;
+        GameSettings.XPSystemSettings xpSystemSettings  = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings().xpSystemSettings;
         float            heightTotal       = 0f;
 
         //Populate screen
@@ -62,7 +62,7 @@ public class CustomiseScreen : XPBarScreen
             for(int i = 0; i < xpSystemSettings.customiseSettings.Length; i++)
             {
                 //Get the next customise key-value pair from the local cache.
-                List<InventoryItem> items   = Core.Utils.MonoSingleton<InventoryItemManager>.Instance.GetInventoryItemsByCategory(xpSystemSettings.customiseSettings[i].customiseCategories);
+                List<InventoryItem> items   = MonoSingleton<InventoryItemManager>.Instance.GetInventoryItemsByCategory(xpSystemSettings.customiseSettings[i].customiseCategories);
                 string              title   = TextManager.Get(xpSystemSettings.customiseSettings[i].customiseCategoriesLocalisationName);
 
                 //Spawn category objects
@@ -93,7 +93,7 @@ public class CustomiseScreen : XPBarScreen
         // Every row is refreshed on any equip, not just the row holding the item.
         RefreshCategoryList();
 
-        Core.Utils.MonoSingleton<AudioManager>.Instance.PlayOneShot(AUDIO_ITEM_EQUIPPED);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AUDIO_ITEM_EQUIPPED);
     }
 
     public void Config(System.Action closeCalback)
@@ -147,7 +147,7 @@ public class CustomiseScreen : XPBarScreen
     private void OnExitAnimFinished()
     {
         // The screen is popped before the close callback runs.
-        Core.Utils.MonoSingleton<ScreenManager>.Instance.PopScreen();
+        MonoSingleton<ScreenManager>.Instance.PopScreen();
         if (m_closeCallback != null)
         {
             m_closeCallback();
@@ -156,7 +156,7 @@ public class CustomiseScreen : XPBarScreen
 
     public void OnBackButtonPressed()
     {
-        Core.Utils.MonoSingleton<AudioManager>.Instance.PlayOneShot(AUDIO_BACK);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AUDIO_BACK);
 
         if (m_hasUserChangedItems)
         {

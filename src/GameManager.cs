@@ -738,7 +738,7 @@ public class GameManager : MonoSingleton<GameManager>
 		m_gameplayScreen.ShowXPBarOnTopOfUI();
 		
 
-		if( Core.Utils.MonoSingleton<GameManager>.Instance.GetGameType() == GameManager.GameType.ENDLESS )
+		if( MonoSingleton<GameManager>.Instance.GetGameType() == GameType.ENDLESS )
 		{
 			if( FacebookHelper.IsLoggedIn() )
 			{
