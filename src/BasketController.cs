@@ -107,7 +107,7 @@ public class BasketController : PlinkoBaseBehaviour
 				ChangeBasketFromPowerUpSelection(m_prefabBumperBasket);
 				m_basketType = BasketType.BUMPER;
 
-				AudioManager.Instance.PlayOneShot(AudioClips.P_BUMPER_EQUIPPED, 2);
+				AudioManager.Instance.PlayOneShot(AudioClips.P_BUMPER_EQUIPPED, AudioManager.CHANNEL_SFX);
 			break;
 
 			case GameManager.PowerUpType.BASKET_XL:
@@ -115,7 +115,7 @@ public class BasketController : PlinkoBaseBehaviour
 				ChangeBasketFromPowerUpSelection(m_prefabXLBasket);
 				m_basketType = BasketType.XL;
 
-				AudioManager.Instance.PlayOneShot(AudioClips.P_XLBASKET_EQUIPPED, 2);
+				AudioManager.Instance.PlayOneShot(AudioClips.P_XLBASKET_EQUIPPED, AudioManager.CHANNEL_SFX);
 			break;
 		}
 	}
@@ -173,7 +173,7 @@ public class BasketController : PlinkoBaseBehaviour
 					ChangeBasket(m_prefabBasketBonus);
 					m_basketType = BasketType.BONUS;
 
-					AudioManager.Instance.PlayOneShot(AudioClips.B_BUCKET_APPEARS, 2);
+					AudioManager.Instance.PlayOneShot(AudioClips.B_BUCKET_APPEARS, AudioManager.CHANNEL_SFX);
 				}
 		}
 		else if (m_activeBasket.ShouldSpecialBasketBeRemoved())

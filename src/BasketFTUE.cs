@@ -12,7 +12,7 @@ public class BasketFTUE : MonoBehaviour
 	public void OnContinuePressed()
 	{
 		// The sound plays on channel 2 rather than the channel 0 used by menus.
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 2, 1.0f);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_SFX, 1.0f);
 
 		MonoSingleton<FTUEManager>.Instance.RemoveBucketFTUE();
 		

@@ -30,7 +30,7 @@ public class ChallengeFTUE : MonoBehaviour
 
 	public void OnContinuePressed()
 	{
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 2, 1.0f);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_SFX, 1.0f);
 
 		MonoSingleton<FTUEManager>.Instance.RemoveChallengeFTUE();
 				

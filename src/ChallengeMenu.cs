@@ -42,9 +42,9 @@ public class ChallengeMenu : XPBarScreen
 
 		// The menu music is started only if channel 1 is idle, so coming back from another screen
 		// doesn't restart it.
-		if (!MonoSingleton<AudioManager>.Instance.GetChannel(1).GetAudioSource().isPlaying)
+		if (!MonoSingleton<AudioManager>.Instance.GetChannel((int)CHANNELS.MUSIC).GetAudioSource().isPlaying)
 		{
-			MonoSingleton<AudioManager>.Instance.Play(AudioClips.BALL_BLAST_MENU_BG, 1, 0UL, true, true, null, null);
+			MonoSingleton<AudioManager>.Instance.Play(AudioClips.BALL_BLAST_MENU_BG, (int)CHANNELS.MUSIC, 0UL, true, true, null, null);
 		}
 	}
 
@@ -62,7 +62,7 @@ public class ChallengeMenu : XPBarScreen
 
 	public override void OnBackPressed()
 	{
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, 0, 1.0f);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, AudioManager.CHANNEL_MASTER, 1.0f);
 		PlinkoScreenManager.ReplaceScreen(PlinkoScreenManager.Screen.HOME_SCREEN, false);
 	}
 	
@@ -144,8 +144,8 @@ public class ChallengeMenu : XPBarScreen
 	public void LevelSelected(int levelIndex)
 	{
 		// Channel 1 holds the menu music, which is stopped before the level loads.
-		MonoSingleton<AudioManager>.Instance.Stop(1);
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 0, 1.0f);
+		MonoSingleton<AudioManager>.Instance.Stop((int)CHANNELS.MUSIC);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1.0f);
 
 		PlinkoServerObject.Level lvl = MonoSingleton<LevelManager>.Instance.GetLevelFromIndex(levelIndex);
 		// The current level is set even when the lookup gives null; only the load is skipped.

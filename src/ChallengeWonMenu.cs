@@ -79,7 +79,7 @@ public class ChallengeWonMenu : PopupBase
 		m_xpBar.InterruptBar(
 			() =>
 				{
-					MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, 0, 1.0f);
+					MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, AudioManager.CHANNEL_MASTER, 1.0f);
 					MonoSingleton<GameManager>.Instance.ShowChallengeMenu();
 				}
 				, false);
@@ -95,7 +95,7 @@ public class ChallengeWonMenu : PopupBase
 		   {
 			   MonoSingleton<AudioManager>.Instance.PlayOneShot(
 				   AudioClips.MENU_START, 
-				   0, 
+				   AudioManager.CHANNEL_MASTER, 
 				   1.0f
 			   );
 
@@ -127,7 +127,7 @@ public class ChallengeWonMenu : PopupBase
 		m_xpBar.InterruptBar(
 		   () =>
 		   {
-			   MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 0, 1.0f);
+			   MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1.0f);
 			   PlinkoScreenManager.PushScreen(PlinkoScreenManager.Screen.CUSTOMIZATION_SCREEN, false);
 		   }, false);
 	}

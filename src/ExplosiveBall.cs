@@ -57,7 +57,7 @@ public class ExplosiveBall : Ball
 				// Pegs are collected before Explode turns off the collider and freezes the body.
 				FindAllPegsWithinExplosiveDistance();
 				Explode();
-				AudioManager.Instance.PlayOneShot(AudioClips.P_BOMB_HITANDEXPLODE, 2, 1f);
+				AudioManager.Instance.PlayOneShot(AudioClips.P_BOMB_HITANDEXPLODE, AudioManager.CHANNEL_SFX, 1f);
         	}
 		}
     }
