@@ -5,7 +5,7 @@ public class CustomiseFTUE : MonoBehaviour {
 
 	public void Init(GameObject buttonObject,
 
-		GameObject m_ftueObject) {
+		GameObject ftueObject) {
 
 		// The highlight shows its own copy of the button at the holder's anchor point.
 		GameObject newButtonObject = Instantiate(buttonObject, m_buttonHolder.transform, false);
@@ -14,6 +14,6 @@ public class CustomiseFTUE : MonoBehaviour {
 
 		CustomiseButton customiseButton = newButtonObject.GetComponent<CustomiseButton>();
 		// The copy is given the overlay, so pressing it destroys the overlay.
-		customiseButton.SetFTUEObject(m_ftueObject);
+		customiseButton.SetFTUEObject(ftueObject);
 	}
 }
