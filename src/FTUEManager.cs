@@ -58,8 +58,8 @@ public class FTUEManager : MonoSingleton<FTUEManager>
     {
         if (m_powerUpTypeFTUE == null)
         {
-            var pegFTUE = Instantiate(m_powerUpTypeFTUEGO, GameManager.Instance.GetCanvasTransform());
-            m_powerUpTypeFTUE = pegFTUE.GetComponent<PowerUpDescriptionFTUE>();
+            var powerUpTypeFTUE = Instantiate(m_powerUpTypeFTUEGO, GameManager.Instance.GetCanvasTransform());
+            m_powerUpTypeFTUE = powerUpTypeFTUE.GetComponent<PowerUpDescriptionFTUE>();
             m_powerUpTypeFTUE.Init(powerUp);
         }
     }
