@@ -38,14 +38,14 @@ public class Ball : PlinkoBaseBehaviour
 		m_collidedPegs.Add(pegToAdd);
 	}
 
-	public void RemoveHitPeg(int pegToAdd)
+	public void RemoveHitPeg(int pegToRemove)
 	{
-		m_collidedPegs.Remove(pegToAdd);
+		m_collidedPegs.Remove(pegToRemove);
 	}
 
-	public bool HasBallCollidedBefore(int pegToAdd)
+	public bool HasBallCollidedBefore(int pegToCheck)
 	{
-		return m_collidedPegs.Contains(pegToAdd);
+		return m_collidedPegs.Contains(pegToCheck);
 	}
 
 	#endregion
