@@ -15,7 +15,7 @@ public class CustomiseMonoCategoryCell : TableViewCell
     [SerializeField]
     private Transform             m_container;
 
-    private InventoryItemCellBase[]          m_levelCells;
+    private InventoryItemCellBase[]          m_itemCells;
 
     private GameObject[] m_dummy;
 
@@ -26,13 +26,13 @@ public class CustomiseMonoCategoryCell : TableViewCell
     {
         // Cells are built only on the first Init. Later calls reuse them, so nCells must not be
         // larger than on that first call.
-        if (m_levelCells == null)
+        if (m_itemCells == null)
         {
-            m_levelCells = new InventoryItemCellBase[nCells];
+            m_itemCells = new InventoryItemCellBase[nCells];
             m_dummy = new GameObject [nCells];
             for (int i = 0; i < nCells; ++i)
             {
-                m_levelCells[i] = Instantiate(m_cellModel, m_container);
+                m_itemCells[i] = Instantiate(m_cellModel, m_container);
                 m_dummy[i] = new GameObject();
                 m_dummy[i].AddComponent<Image>().color = m_dummyColor;
                 m_dummy[i].name = "DummyObject";
@@ -47,15 +47,15 @@ public class CustomiseMonoCategoryCell : TableViewCell
             // Each slot shows exactly one of its item cell or its placeholder.
             if(cellIndex < inventoryItems.Count)
             {
-                m_levelCells[i].gameObject.SetActive(true);
+                m_itemCells[i].gameObject.SetActive(true);
                 m_dummy[i].SetActive(false);
 
-                m_levelCells[i].Config(inventoryItems[cellIndex]);
+                m_itemCells[i].Config(inventoryItems[cellIndex]);
 
             }
             else
             {
-                m_levelCells[i].gameObject.SetActive(false);
+                m_itemCells[i].gameObject.SetActive(false);
                 m_dummy[i].SetActive(true);
             }
         }
