@@ -101,8 +101,7 @@ public class CrossPromotionCache
         // the file exists.
         m_knowUrls.Add(data);
         SaveListToDisk();
-        CrossPromotionManager cpm = MonoSingleton<CrossPromotionManager>.Instance;
-        cpm.StartCoroutine(DownloadVideo(url, format));
+        MonoSingleton<CrossPromotionManager>.Instance.StartCoroutine(DownloadVideo(url, format));
     }
     IEnumerator DownloadVideo(string url, string format)
     {
