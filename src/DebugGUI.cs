@@ -15,7 +15,7 @@ public class DebugGUI : MonoBehaviour
 {
 	[SerializeField] private InputField m_jsonSettingsInput = null;
 	[SerializeField] private InputField m_cannonAimHistory = null;
-	[SerializeField] private UnityEngine.UI.Dropdown m_dropdown = null;
+	[SerializeField] private Dropdown m_dropdown = null;
 	[SerializeField] private Text m_applicationVersionText = null;
 	[SerializeField] private Text m_framerateText = null;
 	[SerializeField] private InputField m_levelField = null;
