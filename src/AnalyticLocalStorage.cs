@@ -34,14 +34,14 @@ public class AnalyticLocalStorage
 
     public void GotUserID()
     {
-        Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID()", 7);
+        Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID()", (int)SharedSystems.Systems.ANALYTICS);
 
         for(int i = 0; i < m_numPages; i++)
         {
             var path = Path.Combine(Application.persistentDataPath, (SAVE_FILE + i));
             if (File.Exists(path))
             {
-                Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID() start send page: " + i, 7);
+                Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID() start send page: " + i, (int)SharedSystems.Systems.ANALYTICS);
 
                 var json = File.ReadAllText(path);
                 var arrayList = JSON.JsonDecode(json) as ArrayList;
@@ -50,7 +50,7 @@ public class AnalyticLocalStorage
                 EvrarioAnalytics.Send(options, null, null);
 
                 File.Delete(path);
-                Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID() success send page: " + i, 7);
+                Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID() success send page: " + i, (int)SharedSystems.Systems.ANALYTICS);
             }
         }
 
@@ -58,6 +58,6 @@ public class AnalyticLocalStorage
         PlayerPrefs.SetInt(PREFS_KEY, 0);
         m_numPages = 0;
 
-        Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID() done m_numPages: " + m_numPages, 7);
+        Core.Debugging.Debugger.Log("AnalyticLocalStorage GotUserID() done m_numPages: " + m_numPages, (int)SharedSystems.Systems.ANALYTICS);
     }
 }
