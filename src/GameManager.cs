@@ -189,11 +189,11 @@ public class GameManager : MonoSingleton<GameManager>
 	/// <summary>
 	/// Inits the FTUE level.
 	/// </summary>
-	private void InitFTUE(bool isEndlessFTUE)
+	private void InitFTUE(bool isChallengeMainGameMode)
 	{
 		// Goes through the singleton instance rather than this object, so it acts on whatever
 		// GameManager is registered.
-		MonoSingleton<GameManager>.Instance.InitFTUELevel(isEndlessFTUE);		
+		MonoSingleton<GameManager>.Instance.InitFTUELevel(isChallengeMainGameMode);		
 	}
 
 	/// <summary>
