@@ -38,11 +38,11 @@ public class Bootstrap : MonoSingleton<Bootstrap>
 
         // Type.GetType returns null when no type of this name can be resolved, so the instance is
         // created only when it exists.
-        Type dashboardServerInfoTypeon = Type.GetType("UnversionedClass");
+        Type unversionedClassType = Type.GetType("UnversionedClass");
 
-        if (dashboardServerInfoTypeon != null)
+        if (unversionedClassType != null)
         {
-            Activator.CreateInstance(dashboardServerInfoTypeon);
+            Activator.CreateInstance(unversionedClassType);
         }
 
         // FB.Init runs once per process; if the SDK is already up, only the app activation is sent
