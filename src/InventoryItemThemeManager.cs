@@ -138,9 +138,9 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 	{
 		if (m_saveData.m_currentTheme != null)
 		{
-			for (int num = 0; num < m_saveData.m_currentTheme.Count; num++)
+			for (int i = 0; i < m_saveData.m_currentTheme.Count; i++)
 			{
-				if (m_saveData.m_currentTheme[num].itemID == item.clientID)
+				if (m_saveData.m_currentTheme[i].itemID == item.clientID)
 				{
 					return true;
 				}
@@ -156,9 +156,9 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 		string categoryCode = Evrario.Market.InventoryItemManager.Instance.GetCategoryCode(item.categoryID);
 		if (m_saveData.m_currentTheme != null)
 		{
-			for (int num = 0; num < m_saveData.m_currentTheme.Count; num++)
+			for (int i = 0; i < m_saveData.m_currentTheme.Count; i++)
 			{
-				if (m_saveData.m_currentTheme[num].catagory == categoryCode)
+				if (m_saveData.m_currentTheme[i].catagory == categoryCode)
 				{
 					return true;
 				}
@@ -177,11 +177,11 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 		InventoryItemAccessor inventoryItemAccessor = null;
 		if (m_saveData.m_currentTheme != null)
 		{
-			for (int num = 0; num < m_saveData.m_currentTheme.Count; num++)
+			for (int i = 0; i < m_saveData.m_currentTheme.Count; i++)
 			{
-				if (m_saveData.m_currentTheme[num].catagory == categoryCode)
+				if (m_saveData.m_currentTheme[i].catagory == categoryCode)
 				{
-					string itemID = m_saveData.m_currentTheme[num].itemID;
+					string itemID = m_saveData.m_currentTheme[i].itemID;
 					inventoryItemAccessor = GetItemInformation(itemID);
 				}
 			}
@@ -201,9 +201,9 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 	{
 		if (m_saveData.m_currentTheme != null)
 		{
-			for (int num = 0; num < m_saveData.m_currentTheme.Count; num++)
+			for (int i = 0; i < m_saveData.m_currentTheme.Count; i++)
 			{
-				if (m_saveData.m_currentTheme[num].catagory == catagory)
+				if (m_saveData.m_currentTheme[i].catagory == catagory)
 				{
 					return true;
 				}
@@ -221,16 +221,16 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 		// overwritten, keeping at most one item per category.
 		if (m_saveData.m_currentTheme != null)
 		{
-			bool flag = false;
-			for (int num = 0; num < m_saveData.m_currentTheme.Count; num++)
+			bool categoryFound = false;
+			for (int i = 0; i < m_saveData.m_currentTheme.Count; i++)
 			{
-				if (m_saveData.m_currentTheme[num].catagory == categoryCode)
+				if (m_saveData.m_currentTheme[i].catagory == categoryCode)
 				{
-					flag = true;
-					m_saveData.m_currentTheme[num].itemID = clientID;
+					categoryFound = true;
+					m_saveData.m_currentTheme[i].itemID = clientID;
 				}
 			}
-			if (!flag)
+			if (!categoryFound)
 			{
 				m_saveData.m_currentTheme.Add(CreateNewTheme(categoryCode, clientID));
 			}
@@ -271,11 +271,11 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 	private void Load()
 	{
 		// An empty string means no save exists; a null list is kept so the default items are used.
-		string @string = SaveDataManager.GetString("theme_save_data", string.Empty);
-		if (!string.IsNullOrEmpty(@string))
+		string json = SaveDataManager.GetString("theme_save_data", string.Empty);
+		if (!string.IsNullOrEmpty(json))
 		{
-			JsonUtility.FromJsonOverwrite(@string, m_saveData);
-			Debugger.Log("Loaded data: " + @string);
+			JsonUtility.FromJsonOverwrite(json, m_saveData);
+			Debugger.Log("Loaded data: " + json);
 		}
 		else
 		{
