@@ -57,11 +57,11 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 
 	private void HandleRecievedGameSettings()
 	{
-		GameSettings gameSettingsManager = Evrario.GameSettingsManager.Instance.GetGameSettings();
-		GameSettings.XPSystemSettings xPSystemSettings = gameSettingsManager.xpSystemSettings;
+		GameSettings gameSettings = Evrario.GameSettingsManager.Instance.GetGameSettings();
+		GameSettings.XPSystemSettings xpSystemSettings = gameSettings.xpSystemSettings;
 		// With XP switched off, every saved choice is wiped and persisted, so each category falls
 		// back to its default item.
-		if (!xPSystemSettings.xpSystemOn)
+		if (!xpSystemSettings.xpSystemOn)
 		{
 			Core.Utils.MonoSingleton<InventoryItemThemeManager>.Instance.DeleteSaveData();
 		}
