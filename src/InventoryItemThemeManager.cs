@@ -63,7 +63,7 @@ public class InventoryItemThemeManager : MonoSingleton<InventoryItemThemeManager
 		// back to its default item.
 		if (!xpSystemSettings.xpSystemOn)
 		{
-			Core.Utils.MonoSingleton<InventoryItemThemeManager>.Instance.DeleteSaveData();
+			MonoSingleton<InventoryItemThemeManager>.Instance.DeleteSaveData();
 		}
 	}
 
