@@ -155,7 +155,7 @@ public class PowerUpAvailable : BaseBehaviour
 
     private void ShowConfirmWatchVideo()
     {
-        GameObject prefabAreYouSure = (GameObject)Instantiate(m_prefabVideoConfirm);
+        GameObject prefabAreYouSure = Instantiate(m_prefabVideoConfirm);
         prefabAreYouSure.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
         m_watchVideoForPowerUp = prefabAreYouSure.GetComponent<WatchVideoForPowerUp>();
         m_watchVideoForPowerUp.Initialise(WatchVideoConfirmed, WatchVideoCancelled);
@@ -246,7 +246,7 @@ public class PowerUpAvailable : BaseBehaviour
             ? m_prefabPowerUpSelectionSpinner
             : m_prefabPowerUpSelectionRandomiser;
         
-        GameObject objectPowerUpSelection = (GameObject)Instantiate(prefabPowerUpSelection);
+        GameObject objectPowerUpSelection = Instantiate(prefabPowerUpSelection);
         objectPowerUpSelection.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
 
         m_powerUpSelection = objectPowerUpSelection.GetComponent<PowerUpSelection>();
