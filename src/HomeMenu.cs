@@ -136,7 +136,7 @@ public class HomeMenu : XPBarScreen
         }
         else
         {
-            m_bestScore.text = string.Format(TextManager.Get("HomeScreen.EndlessBest"), new object[] { bestLevel });
+            m_bestScore.text = string.Format(TextManager.Get("HomeScreen.EndlessBest"), bestLevel);
         }
 
         m_rankingWidget.gameObject.SetActive(false);
