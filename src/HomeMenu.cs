@@ -254,10 +254,9 @@ public class HomeMenu : XPBarScreen
 		
     public void OnNoAdsPressed()
     {
-        // Despite its name, this flag is true when the device has a connection; with no connection
-        // a popup is shown and no purchase is attempted.
-        bool requiresInternet = (Application.internetReachability != NetworkReachability.NotReachable);
-        if (!requiresInternet)
+        // With no connection a popup is shown and no purchase is attempted.
+        bool hasInternet = (Application.internetReachability != NetworkReachability.NotReachable);
+        if (!hasInternet)
         {
             PopupBase.ShowPopup<PopupNoConnection>("Prefabs/PopUps/PopUpNoConnection");
             return;
