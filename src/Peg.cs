@@ -99,14 +99,14 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 			m_text.text = m_saveState.m_pegValue.ToString();
 		}
 
-		SetupSoundToUse();
+		SetupVFXToUse();
 	}
 
 	/// <summary>
-	/// Despite the name, this picks the burst effect by colour index: 0 yellow, 1 red, 2 green, any
+	/// Picks the burst effect by colour index: 0 yellow, 1 red, 2 green, any
 	/// other value blue.
 	/// </summary>
-	private void SetupSoundToUse()
+	private void SetupVFXToUse()
 	{
         switch (m_saveState.m_colorIndex)
         {
@@ -221,7 +221,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 		{
 			m_isAwaitingDead = true;
 
-			// m_vfxToUse is chosen by colour in SetupSoundToUse, which must run in Initialse
+			// m_vfxToUse is chosen by colour in SetupVFXToUse, which must run in Initialse
 			// before a death.
 			Instantiate(m_vfxToUse, transform.position, transform.rotation);
 
