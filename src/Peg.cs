@@ -420,15 +420,15 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 
 	public void EnableColision(bool col)
     {
-		PolygonCollider2D collider = gameObject.GetComponent<PolygonCollider2D>();
-		CircleCollider2D collider2 = gameObject.GetComponent<CircleCollider2D>();
-		if (collider != null)
+		PolygonCollider2D polygonCollider = gameObject.GetComponent<PolygonCollider2D>();
+		CircleCollider2D circleCollider = gameObject.GetComponent<CircleCollider2D>();
+		if (polygonCollider != null)
         {
-			collider.enabled = col;
+			polygonCollider.enabled = col;
 		}
-		if (collider2 != null)
+		if (circleCollider != null)
         {
-			collider2.enabled = col;
+			circleCollider.enabled = col;
 		}
 	}
 
