@@ -887,8 +887,8 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
             if(level.cells != null)
                 foreach(var cell in level.cells)
                 {
-                    // Cell type 6 builds a force field; every other cell type becomes a peg.
-                    if (cell.cellType == 6)
+                    // A force field cell builds a force field; every other cell type becomes a peg.
+                    if (cell.cellType == (int)TypeOfPegs.FORCE_FIELD)
                     {
                         Forcefield.SaveState forcefieldState = new Forcefield.SaveState();
                         forcefieldState.FillFromLevelCell(cell);
