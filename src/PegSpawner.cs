@@ -247,19 +247,19 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
         }
 
         // special: one peg special at this position
-        bool foundTutPeg = true;
+        bool tutPegCellEmpty = true;
         foreach (Peg peg in m_pegs)
         {
             if (peg.GetPosX() == TUT_PEG_POS_X && peg.GetPosY() == TUT_PEG_POS_Y)
             {
-                if (foundTutPeg)
+                if (tutPegCellEmpty)
                 {
-                    foundTutPeg = false;
+                    tutPegCellEmpty = false;
                 }
             }
         }
 
-        if (foundTutPeg)
+        if (tutPegCellEmpty)
         {
             // Adds the tutorial peg only when the random rows left that cell empty, so no two pegs
             // share it.
@@ -693,11 +693,11 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
         Vector3 position = MonoSingleton<ScriptableAccessor>.Instance.m_pegSettings.GetPositionForGrid(forceFieldSaveState.m_pegX, forceFieldSaveState.m_pegHeight);
         
         forceField.transform.position = position;
-        Forcefield loadedPeg = forceField.GetComponent<Forcefield>();
-        if (loadedPeg != null)
+        Forcefield loadedForcefield = forceField.GetComponent<Forcefield>();
+        if (loadedForcefield != null)
         {
-            loadedPeg.Initialise(forceFieldSaveState);
-            m_forcefield.Add(loadedPeg);
+            loadedForcefield.Initialise(forceFieldSaveState);
+            m_forcefield.Add(loadedForcefield);
         }
     }
 
