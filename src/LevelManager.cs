@@ -129,9 +129,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 
         // Rounds up, so any positive product gives at least 1 XP. Example: endless level 3 with
         // modifier 0.5 gives 1.5, awarded as 2.
-        int xpEarned = Mathf.CeilToInt(endlessLevel * settings.xpSystemSettings.xpModifier);
-
-        return xpEarned;
+        return Mathf.CeilToInt(endlessLevel * settings.xpSystemSettings.xpModifier);
     }
 
     public bool HasCompletedLevelPreviously()

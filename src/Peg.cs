@@ -285,8 +285,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 	public int GetRowsBelowDeathHeight()
     {
 		PlinkoGameSettings settings = PlinkoGameSettingsManager.Instance.GetGameSettings();
-		int rownumberAllowed = settings.pegSpawnSettings.pegDeathHeight - m_saveState.m_pegHeight;
-		return rownumberAllowed;
+		return settings.pegSpawnSettings.pegDeathHeight - m_saveState.m_pegHeight;
 	}
 
 	public virtual SaveState GetSaveState()

@@ -591,16 +591,14 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
     Vector3 GetSpawnPos(int index, int y)
     {
         int xValue = m_spawnPositionsOrder[index];
-        Vector3 position = MonoSingleton<ScriptableAccessor>.Instance.m_pegSettings.GetPositionForGrid(xValue, y);
-        return position;
+        return MonoSingleton<ScriptableAccessor>.Instance.m_pegSettings.GetPositionForGrid(xValue, y);
     }
 
     
     int GetPegValue()
     {
         PlinkoServerObject.PlinkoGameSettings gameSettings = PlinkoGameSettingsManager.Instance.GetGameSettings();
-        int value = gameSettings.pegSpawnSettings.GetPegValue(MonoSingleton<GameManager>.Instance.GetRoundNumber());
-        return value;
+        return gameSettings.pegSpawnSettings.GetPegValue(MonoSingleton<GameManager>.Instance.GetRoundNumber());
     }
 
     /// <summary>

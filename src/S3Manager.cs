@@ -99,8 +99,7 @@ public class S3Manager : MonoSingleton<S3Manager>
 
 	public static string GetApplicationVersion()
 	{
-		string version = "1.3.1.1377";
-		return version;
+		return "1.3.1.1377";
 	}
 
 	/// <summary>

@@ -260,8 +260,7 @@ public enum ChallengeFTUEID
 
 	public bool IsMuted()
 	{
-		bool effectsMuted = SaveDataManager.GetBool(BucketAudio.IS_MUTED_KEY, false);
-		return effectsMuted;
+		return SaveDataManager.GetBool(BucketAudio.IS_MUTED_KEY, false);
 	}
 
 	public void SetIsMuted(bool isMuted)
