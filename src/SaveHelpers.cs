@@ -81,9 +81,9 @@ public enum ChallengeFTUEID
 
 	public void SetLastViewedLevelUnlock(int level)
 	{
-		int holder = SaveDataManager.GetInt( BucketChallenge.LAST_UNLOCK_SEEN_STRING, -1);
+		int lastViewedLevel = SaveDataManager.GetInt( BucketChallenge.LAST_UNLOCK_SEEN_STRING, -1);
 		// Only moves forward; an older level is ignored.
-		if ( level > holder )
+		if ( level > lastViewedLevel )
 		{
 			SaveDataManager.SetInt( BucketChallenge.LAST_UNLOCK_SEEN_STRING, level);
 		}
