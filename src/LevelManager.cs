@@ -153,12 +153,12 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     public bool AllLevelsComplete()
     {
         int currentLevelIndex = MonoSingleton<LevelManager>.Instance.GetCurrentLevel();
-        int levelsCount = MonoSingleton<LevelManager>.Instance.GetLevels().Count - 1;
+        int lastLevelIndex = MonoSingleton<LevelManager>.Instance.GetLevels().Count - 1;
 
         // The last valid index is Count - 1, so reaching or passing it counts as all complete.
         // With 10 levels, index 9 returns true. With no levels loaded, the limit is -1 and any
         // index of 0 or more returns true.
-        if (currentLevelIndex >= levelsCount)
+        if (currentLevelIndex >= lastLevelIndex)
         {
             return true;
         }
