@@ -110,9 +110,9 @@ public class GameplayScreen : XPBarScreen, PowerUpAvailable.IDelegate {
 
     public void SetupHUDPositions( Vector3 worldPosition )
     {
-        Vector3 posCannon = m_buttonsContainerTransform.position;
-        posCannon.y = worldPosition.y;
-        m_buttonsContainerTransform.position = posCannon;
+        Vector3 buttonsPosition = m_buttonsContainerTransform.position;
+        buttonsPosition.y = worldPosition.y;
+        m_buttonsContainerTransform.position = buttonsPosition;
     }
 
 	/// <summary>
