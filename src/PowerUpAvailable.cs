@@ -155,9 +155,9 @@ public class PowerUpAvailable : BaseBehaviour
 
     private void ShowConfirmWatchVideo()
     {
-        GameObject prefabAreYouSure = Instantiate(m_prefabVideoConfirm);
-        prefabAreYouSure.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
-        m_watchVideoForPowerUp = prefabAreYouSure.GetComponent<WatchVideoForPowerUp>();
+        GameObject videoConfirm = Instantiate(m_prefabVideoConfirm);
+        videoConfirm.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
+        m_watchVideoForPowerUp = videoConfirm.GetComponent<WatchVideoForPowerUp>();
         m_watchVideoForPowerUp.Initialise(WatchVideoConfirmed, WatchVideoCancelled);
     }
 
