@@ -72,9 +72,9 @@ public class PowerUpSelectionRandomiser : PowerUpSelection
         // 7 uses with 3 rows gives row 2.
         int numberOfUses = SaveDataManager.GetInt("power_up_num_uses", 0);
         int lengthOfProbabilities = powerUpSetting.probabilities.Length;
-        int min = Mathf.Min(numberOfUses, lengthOfProbabilities -1);
+        int row = Mathf.Min(numberOfUses, lengthOfProbabilities -1);
 
-        float[] probabilities = powerUpSetting.probabilities[min].turnProbabilities;
+        float[] probabilities = powerUpSetting.probabilities[row].turnProbabilities;
         // This is a copy, so zeroing re-rolled entries later does not change the shared settings
         // data.
         m_powerupProbabilities = new float[probabilities.Length];
