@@ -10,25 +10,25 @@ public class ShrinkPeg : Peg
     /// </summary>
     protected override void OnCollisionEnter2D (Collision2D coll)
     {
-        var hitMovement = coll.gameObject.GetComponent<Ball> ();
+        var ball = coll.gameObject.GetComponent<Ball> ();
         
         if (Physics2D.autoSimulation)
         {
-            if (coll.gameObject.tag == "BALL" && hitMovement != null)
+            if (coll.gameObject.tag == "BALL" && ball != null)
             {
                 PlinkoServerObject.PlinkoGameSettings gameSettings = PlinkoGameSettingsManager.Instance.GetGameSettings();
                 float shrinkSize = gameSettings.pegSpawnSettings.shrinkPegSize;
                 // Setting a Vector2 also sets the z scale to 0.
-                hitMovement.transform.localScale = new Vector2(shrinkSize, shrinkSize);
+                ball.transform.localScale = new Vector2(shrinkSize, shrinkSize);
                 MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.PEG_SHRINK_HIT, 5);
             }
         }
         else // manual simulation
         {
-            if (coll.gameObject.tag == "BALL" && hitMovement != null && coll.contacts != null && coll.contacts.Length > 0)
+            if (coll.gameObject.tag == "BALL" && ball != null && coll.contacts != null && coll.contacts.Length > 0)
             {
                 ContactPoint2D contact = coll.contacts[0];
-                hitMovement.SimulatedPhysicsCollisionWithPeg(contact);
+                ball.SimulatedPhysicsCollisionWithPeg(contact);
             }
         }
     }
