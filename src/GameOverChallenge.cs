@@ -27,7 +27,7 @@ public class GameOverChallenge : PopupBase
 		m_xpBar.InterruptBar(
 		   () =>
 			   {
-				   MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, 0, 1.0f);
+				   MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, AudioManager.CHANNEL_MASTER, 1.0f);
 
 				   // Going home waits for the interstitial callback, so the challenge menu opens
 				   // after any ad.
@@ -50,7 +50,7 @@ public class GameOverChallenge : PopupBase
 		m_xpBar.InterruptBar(
 			() =>
 				{
-					MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_START, 0, 1.0f);
+					MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_START, AudioManager.CHANNEL_MASTER, 1.0f);
 
 					// Restart is passed as the callback, so the level reloads after the ad or
 					// right away when none is shown.
@@ -72,7 +72,7 @@ public class GameOverChallenge : PopupBase
 		m_xpBar.InterruptBar(
 		() =>
 			{
-				MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 0, 1.0f);
+				MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1.0f);
 				PlinkoScreenManager.PushScreen(PlinkoScreenManager.Screen.CUSTOMIZATION_SCREEN, false);
 			}, false);
 

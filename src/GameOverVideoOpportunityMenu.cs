@@ -67,7 +67,7 @@ public class GameOverVideoOpportunityMenu : PopupBase {
 	/// runs when no ad is shown depends on AdsManager.
 	/// </summary>
 	private IEnumerator OnWantsGameOverPressedCoroutine() {
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 0, 1.0f);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1.0f);
 		yield return new WaitForSeconds(SFX_WAIT_TIME);
 
 		bool adShown = MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("interstitial_before_game_over",

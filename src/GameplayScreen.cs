@@ -250,7 +250,7 @@ public class GameplayScreen : XPBarScreen, PowerUpAvailable.IDelegate {
 
 	public void OnPausePressed() {
 		if ( !MonoSingleton<GameManager>.Instance.IsGameOver() ) {
-            MonoSingleton<AudioManager>.Instance.PlayOneShot( AudioClips.MENU_SELECT, 0, 1 );
+            MonoSingleton<AudioManager>.Instance.PlayOneShot( AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1 );
 			MonoSingleton<GameManager>.Instance.PauseGame();
 		}
 	}
@@ -299,7 +299,7 @@ public class GameplayScreen : XPBarScreen, PowerUpAvailable.IDelegate {
 		}
 
 		if ( playIntro )
-			MonoSingleton<AudioManager>.Instance.PlayOneShot( AudioClips.B_BUCKET_APPEARS, 2, 1 );
+			MonoSingleton<AudioManager>.Instance.PlayOneShot( AudioClips.B_BUCKET_APPEARS, AudioManager.CHANNEL_SFX, 1 );
 	}
 
 	private void RemovePowerUpAvailable() {

@@ -164,7 +164,7 @@ public class HomeMenu : XPBarScreen
         if (m_Settings.activeInHierarchy)
         {
             m_Settings.SetActive(false);
-            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, 0);
+            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, AudioManager.CHANNEL_MASTER);
         }
     }
 

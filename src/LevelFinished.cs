@@ -118,7 +118,7 @@ public class LevelFinished : PopupBase
     /// </summary>
     private IEnumerator OnRetryLevelPressedCoroutine()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 0, 1f);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1f);
         yield return new WaitForSeconds(SFX_WAIT_TIME);
         MonoSingleton<GameManager>.Instance.SendGameOverEventAnalytic("failed", "game_over", "retry");
         CheckXPCoroutine();
@@ -140,7 +140,7 @@ public class LevelFinished : PopupBase
 
     private IEnumerator OnQuitPressedCoroutine()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, 0, 1f);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, AudioManager.CHANNEL_MASTER, 1f);
         yield return new WaitForSeconds(SFX_WAIT_TIME);
         MonoSingleton<GameManager>.Instance.SendGameOverEventAnalytic("failed", "game_over", "home");
         CheckXPCoroutine();
@@ -155,7 +155,7 @@ public class LevelFinished : PopupBase
 
     public void OnCustomisePressed()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, 0, 1f);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_SELECT, AudioManager.CHANNEL_MASTER, 1f);
         MonoSingleton<GameManager>.Instance.SendGameOverEventAnalytic("failed", "game_over", "cosmetics");
         CheckXPCoroutine();
         m_xpBar.InterruptBar(() => 

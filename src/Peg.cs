@@ -338,7 +338,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 
 	protected virtual void PlayPegSound()
 	{
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(ListExtensions.GetRandom<AudioClipReference>(m_hitSounds.audioClips), -1, 1f);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(ListExtensions.GetRandom<AudioClipReference>(m_hitSounds.audioClips), AudioManager.CHANNEL_ONESHOT, 1f);
 	}
 
 	protected virtual void OnCollisionEnter2D(Collision2D coll)

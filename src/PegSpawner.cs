@@ -125,7 +125,7 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
             case GameManager.PowerUpType.NO_BUDGE:
                 m_CurrentBudgeRound = gameSettings.basketSettings.noBudge;
                 MonoSingleton<GameManager>.Instance.SetCannonInteractionAllowed(true);
-                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_EQUIPPED, 2);
+                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_EQUIPPED, AudioManager.CHANNEL_SFX);
                 break;
         }
     }
@@ -467,7 +467,7 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
                 --m_CurrentBudgeRound;
                 m_NoBudgeActive = true;
                 SendBudgeToPegs();
-                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_PEGJAMMED, 2);
+                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_PEGJAMMED, AudioManager.CHANNEL_SFX);
                 MonoSingleton<GameManager>.Instance.SetCannonInteractionAllowed(true);
             }
             else
@@ -708,7 +708,7 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
         ClearPegsInForceFields();
         
         if(instant == false)
-            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.INGAME_PEGS_ADVANCE, 2);
+            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.INGAME_PEGS_ADVANCE, AudioManager.CHANNEL_SFX);
         
         foreach (var peg in m_pegs)
         {

@@ -113,7 +113,7 @@ public class PowerUpAvailable : BaseBehaviour
             else
             {
                 ShowPowerUpAdvert();
-                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_BUTTON_PRESSED, 2);
+                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_BUTTON_PRESSED, AudioManager.CHANNEL_SFX);
             }
         }
     }

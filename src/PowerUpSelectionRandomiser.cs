@@ -159,7 +159,7 @@ public class PowerUpSelectionRandomiser : PowerUpSelection
     
     private void HandleTimerFinished()
     {      
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_SPINNER_SELECTED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_SPINNER_SELECTED, AudioManager.CHANNEL_SFX);
 
         PlayHighlightSelected(m_currentRandPowerUp);
         
@@ -179,7 +179,7 @@ public class PowerUpSelectionRandomiser : PowerUpSelection
     public void PlayHighlightAnim(GameObject go){
         UIAnimator anim = go.GetComponent<UIAnimator>();
         anim.PlayAnimation(HIGHLIGHT_ANIM_NAME, OnAnimFinished);
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_RANDOMISER_MOVE, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_RANDOMISER_MOVE, AudioManager.CHANNEL_SFX);
     }
 
     public void PlayHighlightSelected(GameObject go){

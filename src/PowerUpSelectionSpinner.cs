@@ -79,7 +79,7 @@ public class PowerUpSelectionSpinner : PowerUpSelection
             }
         }
         m_wheel.localRotation = Quaternion.Euler(0f, 0f, -360f * m_landed / m_segments.Count);
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_SPINNER_SELECTED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_SPINNER_SELECTED, AudioManager.CHANNEL_SFX);
         m_spinAgainButton.SetActive(m_weights.Count(w => w > 0f) > 1);
         ShowConfirmOrSpinAgainButtons(true);
     }
