@@ -294,7 +294,6 @@ public class PlinkoServer : FenvaDex.FenvaDex
 	{
 		base.RegisterServerObjects();
 
-		var device_doc = new Evrario.ServerObjectDocument();
 		// These strings are the type keys the factory uses to pick which class to build for
 		// incoming server objects.
 		Evrario.ServerObjectFactory.RegisterType<PlinkoServerObject.PlinkoGameSettings>("game");
