@@ -39,7 +39,7 @@ public class PowerUpAvailable : BaseBehaviour
     private GameObject m_prefabPowerUpSelectionRandomiser = null;
     
     [SerializeField]
-    private UnityEngine.UI.Button m_powerUpButton = null;
+    private Button m_powerUpButton = null;
 
     private IDelegate m_delegate;
 
@@ -66,7 +66,7 @@ public class PowerUpAvailable : BaseBehaviour
     {
         m_delegate = myDelegate;
         
-        Core.Analytics.Dispatcher.SendEvent("powerup_appeared");
+        Dispatcher.SendEvent("powerup_appeared");
     }
 
     private bool ShouldNoAdsGivePowerUp()
