@@ -108,9 +108,9 @@ public class HomeMenu : XPBarScreen
     /// </summary>
     private void SetUpHome()
     {
-        var gm = PlinkoGameSettingsManager.Instance.GetGameSettings();
+        var gmSettings = PlinkoGameSettingsManager.Instance.GetGameSettings();
 
-        if (gm.isChallengeMainGameMode)
+        if (gmSettings.isChallengeMainGameMode)
         {
             m_TopButtonText.text = TextManager.Get("HomeMenu.Play");
             m_BottomButtonText.text = TextManager.Get("HomeMenu.Endless");
