@@ -13,7 +13,7 @@ public class TimeScaleIndependentAnimation : TimeScaleIndependentUpdate {
   
   private float m_elapsedTime = 0;
   private bool m_playing = false;
-  private Animator m_animation;
+  private Animator m_animator;
   private float m_animationLength;
   private string m_animationName;
   private bool m_loop;
@@ -30,11 +30,11 @@ public class TimeScaleIndependentAnimation : TimeScaleIndependentUpdate {
     m_elapsedTime = 0;
     m_animationName = animationName;
     
-    if (m_animation == null) {
-      m_animation = GetComponent<Animator>();
+    if (m_animator == null) {
+      m_animator = GetComponent<Animator>();
     }
     
-    m_animation.Play(m_animationName, -1, 0f);
+    m_animator.Play(m_animationName, -1, 0f);
     
     StartCoroutine(OneFrameDelayedAction());
   }
@@ -44,7 +44,7 @@ public class TimeScaleIndependentAnimation : TimeScaleIndependentUpdate {
     // Length and loop are read at the end of the frame, once the Animator has switched to the new
     // state. m_playing is set only then, so Update waits for the new length.
     yield return new WaitForEndOfFrame();
-    AnimatorStateInfo currentState = m_animation.GetCurrentAnimatorStateInfo(0);
+    AnimatorStateInfo currentState = m_animator.GetCurrentAnimatorStateInfo(0);
     m_animationLength = currentState.length;
     m_loop = currentState.loop;
     m_playing = true;
@@ -71,7 +71,7 @@ public class TimeScaleIndependentAnimation : TimeScaleIndependentUpdate {
         }
       } else {
         // Drives the Animator by normalized time, e.g. 0.5 s into a 2 s clip plays at 0.25.
-        m_animation.Play(m_animationName, -1, progress);
+        m_animator.Play(m_animationName, -1, progress);
       }
     }
     
