@@ -108,9 +108,9 @@ public class HomeMenu : XPBarScreen
     /// </summary>
     private void SetUpHome()
     {
-        var gm = PlinkoGameSettingsManager.Instance.GetGameSettings();
+        var gmSettings = PlinkoGameSettingsManager.Instance.GetGameSettings();
 
-        if (gm.isChallengeMainGameMode)
+        if (gmSettings.isChallengeMainGameMode)
         {
             m_TopButtonText.text = TextManager.Get("HomeMenu.Play");
             m_BottomButtonText.text = TextManager.Get("HomeMenu.Endless");
@@ -136,7 +136,7 @@ public class HomeMenu : XPBarScreen
         }
         else
         {
-            m_bestScore.text = string.Format(TextManager.Get("HomeScreen.EndlessBest"), new object[] { bestLevel });
+            m_bestScore.text = string.Format(TextManager.Get("HomeScreen.EndlessBest"), bestLevel);
         }
 
         m_rankingWidget.gameObject.SetActive(false);
@@ -164,7 +164,7 @@ public class HomeMenu : XPBarScreen
         if (m_Settings.activeInHierarchy)
         {
             m_Settings.SetActive(false);
-            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, 0);
+            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.MENU_BACK, AudioManager.CHANNEL_MASTER);
         }
     }
 
@@ -254,10 +254,9 @@ public class HomeMenu : XPBarScreen
 		
     public void OnNoAdsPressed()
     {
-        // Despite its name, this flag is true when the device has a connection; with no connection
-        // a popup is shown and no purchase is attempted.
-        bool requiresInternet = (Application.internetReachability != NetworkReachability.NotReachable);
-        if (!requiresInternet)
+        // With no connection a popup is shown and no purchase is attempted.
+        bool hasInternet = (Application.internetReachability != NetworkReachability.NotReachable);
+        if (!hasInternet)
         {
             PopupBase.ShowPopup<PopupNoConnection>("Prefabs/PopUps/PopUpNoConnection");
             return;

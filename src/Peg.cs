@@ -99,14 +99,14 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 			m_text.text = m_saveState.m_pegValue.ToString();
 		}
 
-		SetupSoundToUse();
+		SetupVFXToUse();
 	}
 
 	/// <summary>
-	/// Despite the name, this picks the burst effect by colour index: 0 yellow, 1 red, 2 green, any
+	/// Picks the burst effect by colour index: 0 yellow, 1 red, 2 green, any
 	/// other value blue.
 	/// </summary>
-	private void SetupSoundToUse()
+	private void SetupVFXToUse()
 	{
         switch (m_saveState.m_colorIndex)
         {
@@ -221,7 +221,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 		{
 			m_isAwaitingDead = true;
 
-			// m_vfxToUse is chosen by colour in SetupSoundToUse, which must run in Initialse
+			// m_vfxToUse is chosen by colour in SetupVFXToUse, which must run in Initialse
 			// before a death.
 			Instantiate(m_vfxToUse, transform.position, transform.rotation);
 
@@ -285,8 +285,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 	public int GetRowsBelowDeathHeight()
     {
 		PlinkoGameSettings settings = PlinkoGameSettingsManager.Instance.GetGameSettings();
-		int rownumberAllowed = settings.pegSpawnSettings.pegDeathHeight - m_saveState.m_pegHeight;
-		return rownumberAllowed;
+		return settings.pegSpawnSettings.pegDeathHeight - m_saveState.m_pegHeight;
 	}
 
 	public virtual SaveState GetSaveState()
@@ -339,7 +338,7 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 
 	protected virtual void PlayPegSound()
 	{
-		MonoSingleton<AudioManager>.Instance.PlayOneShot(ListExtensions.GetRandom<AudioClipReference>(m_hitSounds.audioClips), -1, 1f);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(ListExtensions.GetRandom<AudioClipReference>(m_hitSounds.audioClips), AudioManager.CHANNEL_ONESHOT, 1f);
 	}
 
 	protected virtual void OnCollisionEnter2D(Collision2D coll)
@@ -420,15 +419,15 @@ public class Peg : PlinkoCore.PlinkoBaseBehaviour
 
 	public void EnableColision(bool col)
     {
-		PolygonCollider2D collider = gameObject.GetComponent<PolygonCollider2D>();
-		CircleCollider2D collider2 = gameObject.GetComponent<CircleCollider2D>();
-		if (collider != null)
+		PolygonCollider2D polygonCollider = gameObject.GetComponent<PolygonCollider2D>();
+		CircleCollider2D circleCollider = gameObject.GetComponent<CircleCollider2D>();
+		if (polygonCollider != null)
         {
-			collider.enabled = col;
+			polygonCollider.enabled = col;
 		}
-		if (collider2 != null)
+		if (circleCollider != null)
         {
-			collider2.enabled = col;
+			circleCollider.enabled = col;
 		}
 	}
 

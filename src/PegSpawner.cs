@@ -125,7 +125,7 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
             case GameManager.PowerUpType.NO_BUDGE:
                 m_CurrentBudgeRound = gameSettings.basketSettings.noBudge;
                 MonoSingleton<GameManager>.Instance.SetCannonInteractionAllowed(true);
-                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_EQUIPPED, 2);
+                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_EQUIPPED, AudioManager.CHANNEL_SFX);
                 break;
         }
     }
@@ -247,19 +247,19 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
         }
 
         // special: one peg special at this position
-        bool foundTutPeg = true;
+        bool tutPegCellEmpty = true;
         foreach (Peg peg in m_pegs)
         {
             if (peg.GetPosX() == TUT_PEG_POS_X && peg.GetPosY() == TUT_PEG_POS_Y)
             {
-                if (foundTutPeg)
+                if (tutPegCellEmpty)
                 {
-                    foundTutPeg = false;
+                    tutPegCellEmpty = false;
                 }
             }
         }
 
-        if (foundTutPeg)
+        if (tutPegCellEmpty)
         {
             // Adds the tutorial peg only when the random rows left that cell empty, so no two pegs
             // share it.
@@ -467,7 +467,7 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
                 --m_CurrentBudgeRound;
                 m_NoBudgeActive = true;
                 SendBudgeToPegs();
-                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_PEGJAMMED, 2);
+                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.P_NOBUDGE_PEGJAMMED, AudioManager.CHANNEL_SFX);
                 MonoSingleton<GameManager>.Instance.SetCannonInteractionAllowed(true);
             }
             else
@@ -591,16 +591,14 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
     Vector3 GetSpawnPos(int index, int y)
     {
         int xValue = m_spawnPositionsOrder[index];
-        Vector3 position = MonoSingleton<ScriptableAccessor>.Instance.m_pegSettings.GetPositionForGrid(xValue, y);
-        return position;
+        return MonoSingleton<ScriptableAccessor>.Instance.m_pegSettings.GetPositionForGrid(xValue, y);
     }
 
     
     int GetPegValue()
     {
         PlinkoServerObject.PlinkoGameSettings gameSettings = PlinkoGameSettingsManager.Instance.GetGameSettings();
-        int value = gameSettings.pegSpawnSettings.GetPegValue(MonoSingleton<GameManager>.Instance.GetRoundNumber());
-        return value;
+        return gameSettings.pegSpawnSettings.GetPegValue(MonoSingleton<GameManager>.Instance.GetRoundNumber());
     }
 
     /// <summary>
@@ -693,11 +691,11 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
         Vector3 position = MonoSingleton<ScriptableAccessor>.Instance.m_pegSettings.GetPositionForGrid(forceFieldSaveState.m_pegX, forceFieldSaveState.m_pegHeight);
         
         forceField.transform.position = position;
-        Forcefield loadedPeg = forceField.GetComponent<Forcefield>();
-        if (loadedPeg != null)
+        Forcefield loadedForcefield = forceField.GetComponent<Forcefield>();
+        if (loadedForcefield != null)
         {
-            loadedPeg.Initialise(forceFieldSaveState);
-            m_forcefield.Add(loadedPeg);
+            loadedForcefield.Initialise(forceFieldSaveState);
+            m_forcefield.Add(loadedForcefield);
         }
     }
 
@@ -710,7 +708,7 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
         ClearPegsInForceFields();
         
         if(instant == false)
-            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.INGAME_PEGS_ADVANCE, 2);
+            MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.INGAME_PEGS_ADVANCE, AudioManager.CHANNEL_SFX);
         
         foreach (var peg in m_pegs)
         {
@@ -887,8 +885,8 @@ public class PegSpawner : PlinkoBaseBehaviour, Peg.IDelegate
             if(level.cells != null)
                 foreach(var cell in level.cells)
                 {
-                    // Cell type 6 builds a force field; every other cell type becomes a peg.
-                    if (cell.cellType == 6)
+                    // A force field cell builds a force field; every other cell type becomes a peg.
+                    if (cell.cellType == (int)TypeOfPegs.FORCE_FIELD)
                     {
                         Forcefield.SaveState forcefieldState = new Forcefield.SaveState();
                         forcefieldState.FillFromLevelCell(cell);

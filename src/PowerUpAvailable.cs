@@ -39,7 +39,7 @@ public class PowerUpAvailable : BaseBehaviour
     private GameObject m_prefabPowerUpSelectionRandomiser = null;
     
     [SerializeField]
-    private UnityEngine.UI.Button m_powerUpButton = null;
+    private Button m_powerUpButton = null;
 
     private IDelegate m_delegate;
 
@@ -66,7 +66,7 @@ public class PowerUpAvailable : BaseBehaviour
     {
         m_delegate = myDelegate;
         
-        Core.Analytics.Dispatcher.SendEvent("powerup_appeared");
+        Dispatcher.SendEvent("powerup_appeared");
     }
 
     private bool ShouldNoAdsGivePowerUp()
@@ -113,7 +113,7 @@ public class PowerUpAvailable : BaseBehaviour
             else
             {
                 ShowPowerUpAdvert();
-                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_BUTTON_PRESSED, 2);
+                MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_BUTTON_PRESSED, AudioManager.CHANNEL_SFX);
             }
         }
     }
@@ -155,9 +155,9 @@ public class PowerUpAvailable : BaseBehaviour
 
     private void ShowConfirmWatchVideo()
     {
-        GameObject prefabAreYouSure = (GameObject)Instantiate(m_prefabVideoConfirm);
-        prefabAreYouSure.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
-        m_watchVideoForPowerUp = prefabAreYouSure.GetComponent<WatchVideoForPowerUp>();
+        GameObject videoConfirm = Instantiate(m_prefabVideoConfirm);
+        videoConfirm.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
+        m_watchVideoForPowerUp = videoConfirm.GetComponent<WatchVideoForPowerUp>();
         m_watchVideoForPowerUp.Initialise(WatchVideoConfirmed, WatchVideoCancelled);
     }
 
@@ -246,7 +246,7 @@ public class PowerUpAvailable : BaseBehaviour
             ? m_prefabPowerUpSelectionSpinner
             : m_prefabPowerUpSelectionRandomiser;
         
-        GameObject objectPowerUpSelection = (GameObject)Instantiate(prefabPowerUpSelection);
+        GameObject objectPowerUpSelection = Instantiate(prefabPowerUpSelection);
         objectPowerUpSelection.transform.SetParent(MonoSingleton<GameManager>.Instance.GetCanvas().transform, false);
 
         m_powerUpSelection = objectPowerUpSelection.GetComponent<PowerUpSelection>();

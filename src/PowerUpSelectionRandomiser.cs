@@ -72,9 +72,9 @@ public class PowerUpSelectionRandomiser : PowerUpSelection
         // 7 uses with 3 rows gives row 2.
         int numberOfUses = SaveDataManager.GetInt("power_up_num_uses", 0);
         int lengthOfProbabilities = powerUpSetting.probabilities.Length;
-        int min = Mathf.Min(numberOfUses, lengthOfProbabilities -1);
+        int row = Mathf.Min(numberOfUses, lengthOfProbabilities -1);
 
-        float[] probabilities = powerUpSetting.probabilities[min].turnProbabilities;
+        float[] probabilities = powerUpSetting.probabilities[row].turnProbabilities;
         // This is a copy, so zeroing re-rolled entries later does not change the shared settings
         // data.
         m_powerupProbabilities = new float[probabilities.Length];
@@ -159,7 +159,7 @@ public class PowerUpSelectionRandomiser : PowerUpSelection
     
     private void HandleTimerFinished()
     {      
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_SPINNER_SELECTED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_SPINNER_SELECTED, AudioManager.CHANNEL_SFX);
 
         PlayHighlightSelected(m_currentRandPowerUp);
         
@@ -179,7 +179,7 @@ public class PowerUpSelectionRandomiser : PowerUpSelection
     public void PlayHighlightAnim(GameObject go){
         UIAnimator anim = go.GetComponent<UIAnimator>();
         anim.PlayAnimation(HIGHLIGHT_ANIM_NAME, OnAnimFinished);
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_RANDOMISER_MOVE, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.POWERUP_RANDOMISER_MOVE, AudioManager.CHANNEL_SFX);
     }
 
     public void PlayHighlightSelected(GameObject go){
